@@ -1,0 +1,9 @@
+namespace System.Runtime.CompilerServices
+{
+	public class ExtensionAttribute : Attribute
+	{
+		public ExtensionAttribute()
+		{
+		}
+	}
+}

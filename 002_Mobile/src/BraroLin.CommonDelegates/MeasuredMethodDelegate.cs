@@ -1,0 +1,6 @@
+namespace BraroLin.Common {
+    /// <summary>
+    /// Represents a method without parameters.
+    /// </summary>
+    public delegate void MeasuredMethodDelegate ();
+}

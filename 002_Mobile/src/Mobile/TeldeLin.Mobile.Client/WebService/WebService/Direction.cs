@@ -1,0 +1,10 @@
+namespace BraroLin.TeldeLin.Mobile.Client.WebService {
+    [System.Xml.Serialization.XmlTypeAttribute(Namespace="http://schemas.datacontract.org/2004/07/BraroLin.CitySoftOnline.Mobile.MobileServiceLi" +
+        "brary.Dtos")]
+    public enum Direction {
+        
+        Forward,
+        
+        Back,
+    }
+}

@@ -1,0 +1,11 @@
+namespace BraroLin.TeldeLin.Mobile.Client.WebService {
+    [System.Xml.Serialization.XmlTypeAttribute(Namespace="http://schemas.datacontract.org/2004/07/BraroLin.CitySoftOnline.Common")]
+    public enum PictureSize {
+        
+        Large,
+        
+        Small,
+        
+        Preview,
+    }
+}

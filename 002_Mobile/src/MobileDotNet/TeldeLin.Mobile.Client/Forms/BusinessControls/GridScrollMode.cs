@@ -1,0 +1,11 @@
+namespace BraroLin.TeldeLin.Mobile.Client.Forms.BusinessControls
+{
+    /// <summary>
+    /// Represents grid scroll mode.
+    /// </summary>
+    public enum GridScrollMode
+    {
+        Selection,
+        View
+    }
+}

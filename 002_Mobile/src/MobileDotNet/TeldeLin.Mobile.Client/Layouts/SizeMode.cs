@@ -1,0 +1,9 @@
+namespace BraroLin.TeldeLin.Mobile.Client.Layouts
+{
+    public enum SizeMode
+    {
+        Exact,
+        Stretch,
+        Auto,
+    }
+}

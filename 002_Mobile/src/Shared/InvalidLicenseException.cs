@@ -1,0 +1,11 @@
+using System;
+
+namespace BraroLin.TeldeLin.Mobile.Client.Exceptions
+{
+    internal class InvalidLicenseException : Exception
+    {
+        public InvalidLicenseException()
+        {
+        }
+    }
+}

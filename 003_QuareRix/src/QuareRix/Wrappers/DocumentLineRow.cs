@@ -1,0 +1,24 @@
+using System;
+using BraroLin.TeldeLin.Dispatcher.DispatcherServiceLibrary.Dtos;
+
+namespace BraroLin.TeldeLin.Dispatcher.QuareRix.Wrappers
+{
+    internal class DocumentLineRow
+    {
+        public DocumentLineDto DocumentLine { get; private set; }
+
+        public String Diff
+        {
+            get
+            {
+                var value = DocumentLine.FactQty - DocumentLine.GivenQty;
+                return value == decimal.Zero ? String.Empty : value.ToString();
+            }
+        }
+
+        public DocumentLineRow(DocumentLineDto dto)
+        {
+            DocumentLine = dto;
+        }
+    }
+}

@@ -1,0 +1,18 @@
+namespace BraroLin.TeldeLin.Server.WebService.Mobile;
+
+using Common.Tools;
+using BraroLin.TeldeLin.Mobile.MobileServiceLibrary.Dtos;
+using BraroLin.TeldeLin.Server.Model.Entities;
+
+internal static class EnumConverter
+{
+    public static NextLineFilter ToModel(FilterMode filter)
+    {
+        return EnumTools.EnumConverter<FilterMode, NextLineFilter>(filter);
+    }
+
+    public static NextLineDirection ToModel(Direction direction)
+    {
+        return EnumTools.EnumConverter<Direction, NextLineDirection>(direction);
+    }
+}

@@ -1,0 +1,10 @@
+using System;
+
+namespace BraroLin.IxbeNiaOnline.Server.RecurrentOperations
+{
+	internal interface IRecurrentOperation
+	{
+		DateTime GetNextRunTime( DateTime? lastSuccessfulRunTime );
+		void Run();
+	}
+}

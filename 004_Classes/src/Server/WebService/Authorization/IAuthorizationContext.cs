@@ -1,0 +1,13 @@
+using System.Net.Security;
+using System.Runtime.Remoting.Messaging;
+using System.ServiceModel;
+using System.ServiceModel.Dispatcher;
+using BraroLin.IxbeNiaOnline.Server.RemoteContracts;
+
+namespace BraroLin.IxbeNiaOnline.Server.WebService.Authorization
+{
+	internal interface IAuthorizationContext
+	{
+		bool IsAuthorized { get; }
+	}
+}

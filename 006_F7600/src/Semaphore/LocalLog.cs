@@ -1,0 +1,47 @@
+using log4net;
+
+namespace BraroLin.Barcode
+{
+	internal static class LocalLog
+	{
+		private static ILog objLog;
+		private static bool bolDebugEnabled;
+		private static bool bolWarnEnabled;
+
+		private static void InitLog()
+		{
+			if (objLog == null)
+			{
+				objLog = LogManager.GetLogger("BraroLin.Barcode");
+                bolDebugEnabled = objLog.IsDebugEnabled;
+                bolWarnEnabled = objLog.IsWarnEnabled;
+			}
+		}
+
+		public static void Debug(string line, params object[] args)
+		{
+			try
+			{
+                if (bolDebugEnabled)
+                {
+                    InitLog();
+                    objLog.Debug(string.Format(line, args));
+                }
+			}
+			catch { }
+		}
+
+        public static void Warn(string line, params object[] args)
+        {
+            try
+            {
+                if (bolWarnEnabled)
+                {
+                    InitLog();
+                    objLog.Warn(string.Format(line, args));
+                }
+            }
+            catch { }
+        }
+	}
+}

@@ -1,0 +1,398 @@
+using System;
+using System.Collections.Generic;
+using Honeywell.PDTDevice;
+using Honeywell.DataCollection.Decoding;
+using Honeywell.DataCollection.WinCE.Decoding;
+using BraroLin.Terminal;
+
+namespace BraroLin.Barcode.HoneywellAdapter
+{
+    public class HoneywellDolphin6100 : ReaderBase
+    {
+        DecodeControl dc = null;
+        static IBarcodeProcessor _barcodeProcessor = null;
+        private HoneywellDolphin6100Symbologies mobjSymbologies;
+        private static HoneywellDolphin6100 mobjInstance = null;
+
+        public HoneywellDolphin6100()
+        {
+            mobjSymbologies = new HoneywellDolphin6100Symbologies(this);
+        }
+
+        static Dictionary<Symbology, SymID> mdicWBLToHW = new Dictionary<Symbology, SymID>();
+        static Dictionary<string, Symbology> mdicHWIDToWBL = new Dictionary<string, Symbology>();
+
+        static HoneywellDolphin6100()
+        {
+            mdicWBLToHW[Symbology.Codabar] = SymID.Codabar;
+            mdicWBLToHW[Symbology.Code11] = SymID.Code11;
+            mdicWBLToHW[Symbology.Code128] = SymID.Code128;
+            mdicWBLToHW[Symbology.Code32] = SymID.Code32;
+            mdicWBLToHW[Symbology.Code39] = SymID.Code39;
+            mdicWBLToHW[Symbology.Code93] = SymID.Code93;
+            mdicWBLToHW[Symbology.EAN13] = SymID.EAN13;
+            mdicWBLToHW[Symbology.EAN8] = SymID.EAN8;
+            mdicWBLToHW[Symbology.IATA2of5] = SymID.IATA2of5;
+            mdicWBLToHW[Symbology.I2of5] = SymID.Int2of5;
+            mdicWBLToHW[Symbology.MSI] = SymID.MSI;
+            mdicWBLToHW[Symbology.Plessey] = SymID.Plessey;
+            mdicWBLToHW[Symbology.Telepen] = SymID.Telepen;
+            mdicWBLToHW[Symbology.UPCA] = SymID.UPCA;
+            mdicWBLToHW[Symbology.UPCE] = SymID.UPCE1;
+            mdicWBLToHW[Symbology.QRCode] = SymID.QRCode;
+            mdicWBLToHW[Symbology.GS1DataBar] = SymID.RSS;
+            mdicWBLToHW[Symbology.DataMatrix] = SymID.DataMatrix;
+
+            mdicHWIDToWBL["a"] = Symbology.Codabar;
+            mdicHWIDToWBL["h"] = Symbology.Code11;
+            mdicHWIDToWBL["j"] = Symbology.Code128;
+            mdicHWIDToWBL["<"] = Symbology.Code32;
+            mdicHWIDToWBL["b"] = Symbology.Code39;
+            mdicHWIDToWBL["i"] = Symbology.Code93;
+            mdicHWIDToWBL["I"] = Symbology.EAN128;
+            mdicHWIDToWBL["d"] = Symbology.EAN13;
+            mdicHWIDToWBL["D"] = Symbology.EAN8;
+            mdicHWIDToWBL["e"] = Symbology.I2of5;
+            mdicHWIDToWBL["g"] = Symbology.MSI;
+            mdicHWIDToWBL["n"] = Symbology.Plessey;
+            mdicHWIDToWBL["s"] = Symbology.QRCode;
+            mdicHWIDToWBL["y"] = Symbology.GS1DataBar;
+            mdicHWIDToWBL["f"] = Symbology.IATA2of5;
+            mdicHWIDToWBL["t"] = Symbology.Telepen;
+            mdicHWIDToWBL["c"] = Symbology.UPCA;
+            mdicHWIDToWBL["E"] = Symbology.UPCE;
+            mdicHWIDToWBL["w"] = Symbology.DataMatrix;
+        }
+
+        public static ReaderBase GetInstance(IBarcodeProcessor barcodeProcessor)
+        {
+            _barcodeProcessor = barcodeProcessor;
+            if (mobjInstance == null)
+            {
+                mobjInstance = new HoneywellDolphin6100();
+            }
+            return mobjInstance;
+        }
+        public override void Initialize(ReaderType readerType)
+        {
+            if (dc != null)
+            {
+                return;
+            }
+
+            LocalLog.Debug("HoneywellAdapter.HoneywellDolphin6100.Initialize");
+            dc = new DecodeControl();
+            dc.AutoScan = true;
+            dc.AutoSounds = true;
+            dc.LightsMode = ScanLightsMode.OnAlways;
+            dc.ScanTimeout = 5000;
+            dc.TriggerKey = TriggerKeyEnum.Both;
+            dc.DecodeEvent += new DecodeBase.DecodeEventHandler(dc_DecodeEvent);
+            dc.Connect();
+
+            // единожды включить все известные сканеру символики
+            for (int i = 0; i <= (int)Symbology.EAN2; ++i)
+            {
+                if (!Enum.IsDefined(typeof(Symbology), i)) continue;
+                ISymbology symb = Symbologies[(Symbology)i];
+                if (!symb.Supported)
+                    continue;
+                if (!symb.Enabled)
+                    continue;
+                symb.Enabled = true;
+            }
+            LocalLog.Debug("HoneywellAdapter.HoneywellDolphin6100.Initialize - выход");
+        }
+        void dc_DecodeEvent(object sender, DecodeBase.DecodeEventArgs e)
+        {
+            LocalLog.Debug("HoneywellAdapter.HoneywellDolphin6100.dc_DecodeEvent");
+            LocalLog.Debug("HoneywellAdapter.HoneywellDolphin6100.dc_DecodeEvent: Message='{0}', Code='{1}', ResultCode={2}", e.DecodeResults.pchMessage, e.DecodeResults.chCodeID, e.DecodeResults.rResult);
+            if (e.DecodeResults.rResult == Result.Success)
+            {
+                Symbology symb;
+                if (!mdicHWIDToWBL.TryGetValue(e.DecodeResults.chCodeID, out symb))
+                {
+                    symb = Symbology.Unknown;
+                }
+                _barcodeProcessor.BeginProcessBarcode(e.DecodeResults.pchMessage, symb);
+            }
+            LocalLog.Debug("HoneywellAdapter.HoneywellDolphin6100.dc_DecodeEvent - выход");
+        }
+        public override void Terminate()
+        {
+            if (dc != null)
+            {
+                dc.DecodeEvent -= new DecodeBase.DecodeEventHandler(dc_DecodeEvent);
+                dc.Disconnect();
+                dc.Dispose();
+                dc = null;
+            }
+        }
+        public override bool Supports(ReaderOptions Option)
+        {
+            throw new NotImplementedException();
+        }
+        public override string SerialNumber
+        {
+            get { throw new NotImplementedException(); }
+        }
+        public override ScanMode ScanMode
+        {
+            get
+            {
+                return ScanMode.Async;
+            }
+            set
+            {
+                return;
+            }
+        }
+        public override ISymbologies Symbologies
+        {
+            get
+            {
+                return mobjSymbologies;
+            }
+        }
+        public override TimeSpan TimeOut
+        {
+            get
+            {
+                if (dc == null)
+                {
+                    throw new ObjectDisposedException("DecodeControl");
+                }
+                return TimeSpan.FromMilliseconds(dc.ScanTimeout);
+            }
+            set
+            {
+                if (dc == null)
+                {
+                    throw new ObjectDisposedException("DecodeControl");
+                }
+                dc.ScanTimeout = (int)(value.TotalMilliseconds);
+            }
+        }
+        public override bool TestIfTerminalIsSupported()
+        {
+            return true;
+        }
+        public override TerminalManufacturer Manufacturer
+        {
+            get
+            {
+                return TerminalManufacturer.Honeywell;
+            }
+        }
+
+        public override TerminalModel Model
+        {
+            get { throw new NotImplementedException(); }
+        }
+
+        public override void EnableTrigger(bool bEnable)
+        {
+            if (this.dc == null)
+            {
+                throw new ObjectDisposedException("DecodeControl");
+            }
+            dc.TriggerKey = bEnable ? TriggerKeyEnum.Both : TriggerKeyEnum.None;
+            dc.AutoScan = bEnable;
+        }
+
+        private GoodReadSoundMode mSoundMode = GoodReadSoundMode.Automatic;
+        public override GoodReadSoundMode GoodReadSound
+        {
+            get
+            {
+                return mSoundMode;
+            }
+            set
+            {
+                if (dc == null)
+                {
+                    throw new ObjectDisposedException("DecodeControl");
+                }
+                mSoundMode = value;
+                dc.AutoSounds = (mSoundMode == GoodReadSoundMode.Automatic);
+                dc.AudioMode = dc.AutoSounds ? AudioDevice.Speaker : AudioDevice.Mute;
+            }
+        }
+        #region подсветка
+        public override void SetLed(bool isOn)
+        {
+            UtilMethods.SetLedStatus(UtilMethods.LedSelect.Led2, isOn ? UtilMethods.LedFlags.On : UtilMethods.LedFlags.Off);
+        }
+        #endregion подсветка
+
+        #region вспомогательные методы-обертки
+        internal bool IsSymbologyEnabled(Symbology symbology)
+        {
+            if (dc == null)
+            {
+                throw new ObjectDisposedException("DecodeControl");
+            }
+            SymID symID;
+            if (!mdicWBLToHW.TryGetValue(symbology, out symID))
+            {
+                return false;
+            }
+            try
+            {
+                using (SymbologyConfig cfg = new SymbologyConfig(symID))
+                {
+                    cfg.mask = BitMask.All;
+                    cfg.ReadConfig(SetupType.Current);
+                    return (cfg.flags & SymFlags.Enabled) != 0;
+                }
+            }
+            catch
+            {
+                return false;
+            }
+        }
+        internal void EnableSymbology(Symbology symbology, bool value)
+        {
+            if (dc == null)
+            {
+                throw new ObjectDisposedException("DecodeControl");
+            }
+            SymID symID;
+            if (!mdicWBLToHW.TryGetValue(symbology, out symID))
+            {
+                return;
+            }
+            try
+            {
+                using (SymbologyConfig cfg = new SymbologyConfig(symID))
+                {
+                    cfg.mask = BitMask.All;
+                    cfg.ReadConfig(SetupType.Current);
+                    cfg.flags &= ~SymFlags.Enabled;
+                    if (value)
+                    {
+                        cfg.flags |= SymFlags.Enabled | SymFlags.CheckTransmit;
+                    }
+                    cfg.WriteConfig();
+                }
+            }
+            catch
+            {
+                // не все символики поддерживаются, но почему-то формально активны -> не даем ошибку
+            }
+        }
+        internal bool SupportsSymbology(Symbology symbology)
+        {
+            return mdicWBLToHW.ContainsKey(symbology);
+        }
+        internal SymbologyFlags GetSymbologyFlags(Symbology symbology)
+        {
+            if (dc == null)
+            {
+                throw new ObjectDisposedException("DecodeControl");
+            }
+            SymID symID;
+            if (!mdicWBLToHW.TryGetValue(symbology, out symID))
+            {
+                // попытка передачи другого кода штрихкода - вернуть фиксированное значение
+                return SymbologyFlags.None;
+            }
+            using (SymbologyConfig cfg = new SymbologyConfig(symID))
+            {
+                cfg.mask = BitMask.All;
+                cfg.ReadConfig(SetupType.Current);
+                SymbologyFlags flags = SymbologyFlags.None;
+                if ((cfg.flags & SymFlags.Addenda2Digit) != 0)
+                {
+                    flags |= SymbologyFlags.Addenda2Digit;
+                }
+                if ((cfg.flags & SymFlags.Addenda5Digit) != 0)
+                {
+                    flags |= SymbologyFlags.Addenda5Digit;
+                }
+                if ((cfg.flags & SymFlags.AddendaRequired) != 0)
+                {
+                    flags |= SymbologyFlags.AddendaRequired;
+                }
+                return flags;
+            }
+        }
+        internal void SetSymbologyFlags(Symbology symbology, SymbologyFlags value)
+        {
+            if (dc == null)
+            {
+                throw new ObjectDisposedException("DecodeControl");
+            }
+            SymID symID;
+            if (!mdicWBLToHW.TryGetValue(symbology, out symID))
+            {
+                return;
+            }
+            using (SymbologyConfig cfg = new SymbologyConfig(symID))
+            {
+                cfg.mask = BitMask.All;
+                cfg.ReadConfig(SetupType.Current);
+                cfg.flags &= ~(SymFlags.Addenda2Digit | SymFlags.Addenda5Digit | SymFlags.AddendaRequired);
+                if ((value & SymbologyFlags.Addenda2Digit) != 0)
+                {
+                    cfg.flags |= SymFlags.Addenda2Digit;
+                }
+                if ((value & SymbologyFlags.Addenda5Digit) != 0)
+                {
+                    cfg.flags |= SymFlags.Addenda5Digit;
+                }
+                if ((value & SymbologyFlags.AddendaRequired) != 0)
+                {
+                    cfg.flags |= SymFlags.AddendaRequired;
+                }
+                cfg.WriteConfig();
+            }
+        }
+        #endregion вспомогательные методы-обертки
+    }
+
+    internal class HoneywellDolphin6100Symbologies : ISymbologies
+    {
+        private HoneywellDolphin6100 mOwner;
+        public ISymbology this[Symbology symbology]
+        {
+            get
+            {
+                return new HoneywellDolphin6100Symbology(mOwner, symbology);
+            }
+        }
+        internal HoneywellDolphin6100Symbologies(HoneywellDolphin6100 Owner)
+        {
+            mOwner = Owner;
+        }
+    }
+
+    internal class HoneywellDolphin6100Symbology : ISymbology
+    {
+        private HoneywellDolphin6100 mOwner;
+        private Symbology mSymbology;
+        internal HoneywellDolphin6100Symbology(HoneywellDolphin6100 Owner, Symbology Symbology)
+        {
+            mOwner = Owner;
+            mSymbology = Symbology;
+        }
+
+        #region ISymbology Members
+        public bool Supported
+        {
+            get { return mOwner.SupportsSymbology(mSymbology); }
+        }
+        public bool Enabled
+        {
+            get { return mOwner.IsSymbologyEnabled(mSymbology); }
+            set { mOwner.EnableSymbology(mSymbology, value); }
+        }
+        public SymbologyFlags Options
+        {
+            get { return mOwner.GetSymbologyFlags(mSymbology); }
+            set { mOwner.SetSymbologyFlags(mSymbology, value); }
+        }
+
+        #endregion
+    }
+}

@@ -1,0 +1,4 @@
+internal class VersionConsts
+{
+	internal const string VersionString = "2.6.5.264";
+}

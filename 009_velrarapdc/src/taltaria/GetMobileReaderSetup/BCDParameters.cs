@@ -1,0 +1,141 @@
+namespace velrara.pdc
+{
+        public class BCD_Parameters
+        {
+            public static uint BCD_PARAM_PREAMBLE_STRING = 0;
+            public static uint BCD_PARAM_POSTAMBLE_STRING = 1;
+            public static uint BCD_PARAM_BARCODE_SYMBOLOGY_IDENTIFIER = 2;
+            public static uint BCD_PARAM_LINEAR_CODE_SEVERITY = 3;
+            public static uint BCD_PARAM_QUIET_ZONE_TYPE = 4;
+            public static uint BCD_PARAM_CODE_39_REDUNDANCY = 5;
+            public static uint BCD_PARAM_CODE_39_MIN_TEXT_LENGTH = 6;
+            public static uint BCD_PARAM_CODE_39_MAX_TEXT_LENGTH = 7;
+            public static uint BCD_PARAM_CODE_39_CIP_CONVERSION = 8;
+            public static uint BCD_PARAM_CODE_39_STANDARD = 9;
+            public static uint BCD_PARAM_CODE_39_STANDARD_CHECK_DIGIT = 10;
+            public static uint BCD_PARAM_CODE_39_STANDARD_CHECK_DIGIT_TRANSMISSION = 11;
+            public static uint BCD_PARAM_CODE_39_FULL_ASCII_CONVERSION = 12;
+            public static uint BCD_PARAM_CODE_39_FULL_ASCII_CHECK_DIGIT = 13;
+            public static uint BCD_PARAM_CODE_39_FULL_ASCII_CHECK_DIGIT_TRANSMISSION = 14;
+            public static uint BCD_PARAM_CODE_39_CODE_32_CONVERSION = 15;
+            public static uint BCD_PARAM_CODE_39_CODE_32_CHECK_DIGIT = 16;
+            public static uint BCD_PARAM_CODE_39_CODE_32_CHECK_DIGIT_TRANSMISSION = 17;
+            public static uint BCD_PARAM_CODE_39_CODE_32_REMOVE_A = 18;
+            public static uint BCD_PARAM_CODE_25_REDUNDANCY = 19;
+            public static uint BCD_PARAM_CODE_25_MIN_TEXT_LENGTH = 20;
+            public static uint BCD_PARAM_CODE_25_MAX_TEXT_LENGTH = 21;
+            public static uint BCD_PARAM_CODE_25_INTERLEAVED = 22;
+            public static uint BCD_PARAM_CODE_25_INTERLEAVED_CHECK_DIGIT = 23;
+            public static uint BCD_PARAM_CODE_25_INTERLEAVED_CHECK_DIGIT_TRANSMISSION = 24;
+            public static uint BCD_PARAM_CODE_25_INDUSTRIAL = 25;
+            public static uint BCD_PARAM_CODE_25_INDUSTRIAL_CHECK_DIGIT = 26;
+            public static uint BCD_PARAM_CODE_25_INDUSTRIAL_CHECK_DIGIT_TRANSMISSION = 27;
+            public static uint BCD_PARAM_CODE_25_MATRIX = 28;
+            public static uint BCD_PARAM_CODE_25_MATRIX_CHECK_DIGIT = 29;
+            public static uint BCD_PARAM_CODE_25_MATRIX_CHECK_DIGIT_TRANSMISSION = 30;
+            public static uint BCD_PARAM_PLESSEY = 31;
+            public static uint BCD_PARAM_PLESSEY_REDUNDANCY = 32;
+            public static uint BCD_PARAM_PLESSEY_MIN_TEXT_LENGTH = 33;
+            public static uint BCD_PARAM_PLESSEY_MAX_TEXT_LENGTH = 34;
+            public static uint BCD_PARAM_PLESSEY_CHECK_DIGIT = 35;
+            public static uint BCD_PARAM_PLESSEY_CHECK_DIGIT_TRANSMISSION = 36;
+            public static uint BCD_PARAM_CODABAR = 37;
+            public static uint BCD_PARAM_CODABAR_REDUNDANCY = 38;
+            public static uint BCD_PARAM_CODABAR_MIN_TEXT_LENGTH = 39;
+            public static uint BCD_PARAM_CODABAR_MAX_TEXT_LENGTH = 40;
+            public static uint BCD_PARAM_CODABAR_CHECK_DIGIT = 41;
+            public static uint BCD_PARAM_CODABAR_CHECK_DIGIT_TRANSMISSION = 42;
+            public static uint BCD_PARAM_CODE_128_REDUNDANCY = 43;
+            public static uint BCD_PARAM_CODE_128_MIN_TEXT_LENGTH = 44;
+            public static uint BCD_PARAM_CODE_128_MAX_TEXT_LENGTH = 45;
+            public static uint BCD_PARAM_CODE_128_STANDARD = 46;
+            public static uint BCD_PARAM_CODE_128_STANDARD_CHECK_DIGIT = 47;
+            public static uint BCD_PARAM_CODE_128_STANDARD_CHECK_DIGIT_TRANSMISSION = 48;
+            public static uint BCD_PARAM_CODE_128_EAN = 49;
+            public static uint BCD_PARAM_CODE_128_EAN_CHECK_DIGIT = 50;
+            public static uint BCD_PARAM_CODE_128_EAN_CHECK_DIGIT_TRANSMISSION = 51;
+            public static uint BCD_PARAM_CODE_128_EAN_FIRST_GROUP_SEPARATOR = 90;
+            public static uint BCD_PARAM_CODE_128_EAN_GROUP_SEPARATOR_BYTE = 91;
+            public static uint BCD_PARAM_CODABAR_CHECK_INTERDIGIT = 92;
+            public static uint BCD_PARAM_CODES_PER_SCAN = 93;
+            public static uint BCD_PARAM_CODE_11_REDUNDANCY = 52;
+            public static uint BCD_PARAM_CODE_11_MIN_TEXT_LENGTH = 53;
+            public static uint BCD_PARAM_CODE_11_MAX_TEXT_LENGTH = 54;
+            public static uint BCD_PARAM_CODE_11 = 55;
+            public static uint BCD_PARAM_CODE_11_CHECK_DIGIT_TYPE = 56;
+            public static uint BCD_PARAM_CODE_11_CHECK_DIGIT_TRANSMISSION = 57;
+            public static uint BCD_PARAM_CODE_93_REDUNDANCY = 58;
+            public static uint BCD_PARAM_CODE_93_MIN_TEXT_LENGTH = 59;
+            public static uint BCD_PARAM_CODE_93_MAX_TEXT_LENGTH = 60;
+            public static uint BCD_PARAM_CODE_93 = 61;
+            public static uint BCD_PARAM_CODE_93_CHECK_DIGIT_TYPE = 62;
+            public static uint BCD_PARAM_CODE_93_CHECK_DIGIT_TRANSMISSION = 63;
+            public static uint BCD_PARAM_CODE_MSI_REDUNDANCY = 64;
+            public static uint BCD_PARAM_CODE_MSI_MIN_TEXT_LENGTH = 65;
+            public static uint BCD_PARAM_CODE_MSI_MAX_TEXT_LENGTH = 66;
+            public static uint BCD_PARAM_CODE_MSI = 67;
+            public static uint BCD_PARAM_CODE_MSI_CHECK_DIGIT_TYPE = 68;
+            public static uint BCD_PARAM_CODE_MSI_CHECK_DIGIT_TRANSMISSION = 69;
+            public static uint BCD_PARAM_EAN_UPC_REDUNDANCY = 70;
+            public static uint BCD_PARAM_EAN_UPC_SUPPLEMENTAL_REDUNDANCY = 71;
+            public static uint BCD_PARAM_EAN_UPC_SUPPLEMENTAL_2 = 72;
+            public static uint BCD_PARAM_EAN_UPC_SUPPLEMENTAL_5 = 73;
+            public static uint BCD_PARAM_EAN_UPC_SUPPLEMENTAL_AUTODISCRIMINATE = 74;
+            public static uint BCD_PARAM_UPC_A = 75;
+            public static uint BCD_PARAM_UPC_A_CHECK_DIGIT = 76;
+            public static uint BCD_PARAM_UPC_A_CHECK_DIGIT_TRANSMISSION = 77;
+            public static uint BCD_PARAM_UPC_A_TO_EAN_13 = 78;
+            public static uint BCD_PARAM_UPC_E = 79;
+            public static uint BCD_PARAM_UPC_E_CHECK_DIGIT = 80;
+            public static uint BCD_PARAM_UPC_E_CHECK_DIGIT_TRANSMISSION = 81;
+            public static uint BCD_PARAM_UPC_E_CONVERSION_TYPE = 82;
+            public static uint BCD_PARAM_EAN_8 = 83;
+            public static uint BCD_PARAM_EAN_8_CHECK_DIGIT = 84;
+            public static uint BCD_PARAM_EAN_8_CHECK_DIGIT_TRANSMISSION = 85;
+            public static uint BCD_PARAM_EAN_8_TO_EAN_13 = 86;
+            public static uint BCD_PARAM_EAN_13 = 87;
+            public static uint BCD_PARAM_EAN_13_CHECK_DIGIT = 88;
+            public static uint BCD_PARAM_EAN_13_CHECK_DIGIT_TRANSMISSION = 89;
+            public static uint BCD_PARAM_RSS_REDUNDANCY = 94;
+            public static uint BCD_PARAM_RSS_14 = 95;
+            public static uint BCD_PARAM_RSS_LIM = 97;
+            public static uint BCD_PARAM_RSS_EXP = 98;
+            public static uint BCD_PARAM_RSS_EXP_MIN_TEXT_LENGTH = 99;
+            public static uint BCD_PARAM_RSS_EXP_MAX_TEXT_LENGTH = 100;
+            public static uint BCD_PARAM_RSS_GROUP_SEPARATOR_BYTE = 104;
+            public static uint BCD_PARAM_CODE32_PREFIX = 105;
+            public static uint BCD_PARAM_CODE_128_EXT_ASCII = 106;
+
+            public static uint BCD_PARAM_NO_IDENTIFIER = 0;
+            public static uint BCD_PARAM_VELRARA_IDENTIFIER_AT_BEGINNING = 1;
+            public static uint BCD_PARAM_VELRARA_IDENTIFIER_AT_END = 2;
+            public static uint BCD_PARAM_AIM_IDENTIFIER_AT_BEGINNING = 3;
+            public static uint BCD_PARAM_AIM_IDENTIFIER_AT_END = 4;
+
+            public static uint BCD_PARAM_MIN_SEVERITY = 0;
+            public static uint BCD_PARAM_LOW_SEVERITY = 1;
+            public static uint BCD_PARAM_MID_SEVERITY = 2;
+            public static uint BCD_PARAM_HIGH_SEVERITY = 3;
+            public static uint BCD_PARAM_MAX_SEVERITY = 4;
+
+            public static uint BCD_PARAM_MIN_QUIET_ZONE = 0;
+            public static uint BCD_PARAM_STANDARD_QUIET_ZONE = 1;
+
+            public static uint BCD_PARAM_CODE_CHECK_C = 0;
+            public static uint BCD_PARAM_CODE_CHECK_K = 1;
+            public static uint BCD_PARAM_CODE_CHECK_C_AND_K = 2;
+            public static uint BCD_PARAM_CODE_CHECK_NONE = 3;
+
+            public static uint BCD_PARAM_CODE_MSI_CHECK_MOD_10 = 0;
+            public static uint BCD_PARAM_CODE_MSI_CHECK_11_MOD_10 = 1;
+            public static uint BCD_PARAM_CODE_MSI_CHECK_10_MOD_10 = 2;
+            public static uint BCD_PARAM_CODE_MSI_CHECK_NONE = 3;
+
+            public static uint BCD_PARAM_UPC_E_NO_CONVERSION = 0;
+            public static uint BCD_PARAM_UPC_E_TO_EAN_13 = 1;
+            public static uint BCD_PARAM_UPC_E_TO_UPC_A = 2;
+
+            public static uint BCD_PARAM_DISABLE = 0;
+            public static uint BCD_PARAM_ENABLE = 1;
+        }
+}

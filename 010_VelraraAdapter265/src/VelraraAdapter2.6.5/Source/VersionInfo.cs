@@ -1,0 +1,4 @@
+class VersionConsts
+{
+    internal const string VersionString = "2.6.5.264";
+}

@@ -1,0 +1,9 @@
+namespace BraroLin.IxbeNiaOnline.Common
+{
+    public enum PictureSize
+    {
+        Large,
+        Small,
+        Preview
+    }
+}

@@ -1,0 +1,14 @@
+using BraroLin.IxbeNiaOnline.Common.Attributes;
+
+namespace BraroLin.IxbeNiaOnline.Common
+{
+    public enum FinishType
+    {
+        [Description("Завершить")]
+        Write,
+        [Description("Отложить")]
+        Hold,
+        [Description("Отменить")]
+        Cancel
+    }
+}
