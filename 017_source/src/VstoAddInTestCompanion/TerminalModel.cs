@@ -1,0 +1,126 @@
+namespace BraroLin.Common.ActiveSync
+{
+    public enum TerminalModel
+    {
+        //Общее
+        Unknown = 0,
+
+        //Виртуальный сканер
+        VirtualScanner = 100,
+
+        //CipherLab
+
+        CipherLab9500CE = 200,
+        CipherLab9400CE = 201,
+        CipherLab9300CE = 202,
+        CipherLab9600CE = 203,
+
+        CipherLab9500PPC = 204,
+        CipherLabCP30 = 205,
+        CipherLabCP50 = 206,
+
+        CipherLab9200 = 207,
+        CipherLab9700 = 208,
+
+        //Unitech
+        UnitechPA600 = 300,
+        UnitechHT660 = 301,
+        UnitechPA500 = 302,
+        UnitechPA962 = 303,
+        UnitechHT680 = 304,
+        UnitechPA968II = 305,
+        UnitechHT660e = 306,
+        UnitechPA690 = 307,
+
+        //Metrologic
+        MetrologicOptimusPDA = 400,
+
+        //Velrara
+        VelraraJetNET = 500,
+        VelraraJet500 = 501,
+        VelraraKymanNET = 502,
+        VelraraKyman500 = 503,
+        VelraraRhinoNET = 504,
+        VelraraFColorNET = 505,
+        VelraraMemorNET = 506,
+        VelraraMemor500 = 507,
+        VelraraMemor500Pxa310 = 508,
+        VelraraViperCE = 509,
+        VelraraViperNET = 510,
+        VelraraSkorpio500 = 511,
+        VelraraPegaso = 512,
+        VelraraFalcon4420 = 513,
+        VelraraFalconX3 = 514,
+        VelraraElf = 515,
+        VelraraSkorpioX3 = 516,
+        VelraraMemorX3 = 517,
+
+        //Symbol/Motorola
+        SymbolMC1000_420 = 600,
+        SymbolMC1000_500 = 601,
+        SymbolMC3000_500Core = 602,
+        SymbolMC3000_500Prof = 603,
+        SymbolWT4090_500 = 604,
+        SymbolMC3100_CE600 = 605,
+        SymbolMC70_WM500 = 606,
+        SymbolMC9190 = 607,
+
+        SymbolMC2180 = 608,
+        SymbolMC2100 = 609,
+
+
+        //Honeywell
+        HoneywellDolphin7600 = 700,
+        HoneywellDolphin6100 = 701,
+        HoneywellDolphin6110 = 702,
+        HoneywellDolphin7850 = 703,
+        HoneywellDolphin9950 = 704,
+        HoneywellDolphin9951 = 705,
+        HoneywellDolphin7900 = 706,
+        HoneywellDolphin9500 = 707,
+        HoneywellDolphin9700 = 708,
+        HoneywellDolphin6500 = 709,
+        HoneywellDolphin6000 = 710,
+        HoneywellDolphin60S = 711,
+        HoneywellDolphin70E = 712,
+        HoneywellDolphin6500WM = 713,
+        HoneywellMX7Tecton = 714,
+        HoneywellMX7TectonWM = 715,
+        HoneywellScanPal5100 = 716,
+        HoneywellIntermecCK3X= 717,
+        HoneywellIntermecCK3R = 718,
+
+        //Bluebird
+        BluebirdPidionBIP7000 = 800,
+
+        //Casio
+        CasioIT3100 = 900,
+        CasioIT600 = 901,
+        CasioDTX11 = 902,
+        CasioDTX7 = 903,
+        CasioDTX30 = 904,
+        CasioDTX30WM = 905,
+        CasioIT800WM = 906,
+        CasioIT300 = 907,
+        CasioDTX8 = 908,
+
+
+        PointMobilePM260 = 1000,
+        PointMobilePM40 = 1001,
+        PointMobilePM200 = 1002,
+        PointMobilePM450 = 1003,
+
+        M3MobileM3Sky = 1100,
+        M3MobileM3SkySAM = 1101,
+        M3MobileM3Orange = 1102,
+        M3MobileM3SmartCE = 1103,
+        M3MobileM3SmartWM = 1104,
+        M3MobileM3T = 1105,
+        M3MobileM3OrangePlus = 1106,
+        M3MobilePos = 1107,
+        M3MobileMM3 = 1108,
+
+        //Mobile Base
+        MobileBaseDs5 = 1200
+    }
+}
