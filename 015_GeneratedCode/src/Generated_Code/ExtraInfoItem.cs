@@ -1,0 +1,30 @@
+using System.Xml.Serialization;
+
+namespace BraroLin.TeldeLin.Server.OneEsInterop {
+  [System.CodeDom.Compiler.GeneratedCodeAttribute("xsd", "4.0.30319.33440")]
+  [System.SerializableAttribute()]
+  [System.Diagnostics.DebuggerStepThroughAttribute()]
+  [System.ComponentModel.DesignerCategoryAttribute("code")]
+  [System.Xml.Serialization.XmlTypeAttribute(Namespace="http://vendor.example/citysoft/schemas/online")]
+  [System.Xml.Serialization.XmlRootAttribute(Namespace="http://vendor.example/citysoft/schemas/online", IsNullable=false)]
+  public class ExtraInfoItem {
+    
+    private string nameField;
+    private string valueField;
+    
+    public string Name {
+      get { return this.nameField; }
+      set { this.nameField = value; }
+    }
+    
+    [System.Xml.Serialization.XmlElementAttribute(IsNullable=true)]
+    public string Value {
+      get { return this.valueField; }
+      set { this.valueField = value; }
+    }
+
+    public override string ToString() {
+      return "{ExtraInfoItem: Name=\"" + Name + "\"}";
+    }
+  }
+}
