@@ -1,5 +1,6 @@
 using BraroLin.TeldeLin.Server.OneEsInterop.Factory;
 using BraroLin.TeldeLin.Server.OneEsInterop.Proxy;
+using BraroLin.TeldeLin.Server.OneEsInteropProxy.ErrorHandling;
 using System;
 using System.Reflection;
 using System.ServiceModel;
@@ -32,6 +33,9 @@ namespace BraroLin.TeldeLin.Server.OneEsInteropProxy
                 string id = args[0];
                 _log.Debug("Id: " + id);
                 host = new ServiceHost(typeof(ProxyService));
+                // Mono не берёт поведения службы из её атрибутов
+                if (host.Description.Behaviors.Find<ErrorBehaviorAttribute>() == null)
+                    host.Description.Behaviors.Add(new ErrorBehaviorAttribute(typeof(ErrorHandler)));
                 var binding = ProxyClient.CreateBinding();
                 string clientAddress = string.Format(ProxyClient.Consts.Address, id);
                 ServiceEndpoint endpoint = host.AddServiceEndpoint(

@@ -31,6 +31,7 @@ namespace BraroLin.TeldeLin.Server.OneEsInterop.Proxy
         private Process _process;
         private ChannelFactory<IExternalProcessorService> _factory;
         private IExternalProcessorService _channel;
+        private bool _disconnected;
 
         /// <summary>
         /// Привязка прокси: NetTcp без защиты, только на локальном адресе
@@ -57,7 +58,7 @@ namespace BraroLin.TeldeLin.Server.OneEsInterop.Proxy
             var id = ((IPEndPoint)listener.LocalEndpoint).Port.ToString();
             listener.Stop();
 
-            var fileName = Path.Combine(Path.GetDirectoryName(typeof(ProxyClient).Assembly.Location), Consts.ProxyFileName);
+            var fileName = Path.Combine(AppDomain.CurrentDomain.BaseDirectory, Consts.ProxyFileName);
             _log.DebugFormat("Запуск прокси {0} {1}", fileName, id);
             _process = Process.Start(new ProcessStartInfo(fileName, id) { UseShellExecute = false, WorkingDirectory = Path.GetDirectoryName(fileName) });
             _factory = new ChannelFactory<IExternalProcessorService>(CreateBinding(), new EndpointAddress(string.Format(Consts.Address, id)));
@@ -79,15 +80,17 @@ namespace BraroLin.TeldeLin.Server.OneEsInterop.Proxy
             var started = DateTime.Now;
             while (true)
             {
-                _channel = _factory.CreateChannel();
                 try
                 {
+                    // под Mono канал соединяется уже при создании
+                    _channel = _factory.CreateChannel();
                     _channel.Noop();
                     return;
                 }
-                catch (CommunicationException error)
+                catch (Exception error) when (error is CommunicationException || error is SocketException)
                 {
-                    ((ICommunicationObject)_channel).Abort();
+                    // под Mono отказ в соединении приходит как SocketException
+                    ((ICommunicationObject)_channel)?.Abort();
                     if (_process.HasExited)
                         throw new Exception(string.Format("Прокси взаимодействия с 1С завершился с кодом {0}", _process.ExitCode), error);
                     if (DateTime.Now - started > Consts.StartTimeout)
@@ -116,10 +119,16 @@ namespace BraroLin.TeldeLin.Server.OneEsInterop.Proxy
             Call(x => { call(x); return 0; });
         }
 
+        /// <summary>
+        /// Отключение от 1С; прокси после этого завершается
+        /// </summary>
         public void Disconnect()
         {
-            if (_channel != null && !_process.HasExited)
+            if (_channel != null && !_disconnected)
+            {
+                _disconnected = true;
                 Call(x => x.Disconnect());
+            }
         }
 
         public void Dispose()
@@ -128,6 +137,7 @@ namespace BraroLin.TeldeLin.Server.OneEsInterop.Proxy
             {
                 try
                 {
+                    Disconnect();
                     ((ICommunicationObject)_channel).Close();
                 }
                 catch (Exception)
