@@ -25,9 +25,10 @@ namespace OneEsInterop.Tests
             Directory.Delete(_baseDir, true);
         }
 
-        IExternalProcessor Create(bool throughProxy)
+        IExternalProcessor Create(bool throughProxy, bool isApp = false, string baseDir = null)
         {
-            return ExternalProcessorFactory.Create("OneEs.ComConnector, OneEs", false, "File=\"" + _baseDir + "\";Usr=\"Администратор\"",
+            return ExternalProcessorFactory.Create(isApp ? "OneEs.Application, OneEs" : "OneEs.ComConnector, OneEs", isApp,
+                "File=\"" + (baseDir ?? _baseDir) + "\";Usr=\"Администратор\"",
                 typeof(OneEs.ComConnector).Assembly.Location, Environment.Is64BitProcess != throughProxy, "83", new Version(8, 3, 10));
         }
 
@@ -37,11 +38,12 @@ namespace OneEsInterop.Tests
         }
 
         [Theory]
-        [InlineData(false)]
-        [InlineData(true)]
-        public void ReadsCataloguesAndDocumentLines(bool throughProxy)
+        [InlineData(false, false)]
+        [InlineData(false, true)]
+        [InlineData(true, false)]
+        public void ReadsCataloguesAndDocumentLines(bool throughProxy, bool isApp)
         {
-            using (var processor = Create(throughProxy))
+            using (var processor = Create(throughProxy, isApp))
             {
                 Assert.Equal(throughProxy, processor is ProxyClient);
                 Assert.Equal(new[] { "Администратор", "Кладовщик" }, processor.GetUsers().Select(x => x.Name));
@@ -105,6 +107,45 @@ namespace OneEsInterop.Tests
                 // после ошибки сессия прокси продолжает работать
                 Assert.Equal(2, processor.GetUsers().Count);
             }
+        }
+    
+        [Fact]
+        public void WriteDocIncomeCreatesDocumentWithHeader()
+        {
+            using (var processor = Create(false))
+            {
+                var header = processor.WriteDocIncome(new DocIncomeHeader { Date = new DateTime(2026, 12, 5), StorageRef = "st", PartnerRef = "p" });
+                Assert.False(string.IsNullOrEmpty(header.Reference));
+                Assert.Equal("ПриобретениеТоваровУслуг", header.TypeName);
+                Assert.Equal("st", header.StorageRef);
+                var document = processor.GetDocuments(header.TypeName, new DateTime(2026, 12, 5), new DateTime(2026, 12, 6)).Single();
+                Assert.Equal(header.Number, document.Number);
+                processor.DeleteDocIncome(header.Reference);
+                Assert.Empty(processor.GetDocuments(header.TypeName, DateTime.MinValue, DateTime.MaxValue));
+            }
+        }
+
+        [Fact]
+        public void PauseReleasesConnectionAndResumeReadsBaseAgain()
+        {
+            using (var processor = Create(false))
+            {
+                processor.Pause();
+                Assert.Throws<InvalidOperationException>(() => processor.GetUsers());
+                var dataFile = Path.Combine(_baseDir, "OneEsData.xml");
+                File.WriteAllText(dataFile, File.ReadAllText(dataFile).Replace("<Name>Кладовщик</Name>", "<Name>Кладовщик2</Name>"));
+                processor.Resume();
+                Assert.Contains(processor.GetUsers(), x => x.Name == "Кладовщик2");
+            }
+        }
+
+        [Theory]
+        [InlineData(false)]
+        [InlineData(true)]
+        public void ConnectErrorComesWithOneEsMessage(bool throughProxy)
+        {
+            var error = Assert.Throws<OneEsException>(() => Create(throughProxy, baseDir: Path.Combine(_baseDir, "missing")));
+            Assert.StartsWith("Информационная база не обнаружена", error.OriginalMessage);
         }
     }
 }

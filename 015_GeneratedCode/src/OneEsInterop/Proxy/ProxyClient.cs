@@ -68,8 +68,17 @@ namespace BraroLin.TeldeLin.Server.OneEsInterop.Proxy
                 if (behavior != null)
                     behavior.MaxItemsInObjectGraph = int.MaxValue;
             }
-            WaitForProxy();
-            Call(x => x.Connect(progId, isApp, connectionString, externalProcessorPath, appVersionMajor, appVersion));
+            try
+            {
+                WaitForProxy();
+                Call(x => x.Connect(progId, isApp, connectionString, externalProcessorPath, appVersionMajor, appVersion));
+            }
+            catch
+            {
+                // прокси без соединения с 1С не нужен
+                Dispose();
+                throw;
+            }
         }
 
         /// <summary>
