@@ -4,10 +4,10 @@ using System.Runtime.Serialization;
 using System.ServiceModel;
 using System.Reflection;
 
-using BraroLin.TeldeLin.Common;
-using BraroLin.TeldeLin.Mobile.MobileServiceLibrary.Dtos;
+using BraroLin.IxbeNiaOnline.Common;
+using BraroLin.IxbeNiaOnline.Mobile.MobileServiceLibrary.Dtos;
  
-namespace BraroLin.TeldeLin.Mobile.MobileServiceLibrary.Dtos
+namespace BraroLin.IxbeNiaOnline.Mobile.MobileServiceLibrary.Dtos
 {
 	[DataContract]
 	[KnownType("GetDerivedTypes")]
@@ -124,21 +124,21 @@ namespace BraroLin.TeldeLin.Mobile.MobileServiceLibrary.Dtos
 		}
 
 		[DataMember]
-		public BraroLin.TeldeLin.Mobile.MobileServiceLibrary.Dtos.NomenclatureDto Nomenclature
+		public BraroLin.IxbeNiaOnline.Mobile.MobileServiceLibrary.Dtos.NomenclatureDto Nomenclature
 		{
 			get;
 			set;
 		}
 
 		[DataMember]
-		public BraroLin.TeldeLin.Mobile.MobileServiceLibrary.Dtos.CharacteristicDto Characteristic
+		public BraroLin.IxbeNiaOnline.Mobile.MobileServiceLibrary.Dtos.CharacteristicDto Characteristic
 		{
 			get;
 			set;
 		}
 
 		[DataMember]
-		public BraroLin.TeldeLin.Mobile.MobileServiceLibrary.Dtos.PackageDto Package
+		public BraroLin.IxbeNiaOnline.Mobile.MobileServiceLibrary.Dtos.PackageDto Package
 		{
 			get;
 			set;

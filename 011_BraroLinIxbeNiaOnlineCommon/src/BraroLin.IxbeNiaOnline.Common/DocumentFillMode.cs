@@ -7,6 +7,14 @@ namespace BraroLin.IxbeNiaOnline.Common
         [Description("Ввести данные заново")]
         FillIn = 0,
         [Description("Дополнить данные")]
-        Correction = 1
+        Correction = 1,
+
+        // Имена, под которыми те же режимы читает сервер: пустой документ, по плану, построчно (документ, созданный на ТСД)
+        [Description("Ввести данные заново")]
+        Empty = FillIn,
+        [Description("Дополнить данные")]
+        Plan = Correction,
+        [Description("Ввести данные заново")]
+        Line = FillIn
     }
 }

@@ -31,6 +31,31 @@ namespace BraroLin.IxbeNiaOnline.Common
         AlcoholRealization,
         [IsAlcohol]
         [Description("Постановка на баланс")]
-        AlcoholRegistration
+        AlcoholRegistration,
+
+        // Типы документов, которые сервер различает только в AllowOverdelivery
+        Reconciliation,
+        WriteOff,
+        Order,
+        OrderTransfer,
+        CirculationIncome,
+        CirculationRequest,
+        CirculationOutcome,
+
+        // Имена, под которыми те же типы читает сервер
+        [Description("Приёмка")]
+        Income = Acceptance,
+        [Description("Приёмка")]
+        ArrivalFromSupplier = Acceptance,
+        [Description("Реализация")]
+        Outcome = Realization,
+        [Description("Сбор штрихкодов")]
+        Generic = BarcodeCollection,
+        [Description("Сбор штрихкодов без документа")]
+        Virtual = VirtualDocument,
+        [Description("Сбор штрихкодов без документа")]
+        ArbitraryScanning = VirtualDocument,
+        [Description("Сбор штрихкодов без документа")]
+        WeightAndBarcodeCollection = VirtualDocument
     }
 }

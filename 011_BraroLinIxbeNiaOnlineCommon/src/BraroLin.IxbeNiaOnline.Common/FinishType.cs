@@ -9,6 +9,12 @@ namespace BraroLin.IxbeNiaOnline.Common
         [Description("Отложить")]
         Hold,
         [Description("Отменить")]
-        Cancel
+        Cancel,
+
+        // Имена, под которыми те же значения читает сервер
+        [Description("Завершить")]
+        Normal = Write,
+        [Description("Отложить")]
+        Pause = Hold
     }
 }

@@ -1,7 +1,7 @@
 using System;
 using System.ServiceModel;
 using BraroLin.IxbeNiaOnline.Common;
-using BraroLin.IxbeNiaOnline.Common.MobilePrinting.Templates;
+using BraroLin.TeldeLin.Common.MobilePrinting.Templates;
 using BraroLin.IxbeNiaOnline.Mobile.MobileServiceLibrary.Dtos;
 using BraroLin.IxbeNiaOnline.Mobile.MobileServiceLibrary.Results;
 

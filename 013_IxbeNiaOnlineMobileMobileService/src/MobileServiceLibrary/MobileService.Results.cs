@@ -2,11 +2,11 @@ using System;
 using System.Linq;
 using System.Runtime.Serialization;
 using System.ServiceModel;
-using BraroLin.TeldeLin.Common;
+using BraroLin.IxbeNiaOnline.Common;
 
-using BraroLin.TeldeLin.Mobile.MobileServiceLibrary.Dtos;
+using BraroLin.IxbeNiaOnline.Mobile.MobileServiceLibrary.Dtos;
 
-namespace BraroLin.TeldeLin.Mobile.MobileServiceLibrary.Results
+namespace BraroLin.IxbeNiaOnline.Mobile.MobileServiceLibrary.Results
 {
     [DataContract]
 	public class BarcodesOrSingleLine

@@ -16,7 +16,11 @@ namespace BraroLin.IxbeNiaOnline.Mobile.MobileServiceLibrary.Dtos
 	public enum DocumentUserStatus
 	{
 		Working,
-		Holding
+		Holding,
+
+		// Имена, под которыми те же состояния читает сервер
+		Normal = Working,
+		OnHold = Holding
 	}
 	
 	[System.Flags]
@@ -24,6 +28,11 @@ namespace BraroLin.IxbeNiaOnline.Mobile.MobileServiceLibrary.Dtos
 	{
 		NoDiscrepancies = 0,
 		OverdeliveryLines = 0x1,
-		IncompleteLines = 0x2
+		IncompleteLines = 0x2,
+
+		// Имена, под которыми те же флаги читает сервер
+		None = NoDiscrepancies,
+		HasLinesWithQuantityAboveExpected = OverdeliveryLines,
+		HasLinesWithQuantityBelowExpected = IncompleteLines
 	}
 }

@@ -1,6 +1,6 @@
 using System.Collections.Generic;
 using System.Runtime.Serialization;
-using BraroLin.IxbeNiaOnline.Common.MobilePrinting.Templates;
+using BraroLin.TeldeLin.Common.MobilePrinting.Templates;
 
 namespace BraroLin.IxbeNiaOnline.Mobile.MobileServiceLibrary.Dtos
 {

@@ -1,0 +1,15 @@
+using System;
+using System.Runtime.Serialization;
+
+namespace BraroLin.IxbeNiaOnline.Mobile.MobileServiceLibrary.Dtos
+{
+	[DataContract]
+	public class CharacteristicDto
+	{
+		[DataMember(IsRequired = true)]
+		public Guid Id { get; set; }
+
+		[DataMember]
+		public string Name { get; set; }
+	}
+}

@@ -1,0 +1,21 @@
+using System;
+using System.Runtime.Serialization;
+
+namespace BraroLin.IxbeNiaOnline.Mobile.MobileServiceLibrary.Dtos
+{
+	[DataContract]
+	public class CompanyDto
+	{
+		[DataMember(IsRequired = true)]
+		public Guid Id { get; set; }
+
+		[DataMember]
+		public string Code { get; set; }
+
+		[DataMember]
+		public string Name { get; set; }
+
+		[DataMember]
+		public string INN { get; set; }
+	}
+}

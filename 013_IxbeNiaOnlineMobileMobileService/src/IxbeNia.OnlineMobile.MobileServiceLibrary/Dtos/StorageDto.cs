@@ -1,0 +1,18 @@
+using System;
+using System.Runtime.Serialization;
+
+namespace BraroLin.IxbeNiaOnline.Mobile.MobileServiceLibrary.Dtos
+{
+	[DataContract]
+	public class StorageDto
+	{
+		[DataMember(IsRequired = true)]
+		public Guid Id { get; set; }
+
+		[DataMember]
+		public string Code { get; set; }
+
+		[DataMember]
+		public string Name { get; set; }
+	}
+}
