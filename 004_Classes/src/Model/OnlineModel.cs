@@ -5,7 +5,7 @@ namespace BraroLin.IxbeNiaOnline.Server.Model
 	using Printing;
 	using Providers;
 	using BraroLin.IxbeNiaOnline.Common;
-	using BraroLin.IxbeNiaOnline.Common.MobilePrinting.Templates;
+	using BraroLin.TeldeLin.Common.MobilePrinting.Templates;
 	using BraroLin.IxbeNiaOnline.Common.Tools;
 	using BraroLin.IxbeNiaOnline.Common.WebService;
 	using BraroLin.IxbeNiaOnline.Mobile.MobileServiceLibrary.Dtos;

@@ -1,5 +1,5 @@
 using System;
-using BraroLin.TeldeLin.Dispatcher.DispatcherServiceLibrary.Dtos;
+using BraroLin.IxbeNiaOnline.Dispatcher.DispatcherServiceLibrary.Dtos;
 
 namespace BraroLin.TeldeLin.Dispatcher.QuareRix.Wrappers
 {

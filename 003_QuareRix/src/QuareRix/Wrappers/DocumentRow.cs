@@ -1,7 +1,7 @@
 using System;
 using System.Globalization;
-using BraroLin.TeldeLin.Common;
-using BraroLin.TeldeLin.Dispatcher.DispatcherServiceLibrary.Dtos;
+using BraroLin.IxbeNiaOnline.Common;
+using BraroLin.IxbeNiaOnline.Dispatcher.DispatcherServiceLibrary.Dtos;
 
 namespace BraroLin.TeldeLin.Dispatcher.QuareRix.Wrappers
 {

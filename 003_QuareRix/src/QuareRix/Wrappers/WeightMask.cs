@@ -1,6 +1,6 @@
 using System;
-using BraroLin.TeldeLin.Common;
-using BraroLin.TeldeLin.Dispatcher.DispatcherServiceLibrary.Dtos;
+using BraroLin.IxbeNiaOnline.Common;
+using BraroLin.IxbeNiaOnline.Dispatcher.DispatcherServiceLibrary.Dtos;
 
 namespace BraroLin.TeldeLin.Dispatcher.QuareRix.Wrappers
 {

@@ -1,7 +1,7 @@
 namespace BraroLin.TeldeLin.Server.WebService.Mobile;
 
-using Common.Tools;
-using BraroLin.TeldeLin.Mobile.MobileServiceLibrary.Dtos;
+using BraroLin.IxbeNiaOnline.Common.Tools;
+using BraroLin.IxbeNiaOnline.Mobile.MobileServiceLibrary.Dtos;
 using BraroLin.TeldeLin.Server.Model.Entities;
 
 internal static class EnumConverter

@@ -2,7 +2,7 @@ using System;
 using System.Collections.Generic;
 using System.Linq;
 using log4net;
-using BraroLin.TeldeLin.Common;
+using BraroLin.IxbeNiaOnline.Common;
 using BraroLin.TeldeLin.Server.Model.DataAccess;
 using BraroLin.TeldeLin.Server.Model.Entities;
 using BraroLin.TeldeLin.Server.Model.Synchronization;
