@@ -1,0 +1,20 @@
+using System;
+using System.Runtime.Serialization;
+
+namespace BraroLin.IxbeNiaOnline.Dispatcher.DispatcherServiceLibrary.Dtos
+{
+    [DataContract]
+    public class CharacteristicDto
+    {
+        [DataMember(IsRequired = true)]
+        public Guid Id { get; set; }
+
+        [DataMember]
+        public string Name { get; set; }
+
+        public override string ToString()
+        {
+            return Name;
+        }
+    }
+}

@@ -1,0 +1,18 @@
+using System;
+using System.Runtime.Serialization;
+
+namespace BraroLin.IxbeNiaOnline.Dispatcher.DispatcherServiceLibrary.Dtos
+{
+    [DataContract]
+    public class NomenclatureDto
+    {
+        [DataMember(IsRequired = true)]
+        public Guid Id { get; set; }
+
+        [DataMember]
+        public string Name { get; set; }
+
+        [DataMember]
+        public PackageDto Unit { get; set; }
+    }
+}

@@ -1,0 +1,8 @@
+namespace BraroLin.IxbeNiaOnline.Dispatcher.DispatcherServiceLibrary.Dtos
+{
+    public enum SynchronizationStatus
+    {
+        Started,
+        AlreadyRunning
+    }
+}
