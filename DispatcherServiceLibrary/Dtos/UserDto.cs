@@ -13,9 +13,6 @@ namespace BraroLin.IxbeNiaOnline.Dispatcher.DispatcherServiceLibrary.Dtos
         public string Login { get; set; }
 
         [DataMember]
-        public string FullName { get; set; }
-
-        [DataMember]
         public bool Enabled { get; set; }
 
         [DataMember]
