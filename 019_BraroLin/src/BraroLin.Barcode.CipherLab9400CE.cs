@@ -2,6 +2,7 @@ using System;
 using System.Runtime.InteropServices;
 using System.IO;
 using System.Reflection;
+using BraroLin.Common.ActiveSync;
 
 namespace BraroLin.Barcode.CipherLab9400CE
 {

@@ -1,6 +1,7 @@
 using System;
 using System.Runtime.InteropServices;
 using Microsoft.WindowsCE.Forms;
+using BraroLin.Common.ActiveSync;
 
 namespace BraroLin.Barcode.CipherLab9600CE
 {

@@ -5,6 +5,7 @@ using System.Runtime.InteropServices;
 using System.Text;
 using Microsoft.WindowsCE.Forms;
 using System.IO;
+using BraroLin.Common.ActiveSync;
 
 namespace BraroLin.Barcode.MobileBase
 {

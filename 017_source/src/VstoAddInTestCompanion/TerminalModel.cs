@@ -4,6 +4,7 @@ namespace BraroLin.Common.ActiveSync
     {
         //Общее
         Unknown = 0,
+        Undefined = 0,
 
         //Виртуальный сканер
         VirtualScanner = 100,
@@ -21,6 +22,7 @@ namespace BraroLin.Common.ActiveSync
 
         CipherLab9200 = 207,
         CipherLab9700 = 208,
+        CipherLab9700CE = 208,
 
         //Unitech
         UnitechPA600 = 300,
@@ -54,6 +56,14 @@ namespace BraroLin.Common.ActiveSync
         VelraraElf = 515,
         VelraraSkorpioX3 = 516,
         VelraraMemorX3 = 517,
+        Memor_X3 = 517,
+        MemorX_DT = 518,
+        Falcon_X3_plus = 519,
+        Falcon_2 = 520,
+        BT400 = 521,
+        Memor_1D = 522,
+        Memor_3_5 = 523,
+        VelraraSkorpioX4 = 524,
 
         //Symbol/Motorola
         SymbolMC1000_420 = 600,
@@ -64,6 +74,7 @@ namespace BraroLin.Common.ActiveSync
         SymbolMC3100_CE600 = 605,
         SymbolMC70_WM500 = 606,
         SymbolMC9190 = 607,
+        Symbol607 = 607,
 
         SymbolMC2180 = 608,
         SymbolMC2100 = 609,
@@ -89,6 +100,8 @@ namespace BraroLin.Common.ActiveSync
         HoneywellScanPal5100 = 716,
         HoneywellIntermecCK3X= 717,
         HoneywellIntermecCK3R = 718,
+        CK3X = 717,
+        CK3R = 718,
 
         //Bluebird
         BluebirdPidionBIP7000 = 800,

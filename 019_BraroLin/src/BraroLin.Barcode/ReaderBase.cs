@@ -1,5 +1,5 @@
 using System;
-using BraroLin.FailSafe;
+using BraroLin.Common.ActiveSync;
 
 namespace BraroLin.Barcode
 {

@@ -9,6 +9,7 @@ using System.Globalization;
 using System.Windows.Forms;
 using BraroLin.Terminal.Hardware;
 using log4net;
+using BraroLin.Common.ActiveSync;
 
 namespace BraroLin.Barcode.Unitech
 {

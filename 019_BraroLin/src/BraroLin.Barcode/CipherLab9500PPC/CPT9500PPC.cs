@@ -1,6 +1,7 @@
 using System;
 using System.Runtime.InteropServices;
 using System.IO;
+using BraroLin.Common.ActiveSync;
 
 namespace BraroLin.Barcode.CipherLab9500PPC {
   internal class CPT9500PPC : ReaderBase {

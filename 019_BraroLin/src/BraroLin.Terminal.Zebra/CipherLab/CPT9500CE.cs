@@ -3,6 +3,7 @@ using System.Runtime.InteropServices;
 using System.Reflection;
 using System.IO;
 using BraroLin.Barcode;
+using BraroLin.Common.ActiveSync;
 
 namespace BraroLin.Barcode.CipherLab9500CE
 {

@@ -18,6 +18,13 @@ namespace BraroLin.Barcode
 		/// The scanner will play the custom sound.
 		/// </summary>
 		/// <remarks>If the scanner reports a read, but the sound doesn't play, the Custom Good Read Sound feature may not be available for this scanner.</remarks>
-		InternalWinBarcodeLibSound
+		InternalWinBarcodeLibSound,
+
+		// Имена, под которыми тот же режим известен в адаптерах.
+		On = StandardTerminalSound,
+		Enabled = StandardTerminalSound,
+		Normal = StandardTerminalSound,
+		Default = StandardTerminalSound,
+		Automatic = StandardTerminalSound
 	}
 }

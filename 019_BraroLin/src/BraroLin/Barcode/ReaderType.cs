@@ -20,6 +20,19 @@ namespace BraroLin.Barcode
 		/// <summary>
 		/// Data read from the bluetooth motorola scanner is received via RS232.
 		/// </summary>
-		Motorola_Bluetooth_SSI_Scanner = 3
+		Motorola_Bluetooth_SSI_Scanner = 3,
+		/// <summary>
+		/// The user selects the reader among those the terminal has.
+		/// </summary>
+		Auto = 4,
+		/// <summary>
+		/// The laser reader of the terminal.
+		/// </summary>
+		PDA_LASER = 5,
+		/// <summary>
+		/// The imager of the terminal.
+		/// </summary>
+		PDA_IMAGE = 6,
+		Laser = PDA_LASER
 	}
 }

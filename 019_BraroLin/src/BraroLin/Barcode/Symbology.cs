@@ -135,6 +135,34 @@ namespace BraroLin.Barcode
 		/// </summary>
 		BooklandEAN,
 		/// <summary>
+		/// Specifies the IATA 2 of 5 barcode symbology.
+		/// </summary>
+		IATA2of5,
+		/// <summary>
+		/// Specifies the Trioptic Code 39 barcode symbology.
+		/// </summary>
+		Trioptic,
+		/// <summary>
+		/// Specifies the EAN 2-digit add-on.
+		/// </summary>
+		EAN2,
+		/// <summary>
+		/// Specifies the UPC-A barcode with a 2 or 5 digit add-on.
+		/// </summary>
+		UPCA_Addon,
+		/// <summary>
+		/// Specifies the UPC-E barcode with a 2 or 5 digit add-on.
+		/// </summary>
+		UPCE_Addon,
+		/// <summary>
+		/// Specifies the Codablock barcode symbology.
+		/// </summary>
+		Codablock,
+		/// <summary>
+		/// Specifies the GS1 Composite barcode symbology.
+		/// </summary>
+		CompositeCode,
+		/// <summary>
 		/// Specifies the QR Code barcode symbology.<br />
 		/// <b>Not currently supported.</b>
 		/// </summary>
@@ -158,6 +186,44 @@ namespace BraroLin.Barcode
 		/// <summary>
 		/// Specifies the Maximum Value of all enumeration items.
 		/// </summary>
-		MaximumValue = Pdf417
+		MaximumValue = Pdf417,
+
+		// Имена, под которыми те же символики известны в адаптерах и клиенте.
+		None = Unknown,
+		Undefined = Unknown,
+		Ean8 = EAN8,
+		UPCEAN8 = EAN8,
+		Ean13 = EAN13,
+		UPCEAN13 = EAN13,
+		Ean128 = EAN128,
+		Gs1_128 = EAN128,
+		GS1128 = EAN128,
+		UCCEAN128 = EAN128,
+		UPCA = UPC_A,
+		UPCEAN = UPC_A,
+		UPCE = UPC_E,
+		RSS = RSS14,
+		GS1DataBar = RSS14,
+		GS1DataBarOmni = RSS14,
+		GS1DataBar14StackedOmnidirectional = RSS14,
+		GS1DataBarLtd = RSSLimited,
+		RSS_Limited = RSSLimited,
+		GS1DataBarExp = RSSExpanded,
+		RSS_Expanded = RSSExpanded,
+		Code2of5 = Standard25,
+		Industrial2of5 = Standard25,
+		Interleaved2of5 = Interleaved25,
+		Interleaved2OF5 = Interleaved25,
+		Code25InterLeaved = Interleaved25,
+		I2of5 = Interleaved25,
+		IATA2OF5 = IATA2of5,
+		Code25IATA = IATA2of5,
+		MSIPlessey = MSI,
+		Bookland = BooklandEAN,
+		BooklandEan = BooklandEAN,
+		QRCode = QR,
+		DmCode = DataMatrix,
+		Datamatrix = DataMatrix,
+		PDF417 = Pdf417
 	}
 }

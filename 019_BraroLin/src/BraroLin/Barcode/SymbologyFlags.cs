@@ -43,6 +43,26 @@ namespace BraroLin.Barcode
 		/// Not relevant to Code 128, EAN-128, UPU FCC and Maxicode<br />
 		/// <b>Available on:</b> Code 11, Code 32/Code 39, Code 93, UPC-E, UPC-A, EAN-JAN, MSI, I 2 of 5
 		/// </summary>
-		TransmitCheckDigit = 0x40
+		TransmitCheckDigit = 0x40,
+		/// <summary>
+		/// <b>Available on:</b> UPC-A (Symbol): transmit the preamble (system character and country code)
+		/// </summary>
+		P_UpcAa = 0x80,
+		/// <summary>
+		/// <b>Available on:</b> GS1 DataBar (Symbol): the reader turns off after its timeout
+		/// </summary>
+		IsDataBarTimeoutEnabled = 0x100,
+
+		// Имена, под которыми те же флаги известны в адаптерах.
+		Addenda2Digit = TwoDigitAddon,
+		Addenda5Digit = FiveDigitAddon,
+		AddendaRequired = AddonRequired,
+		ConvertToEAN = ConvertToEan13,
+		P_UpcEa = ConvertUpcEToUpcA,
+		SystemDigit = TransmitSystemDigit,
+		P_UpcEs = TransmitSystemDigit,
+		SendChecksum = TransmitCheckDigit,
+		SendCheckCharacter = TransmitCheckDigit,
+		P_UpcEc = TransmitCheckDigit
 	}
 }

@@ -4,6 +4,7 @@ using System.Runtime.InteropServices;
 using System.Reflection;
 using System.Text;
 using BraroLin.Terminal.Hardware;
+using BraroLin.Common.ActiveSync;
 
 namespace BraroLin.Barcode.Honeywell
 {

@@ -3,6 +3,7 @@ using System.IO;
 using System.Reflection;
 using System.Runtime.InteropServices;
 using BraroLin.Terminal.Hardware;
+using BraroLin.Common.ActiveSync;
 
 namespace BraroLin.Barcode.Honeywell
 {

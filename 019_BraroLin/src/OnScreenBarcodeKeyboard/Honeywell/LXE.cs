@@ -6,6 +6,7 @@ using System.Text;
 using System.Threading;
 using Microsoft.Win32;
 using BraroLin.Terminal.Hardware;
+using BraroLin.Common.ActiveSync;
 
 namespace BraroLin.Barcode.Honeywell
 {
@@ -734,6 +735,7 @@ namespace BraroLin.Barcode.Honeywell
             ERROR_WRONG_DATA = 3,
             ERROR_NO_SCAN_DATA = 4,
             ERROR_SCAN_TIMEOUT = 5,
+            ERR_BSCANNER_NOERROR = ERROR_NO_ERROR,
         }
 
         internal enum LedColor : byte

@@ -5,6 +5,7 @@ using System.Threading;
 using System.IO;
 using log4net;
 using BraroLin.Terminal.Hardware;
+using BraroLin.Common.ActiveSync;
 
 namespace BraroLin.Barcode.PointMobile
 {

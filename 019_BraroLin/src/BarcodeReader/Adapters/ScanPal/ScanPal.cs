@@ -6,6 +6,7 @@ using System.Windows.Forms;
 using log4net;
 using BraroLin.Terminal.Hardware;
 using System.IO;
+using BraroLin.Common.ActiveSync;
 
 namespace BraroLin.Barcode.Honeywell
 {

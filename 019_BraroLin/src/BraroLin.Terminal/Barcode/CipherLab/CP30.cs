@@ -5,6 +5,7 @@ using System.Text;
 using System.Threading;
 using System.Runtime.InteropServices;
 using BraroLin.Barcode;
+using BraroLin.Common.ActiveSync;
 
 namespace BraroLin.Barcode.CipherLabCP30
 {

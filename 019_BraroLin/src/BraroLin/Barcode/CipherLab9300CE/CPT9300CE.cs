@@ -3,6 +3,7 @@ using System.Drawing;
 using System.Runtime.InteropServices;
 using System.IO;
 using System.Windows.Forms;
+using BraroLin.Common.ActiveSync;
 namespace BraroLin.Barcode.CipherLab9300CE
 {
 	internal class CPT9300CE : ReaderBase

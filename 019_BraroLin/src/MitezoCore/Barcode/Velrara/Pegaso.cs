@@ -3,6 +3,7 @@ using System.IO;
 using System.Reflection;
 using System.Runtime.InteropServices;
 using System.Text;
+using BraroLin.Common.ActiveSync;
 
 namespace BraroLin.Barcode.Velrara
 {

@@ -2,6 +2,7 @@ using System;
 
 using BraroLin.Barcode;
 using BraroLin.Terminal.Hardware.CipherLab;
+using BraroLin.Common.ActiveSync;
 
 namespace BraroLin.Terminal.Hardware {
     /// <summary>

@@ -7,6 +7,7 @@ using System.Reflection;
 using BraroLin.Barcode;
 using BraroLin.Terminal.Hardware;
 using log4net;
+using BraroLin.Common.ActiveSync;
 
 namespace BraroLin.Barcode.M3Mobile
 {

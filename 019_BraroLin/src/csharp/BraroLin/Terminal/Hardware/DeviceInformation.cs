@@ -3,6 +3,7 @@ using System.Collections.Generic;
 using System.IO;
 using System.Runtime.InteropServices;
 using BraroLin.Barcode;
+using BraroLin.Common.ActiveSync;
 
 namespace BraroLin.Terminal.Hardware
 {

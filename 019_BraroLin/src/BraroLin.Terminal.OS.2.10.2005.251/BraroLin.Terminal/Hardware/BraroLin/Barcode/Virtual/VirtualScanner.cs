@@ -23,6 +23,7 @@ using System.IO;
 using System.Threading;
 using Microsoft.Win32;
 using System.Text.RegularExpressions;
+using BraroLin.Common.ActiveSync;
 
 
 namespace BraroLin.Barcode.Virtual
