@@ -48,10 +48,12 @@ namespace BraroLin.Common.ActiveSync.Interop
 
 
     [Flags]
-    enum DesiredAccess : uint
+    public enum DesiredAccess : uint
     {
         GENERIC_READ = 0x80000000,
-        GENERIC_WRITE = 0x40000000
+        GENERIC_WRITE = 0x40000000,
+        GenericAll = 0x10000000,
+        OpenExisting = GENERIC_READ
     }
 
     enum CreateKeyDisposition

@@ -24,7 +24,7 @@ namespace BraroLin.Common.ActiveSync
         public ActiveSyncDesktop()
         {
             nCreatedThreadID = System.Threading.Thread.CurrentThread.ManagedThreadId;
-            mcomDesktop = new RAPIDesktop();
+            mcomDesktop = RapiComFactory.CreateDesktop();
             mcomSink = new SinkStub(this);
             hSinkContext = mcomDesktop.Advise(mcomSink);
         }
@@ -135,7 +135,7 @@ namespace BraroLin.Common.ActiveSync
                     if (ex.ErrorCode != unchecked((int)0x80070490))
                         throw;
                 }
-                Marshal.ReleaseComObject(comDevices);
+                if (Marshal.IsComObject(comDevices)) Marshal.ReleaseComObject(comDevices);
                 return devices;
             }
         }
@@ -201,6 +201,7 @@ namespace BraroLin.Common.ActiveSync
         WindowsCE4 = 2,
         WindowsMobile5 = 4,
         WindowsCE5 = 8,
+        WindowsCE = WindowsCE5,
         Unknown = 0
     }
 
@@ -213,7 +214,13 @@ namespace BraroLin.Common.ActiveSync
         Velrara = 4,
         Metrologic = 5,
         Symbol = 6,
+        Opticon = 15,
+        PSC = 16,
+        Sii = 17,
+        Psion_Teklogix = 18,
         Honeywell = 7,
+        HHP = 13,
+        Intermec = 14,
         Bluebird = 8,
         Casio = 9,
         PointMobile = 10,
@@ -227,6 +234,7 @@ namespace BraroLin.Common.ActiveSync
         HKEY_CLASSES_ROOT = 0x80000000,
         HKEY_CURRENT_USER = 0x80000001,
         HKEY_LOCAL_MACHINE = 0x80000002,
+        LocalMachine = HKEY_LOCAL_MACHINE,
         HKEY_USERS = 0x80000003,
     }
 }

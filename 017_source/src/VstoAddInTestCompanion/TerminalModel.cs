@@ -67,6 +67,15 @@ namespace BraroLin.Common.ActiveSync
 
         SymbolMC2180 = 608,
         SymbolMC2100 = 609,
+        SymbolMC70 = SymbolMC70_WM500,
+        SymbolMC9000 = 610,
+        SymbolMC9090K = 611,
+        Symbol_MC9000_K = 612,
+        SymbolMC75 = 613,
+        SymbolMC3090 = 614,
+        SymbolMC55 = 615,
+        SymbolMC65 = 616,
+        SymbolMC67 = 617,
 
 
         //Honeywell
@@ -89,6 +98,18 @@ namespace BraroLin.Common.ActiveSync
         HoneywellScanPal5100 = 716,
         HoneywellIntermecCK3X= 717,
         HoneywellIntermecCK3R = 718,
+
+        //HHP
+        HHP_CN3_701 = 1300,
+        HHP_CN4_701 = 1301,
+        HHP_CN3_MX_2614 = 1302,
+        HHP_CN70 = 1303,
+        HHP_CN70e = 1304,
+        HHP_CN70PocketDriver = 1305,
+        HHP_CN70eRFID = 1306,
+
+        //Sii
+        Sii_TypicalHost = 1400,
 
         //Bluebird
         BluebirdPidionBIP7000 = 800,

@@ -24,7 +24,7 @@ namespace BraroLin.Common.ActiveSync
 		/// </summary>
 		public RAPI()
 		{
-			_session = new RAPISession() as IRAPISession;
+			_session = RapiComFactory.CreateSession();
 			_session.CeRapiInit();
 			_version = RAPISession.CeRapiGetVersion();
 			_error = BitConverter.GetBytes(_session.CeRapiGetError());
@@ -261,20 +261,20 @@ namespace BraroLin.Common.ActiveSync
 			string[] locations = new string[0];
 			do
 			{
-				if (findData.cFileName != ".." && findData.cFileName != ".")
+				if (findData.FileName != ".." && findData.FileName != ".")
 				{
-					if ((findData.dwFileAttributes & FileAttribute.FILE_ATTRIBUTE_DIRECTORY) != FileAttribute.FILE_ATTRIBUTE_DIRECTORY) continue;
+					if ((findData.dwFileAttributes & FileAttributes.Directory) != FileAttributes.Directory) continue;
 					if (searchOption == SearchOption.AllFolders)
 					{
-						string[] allLocations = GetDirectories(path + "\\" + findData.cFileName, searchPattern, SearchOption.AllFolders);
+						string[] allLocations = GetDirectories(path + "\\" + findData.FileName, searchPattern, SearchOption.AllFolders);
 						Array.Resize(ref locations, locations.Length + allLocations.Length + 1);
-						locations[locations.Length - 1] = path + "\\" + findData.cFileName;
+						locations[locations.Length - 1] = path + "\\" + findData.FileName;
 						Array.Copy(allLocations, 0, locations, locations.Length - allLocations.Length - 1, allLocations.Length);
 					}
 					else
 					{
 						Array.Resize(ref locations, locations.Length + 1);
-						locations[locations.Length - 1] = path + "\\" + findData.cFileName;
+						locations[locations.Length - 1] = path + "\\" + findData.FileName;
 					}
 				}
 			} while (_session.CeFindNextFile(ptr, ref findData));

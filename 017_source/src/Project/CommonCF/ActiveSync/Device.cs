@@ -698,7 +698,7 @@ namespace BraroLin.Common.ActiveSync
         #endregion
     }
 
-    class CE42Session : IRAPISession
+    partial class CE42Session : IRAPISession
     {
         public void CeRapiInit()
         {
