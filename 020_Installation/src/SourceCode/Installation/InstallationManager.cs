@@ -186,6 +186,7 @@ namespace BraroLin.Terminal.Installation
                 {
                     dev.File.SetAttributes(CabTerminalFileName, 0);
                     dev.File.Delete(CabTerminalFileName, false);
+                    return InstallResult.Failed;
                 }
             }
 
