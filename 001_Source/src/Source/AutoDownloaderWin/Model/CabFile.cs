@@ -27,6 +27,7 @@ namespace BraroLin.Installation.AutoDownloaderWin.Model
 			: this()
 		{
 			ParentScript = parentScript;
+			ParentComponent = parentComponent;
 			FileName = node.Attributes["filename"].Value;
 
 			Conditions = new Conditions(parentScript, node, nm);
@@ -94,7 +95,7 @@ namespace BraroLin.Installation.AutoDownloaderWin.Model
 			private set;
 		}
 
-		public Program ParentComponent
+		public Component ParentComponent
 		{
 			get;
 			private set;

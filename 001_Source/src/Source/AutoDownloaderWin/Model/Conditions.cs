@@ -12,6 +12,7 @@ namespace BraroLin.Installation.AutoDownloaderWin.Model
 	{
 		internal Conditions(InstallationScript parentScript)
 		{
+			ParentScript = parentScript;
 			_conditions = null;
 		}
 

@@ -3,8 +3,7 @@ using System.Xml;
 using System;
 
 using BraroLin.Common.ActiveSync;
-using BraroLin.Common.Utils;
-using BraroLin.Installation.InstallationManager;
+using BraroLin.Terminal.Installation;
 using log4net;
 
 

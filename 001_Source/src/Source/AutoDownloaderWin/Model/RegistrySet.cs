@@ -24,6 +24,7 @@ namespace BraroLin.Installation.AutoDownloaderWin.Model
             : this()
         {
             ParentScript = parentScript;
+            ParentComponent = parentComponent;
 
             Path = node.Attributes["path"].Value;
             Value = node.Attributes["value"].Value;
@@ -47,7 +48,7 @@ namespace BraroLin.Installation.AutoDownloaderWin.Model
 			private set;
 		}
 
-		public Program ParentComponent
+		public Component ParentComponent
 		{
 			get;
 			private set;
