@@ -1,6 +1,7 @@
 // Заменитель 1С:Предприятия: COM-соединение (V8x.COMConnector) и объект приложения (V8x.Application).
 // Под Mono COM нет: настройка ProgId сервера указывает имя этого .NET-типа ("OneEs.ComConnector, OneEs").
-// Строка соединения как у файловой базы 1С: File="<каталог базы или файл данных XML>";Usr="...";Pwd="..."
+// Строка соединения как у файловой базы 1С: File="<каталог базы или файл данных XML>";Usr="...";Pwd="...";
+// относительные пути (базы и файла обработки) отсчитываются от каталога программы.
 using System;
 using System.IO;
 using System.Text.RegularExpressions;
@@ -59,7 +60,7 @@ namespace OneEs
             var match = Regex.Match(connectionString ?? "", "File\\s*=\\s*\"?([^\";]*)\"?", RegexOptions.IgnoreCase);
             if (!match.Success)
                 throw new ArgumentException("Строка соединения не содержит параметра File: " + connectionString);
-            var path = match.Groups[1].Value;
+            var path = FullPath(match.Groups[1].Value);
             if (Directory.Exists(path))
                 path = Path.Combine(path, DataFileName);
             if (!File.Exists(path))
@@ -70,6 +71,14 @@ namespace OneEs
         public ExternalDataProcessorManager ExternalDataProcessors
         {
             get { return new ExternalDataProcessorManager(this); }
+        }
+
+        /// <summary>
+        /// Относительные пути - от каталога программы
+        /// </summary>
+        internal static string FullPath(string path)
+        {
+            return Path.Combine(AppDomain.CurrentDomain.BaseDirectory, path);
         }
     }
 
@@ -92,7 +101,7 @@ namespace OneEs
 
         public DataProcessor Create(string fileName, bool safeMode)
         {
-            if (!File.Exists(fileName))
+            if (!File.Exists(Connection.FullPath(fileName)))
                 throw new FileNotFoundException("Файл внешней обработки не найден: " + fileName, fileName);
             return new DataProcessor(_connection.Data);
         }
