@@ -29,6 +29,7 @@ namespace BraroLin.TeldeLin.Server.OneEsInterop
         private readonly bool _isApp;
         private readonly string _connectionString;
         private readonly string _externalProcessorPath;
+        private readonly string _appVersionMajor;
         private readonly Version _appVersion;
         private object _connector;
         private object _connection;
@@ -36,19 +37,19 @@ namespace BraroLin.TeldeLin.Server.OneEsInterop
 
         public ExternalProcessor(string progId, bool isApp, string connectionString, string externalProcessorPath, string appVersionMajor, Version appVersion)
         {
-            _progId = string.IsNullOrEmpty(progId)
-                ? string.Format(isApp ? "V{0}.Application" : "V{0}.COMConnector", appVersionMajor)
-                : progId;
+            _progId = progId;
             _isApp = isApp;
             _connectionString = connectionString;
             _externalProcessorPath = externalProcessorPath;
+            _appVersionMajor = appVersionMajor;
             _appVersion = appVersion;
             Connect();
         }
 
         private void Connect()
         {
-            _log.DebugFormat("Подключение к 1С: {0}, обработка {1}", _progId, _externalProcessorPath);
+            _log.DebugFormat("Подключение к 1С {0} ({1}, версия {2}): {3}, обработка {4}",
+                _appVersionMajor, _isApp ? "приложение" : "COM-соединение", _appVersion, _progId, _externalProcessorPath);
             // Под Mono COM нет: ProgId может быть именем .NET-типа
             Type type = Type.GetType(_progId, false) ?? Type.GetTypeFromProgID(_progId, false);
             if (type == null)
