@@ -214,6 +214,7 @@ namespace BraroLin.Common.ActiveSync
         Velrara = 4,
         Metrologic = 5,
         Symbol = 6,
+        SymbolMotorola = Symbol,
         Opticon = 15,
         PSC = 16,
         Sii = 17,

@@ -9,7 +9,6 @@ namespace BraroLin.Barcode
 		Velrara			= 4,
 		Metrologic			= 5,
 		Symbol				= 6,
-		SymbolMotorola		= Symbol,
 		Honeywell			= 7,
 		Bluebird			= 8,
 		Casio				= 9,

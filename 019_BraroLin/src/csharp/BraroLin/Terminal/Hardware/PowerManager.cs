@@ -1,6 +1,7 @@
 using System;
 using System.Runtime.InteropServices;
 using BraroLin.Barcode;
+using BraroLin.Common.ActiveSync;
 
 namespace BraroLin.Terminal.Hardware
 {
