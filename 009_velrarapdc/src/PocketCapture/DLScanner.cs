@@ -19,6 +19,10 @@ namespace velrara.pdc
         ScanStarted = 1,
         ScanStopped = 2,
         TimeOut = 3,
+        SCANNER_EVENT_GOODREADS = GoodRead,
+        SCANNER_EVENT_INIT = ScanStarted,
+        SCANNER_EVENT_TERMINATED = ScanStopped,
+        SCANNER_EVENT_TIMEOUT = TimeOut,
     }
 
     public enum DLScannerStatus
@@ -62,7 +66,13 @@ namespace velrara.pdc
 	    RTP_Undefined = 0,    /// Undefined type of reader
 	    RTP_Laser,            /// Laser reader
 	    RTP_Imager,           /// 2D Imager reader
-	    RTP_LinearCCD         /// Linear CCD reader
+	    RTP_LinearCCD,        /// Linear CCD reader
+	    READER_TYPE_LASER = RTP_Laser,
+	    READER_TYPE_IMAGER = RTP_Imager,
+	    READER_TYPE_LINEAR_CCD = RTP_LinearCCD,
+	    LASER = RTP_Laser,
+	    IMAGER = RTP_Imager,
+	    LINEAR_SEG_1D = RTP_LinearCCD
     }
 
     public enum DLScanEngineClassID

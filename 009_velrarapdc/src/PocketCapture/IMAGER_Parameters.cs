@@ -98,6 +98,10 @@ namespace velrara.pdc
         public static uint IMAGER_PARAM_UPCE = 16777306;
         public static uint IMAGER_PARAM_EAN8 = 16777307;
         public static uint IMAGER_PARAM_EAN13 = 16777308;
+        public static uint IMAGER_PARAM_EAN13_ENABLED = IMAGER_PARAM_EAN13;
+        public static uint IMAGER_PARAM_EAN8_ENABLED = IMAGER_PARAM_EAN8;
+        public static uint IMAGER_PARAM_UPC_A_ENABLED = IMAGER_PARAM_UPCA;
+        public static uint IMAGER_PARAM_UPC_E_ENABLED = IMAGER_PARAM_UPCE;
         public static uint IMAGER_PARAM_UPCE_TO_UPCA = 16777309;
         public static uint IMAGER_PARAM_UPCA_CHECK_TX = 16777310;
         public static uint IMAGER_PARAM_UPCE_CHECK_TX = 16777311;

@@ -19,6 +19,7 @@ namespace velrara.pdc
         public static System.UInt32 BBCR_PARAM_UPC_E1 = ((System.UInt32)(0xC + BBCR_PARAM_FIRST_OF));
         public static System.UInt32 BBCR_PARAM_TRIOPTIC_CODE39 = ((System.UInt32)(0xD + BBCR_PARAM_FIRST_OF));
         public static System.UInt32 BBCR_PARAM_UCC_EAN_128 = ((System.UInt32)(0xE + BBCR_PARAM_FIRST_OF));
+        public static System.UInt32 BBCR_PARAM_DEPRECATED_128_EAN = BBCR_PARAM_UCC_EAN_128;
         public static System.UInt32 BBCR_PARAM_PDF417 = ((System.UInt32)(0xF + BBCR_PARAM_FIRST_OF));
         public static System.UInt32 BBCR_PARAM_DECODE_UPC_EAN_SUPPLEMENTAL = ((System.UInt32)(0x10 + BBCR_PARAM_FIRST_OF));
         public static System.UInt32 BBCR_PARAM_CODE39_FULL_ASCII_CONVERSION = ((System.UInt32)(0x11 + BBCR_PARAM_FIRST_OF));

@@ -55,6 +55,8 @@ namespace velrara.datacapture
         protected uint[] m_SymbArray;
         protected static uint MaxSymbologiesNumber= 100;
         protected bool m_bSymbologyArraysPopulated = false;
+        protected const uint ENABLE = 1;
+        protected const uint DISABLE = 0;
         protected uint[] m_LaserIdArray;
         protected uint[] m_ImagerIdArray;
         protected uint[] m_LinearCCDIdArray;
