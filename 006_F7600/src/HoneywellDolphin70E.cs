@@ -5,7 +5,8 @@ using HHP.PDTDevice;
 using HSM.Embedded.Decoding;
 using log4net;
 using BraroLin.Terminal;
-using SymbologyFlags = BraroLin.Terminal.SymbologyFlags;
+using BraroLin.Common.ActiveSync;
+using SymbologyFlags = BraroLin.Barcode.SymbologyFlags;
 
 namespace BraroLin.Barcode.HoneywellAdapter
 {
@@ -204,6 +205,21 @@ namespace BraroLin.Barcode.HoneywellAdapter
     public override bool TestIfTerminalIsSupported()
     {
       return true;
+    }
+
+    public override bool Supports(ReaderOptions option)
+    {
+      throw new NotSupportedException();
+    }
+
+    public override string SerialNumber
+    {
+      get { throw new NotSupportedException(); }
+    }
+
+    public override TerminalModel Model
+    {
+      get { throw new NotSupportedException(); }
     }
 
     public override TimeSpan TimeOut

@@ -4,8 +4,7 @@ namespace BraroLin.Barcode.HoneywellAdapter
     using System.Collections.Generic;
     using System.ComponentModel;
     using HandHeldProducts.Embedded.Decoding;
-    using BraroLin.Terminal.Kernel;
-    using BraroLin.Terminal.UIFramework;
+    using BraroLin.Common.ActiveSync;
     using BraroLin.Barcode.Honeywell;
 
     public class HoneywellDolphin7600 : ReaderBase

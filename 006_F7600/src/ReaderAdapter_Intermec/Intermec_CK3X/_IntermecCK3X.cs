@@ -1,12 +1,13 @@
 using System;
 using System.Collections.Generic;
-using Intermec.DataCollection;
-using BraroLin.Terminal.UIFramework;
+using BraroLin.Common.ActiveSync;
 using BraroLin.Barcode.HoneywellAdapter;
 using System.Text;
 
 namespace BraroLin.Barcode.HoneywellAdapter
 {
+    using Intermec.DataCollection;
+
     internal class IntermecCk3X
         : ReaderBase
     {

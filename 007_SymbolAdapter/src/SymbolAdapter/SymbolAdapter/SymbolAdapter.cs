@@ -1,6 +1,7 @@
 namespace BraroLin.Barcode.SymbolMotorola.Adapter
 {
 	using log4net;
+	using BraroLin.Common.ActiveSync;
 
 	using Symbol.Barcode;
 	using Symbol.Display;
@@ -397,24 +398,39 @@ namespace BraroLin.Barcode.SymbolMotorola.Adapter
 			}
 		}
 
-		public override Reader[] Readers
+		public override TerminalModel Model
+		{
+			get { throw new NotSupportedException(); }
+		}
+
+		public override bool Supports(ReaderOptions option)
+		{
+			throw new NotSupportedException();
+		}
+
+		public override string SerialNumber
+		{
+			get { throw new NotSupportedException(); }
+		}
+
+		public override BraroLin.Barcode.Reader[] Readers
 		{
 			get
 			{
-				List<Reader> result = new List<Reader>();
+				List<BraroLin.Barcode.Reader> result = new List<BraroLin.Barcode.Reader>();
 				foreach (Symbol.Barcode.Device d in Symbol.Barcode.Device.AvailableDevices)
 				{
 					if (d.DeviceName == "SCN1:")
 					{
-						result.Add(new Reader(ReaderType.PDA_LASER, d.FriendlyName));
+						result.Add(new BraroLin.Barcode.Reader(ReaderType.PDA_LASER, d.FriendlyName));
 					}
 					else if (d.DeviceName == "SCN2:")
 					{
-						result.Add(new Reader(ReaderType.PDA_IMAGE, d.FriendlyName));
+						result.Add(new BraroLin.Barcode.Reader(ReaderType.PDA_IMAGE, d.FriendlyName));
 					}
 					else
 					{
-						result.Add(new Reader(ReaderType.Auto, "!!!Unknown!!! " + d.FriendlyName));
+						result.Add(new BraroLin.Barcode.Reader(ReaderType.Auto, "!!!Unknown!!! " + d.FriendlyName));
 					}
 				}
 

@@ -2,9 +2,12 @@ using System;
 using System.Collections.Generic;
 using System.IO;
 using System.Runtime.InteropServices;
+using BraroLin.Common.ActiveSync;
 
 namespace BraroLin.Barcode.VelraraAdapter
 {
+    using Terminal = global::Terminal;
+
     public class Pegaso : ReaderBase
     {
         private Terminal.API.DcdEvent decodeEvent;

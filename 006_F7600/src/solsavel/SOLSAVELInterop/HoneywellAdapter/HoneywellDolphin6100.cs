@@ -4,6 +4,7 @@ using Honeywell.PDTDevice;
 using Honeywell.DataCollection.Decoding;
 using Honeywell.DataCollection.WinCE.Decoding;
 using BraroLin.Terminal;
+using BraroLin.Common.ActiveSync;
 
 namespace BraroLin.Barcode.HoneywellAdapter
 {

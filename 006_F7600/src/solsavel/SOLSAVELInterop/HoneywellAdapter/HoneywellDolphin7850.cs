@@ -4,6 +4,7 @@ using HHP.PDTDevice;
 using HHP.DataCollection.Decoding;
 using HHP.DataCollection.PDTDecoding;
 using BraroLin.Terminal;
+using BraroLin.Common.ActiveSync;
 
 namespace BraroLin.Barcode.HoneywellAdapter
 {

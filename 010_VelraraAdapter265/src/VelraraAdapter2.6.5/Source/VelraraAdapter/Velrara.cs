@@ -7,6 +7,7 @@ using System.Diagnostics;
 using velrara.device;
 using System.IO;
 using System.Xml;
+using BraroLin.Common.ActiveSync;
 
 namespace BraroLin.Barcode.VelraraAdapter
 {
