@@ -22,9 +22,9 @@ namespace BraroLin.Barcode
 		{
 			try
 			{
+                InitLog();
                 if (bolDebugEnabled)
                 {
-                    InitLog();
                     objLog.Debug(string.Format(line, args));
                 }
 			}
@@ -35,9 +35,9 @@ namespace BraroLin.Barcode
         {
             try
             {
+                InitLog();
                 if (bolWarnEnabled)
                 {
-                    InitLog();
                     objLog.Warn(string.Format(line, args));
                 }
             }
