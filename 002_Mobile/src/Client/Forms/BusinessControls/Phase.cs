@@ -3,6 +3,42 @@ using System.Collections.Generic;
 
 namespace BraroLin.TeldeLin.Mobile.Client.Forms.BusinessControls
 {
+  /// <summary>
+  /// Этап работы с формой: имя и подсказка пользователю (постоянная или вычисляемая).
+  /// </summary>
+  public sealed class Phase
+  {
+    /// <summary>
+    /// Этап, на котором контрол доступен всегда.
+    /// </summary>
+    public static readonly Phase AnyPhase = new Phase("AnyPhase", string.Empty);
+
+    private readonly Func<string> _hint;
+
+    public Phase(string name, string hint)
+      : this(name, () => hint)
+    {
+    }
+
+    public Phase(string name, Func<string> hint)
+    {
+      Name = name;
+      _hint = hint;
+    }
+
+    public string Name { get; private set; }
+
+    public string Hint
+    {
+      get { return _hint != null ? _hint() : null; }
+    }
+
+    public override string ToString()
+    {
+      return Name;
+    }
+  }
+
   public sealed class PhaseCollection
   {
     public void Add(Phase phase)

@@ -5,5 +5,6 @@ namespace BraroLin.TeldeLin.Mobile.Client.Layouts
         Exact,
         Stretch,
         Auto,
+        AutoSize = Auto,
     }
 }

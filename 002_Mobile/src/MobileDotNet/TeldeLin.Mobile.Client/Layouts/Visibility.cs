@@ -7,6 +7,8 @@ namespace BraroLin.TeldeLin.Mobile.Client.Layouts
     {
         Visible,
         Invisible,
-        Gone
+        Gone,
+        Normal = Visible,
+        Collapsed = Gone
     }
 }
