@@ -81,9 +81,18 @@ namespace BraroLin.UI.Grid
             }
         }
 
+        /// <summary>
+        /// Выбранный элемент источника; присваивание выбирает его строку, если элемент есть в источнике.
+        /// </summary>
         public object SelectedItem
         {
             get { return _selectedRowIndex >= 0 && _selectedRowIndex < RowCount ? Items[_selectedRowIndex] : null; }
+            set
+            {
+                int index = Items != null ? Items.IndexOf(value) : -1;
+                if (index >= 0)
+                    SelectedRowIndex = index;
+            }
         }
 
         public void MoveSelectionUp()
@@ -135,15 +144,15 @@ namespace BraroLin.UI.Grid
             var properties = ListBindingHelper.GetListItemProperties(dataSource).Cast<PropertyDescriptor>().ToList();
             var settings = columnSettings ?? new ColumnSetting[0];
 
-            var ordered = settings.Select(s => properties.FirstOrDefault(p => p.Name == s.MappingName)).Where(p => p != null)
+            var ordered = settings.Select(s => properties.FirstOrDefault(p => p.Name == s.PropertyName)).Where(p => p != null)
                 .Concat(dataSourceSetting.HideColumnsWoSettings ? new PropertyDescriptor[0]
-                    : properties.Where(p => settings.All(s => s.MappingName != p.Name)).ToArray());
+                    : properties.Where(p => settings.All(s => s.PropertyName != p.Name)).ToArray());
 
             DataGridCustomTextBoxColumn fitColumn = null;
             int usedWidth = 0;
             foreach (var property in ordered)
             {
-                var setting = settings.FirstOrDefault(s => s.MappingName == property.Name) ?? new ColumnSetting(property.Name);
+                var setting = settings.FirstOrDefault(s => s.PropertyName == property.Name) ?? new ColumnSetting(property.Name);
                 var column = new DataGridCustomTextBoxColumn
                     {
                         MappingName = property.Name,

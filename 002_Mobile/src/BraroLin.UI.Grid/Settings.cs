@@ -22,16 +22,16 @@ namespace BraroLin.UI.Grid
     }
 
     /// <summary>
-    /// Настройки столбца таблицы для свойства MappingName элементов источника.
+    /// Настройки столбца таблицы для свойства PropertyName элементов источника.
     /// </summary>
     public class ColumnSetting
     {
-        public ColumnSetting(string mappingName)
+        public ColumnSetting(string propertyName)
         {
-            MappingName = mappingName;
+            PropertyName = propertyName;
         }
 
-        public string MappingName { get; private set; }
+        public string PropertyName { get; private set; }
 
         public string ColumnHeader { get; set; }
 

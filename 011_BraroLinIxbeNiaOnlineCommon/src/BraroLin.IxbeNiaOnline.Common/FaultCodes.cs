@@ -1,3 +1,6 @@
+using System;
+using System.Web.Services.Protocols;
+
 namespace BraroLin.IxbeNiaOnline.Common.WebService
 {
     public static class FaultCodes
@@ -7,6 +10,15 @@ namespace BraroLin.IxbeNiaOnline.Common.WebService
 
         public static readonly string InvalidSession = "InvalidSession";
         public static readonly string InvalidSessionDescription = "Пользователь зашёл в систему на другом терминале!";
+
+        /// <summary>
+        /// Отказал ли сервер веб-сервиса из-за недействительной сессии?
+        /// </summary>
+        public static bool IsInvalidSession(Exception exception)
+        {
+            var soapException = exception as SoapException;
+            return soapException != null && soapException.Code != null && soapException.Code.Name == InvalidSession;
+        }
 
         public static readonly string UnsupportedDocumentType = "UnsupportedDocumentType";
         public static readonly string UnsupportedDocumentTypeDescription = "Тип документов {0} не поддерживается.";

@@ -65,6 +65,11 @@ namespace BraroLin.TeldeLin.Mobile.Client.Utilities
         }
 
         /// <summary>
+        /// Адрес, на который клиент обнаружения посылает запросы (пусто - широковещательный)
+        /// </summary>
+        public static string DiscoveryAddress { get; private set; }
+
+        /// <summary>
         /// Имя устройства печати
         /// </summary>
         public static string PrintingDeviceName { get; set; }
@@ -128,6 +133,7 @@ namespace BraroLin.TeldeLin.Mobile.Client.Utilities
 
             // для инициализация при создании нового файла настроек
             DefaultWebServiceAddress = (string)GetValue(root, "WebServiceAddress");
+            DiscoveryAddress = (string)GetValue(root, "DiscoveryAddress");
 
             #region Инициализация путей
 

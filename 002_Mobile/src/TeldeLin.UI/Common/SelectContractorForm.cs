@@ -10,7 +10,7 @@ using BraroLin.Common.Translation;
 using BraroLin.UI.Grid;
 using BraroLin.TeldeLin.Mobile.Client.Communication;
 using BraroLin.TeldeLin.Mobile.Client.Utilities;
-using BraroLin.TeldeLin.Common.WebService;
+using BraroLin.IxbeNiaOnline.Common.WebService;
 
 namespace BraroLin.TeldeLin.Mobile.Client.Forms.Common
 {

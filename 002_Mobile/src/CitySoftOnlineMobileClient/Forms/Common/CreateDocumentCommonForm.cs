@@ -411,32 +411,32 @@ namespace BraroLin.TeldeLin.Mobile.Client.Forms.Common
             int gridRow = 0;
             ContentLayout.Content.Add(new ControlWrapper(CompanyPanel, gridRow++, 0, 1, ContentLayout.Cols.Count)
                                           {
-                                              Margin = Margin.ZeroMargin,
+                                              Margin = Layouts.Margin.ZeroMargin,
                                           }
                 );
             ContentLayout.Content.Add(new ControlWrapper(ContractorPanel, gridRow++, 0, 1, ContentLayout.Cols.Count)
                                           {
-                                              Margin = Margin.ZeroMargin,
+                                              Margin = Layouts.Margin.ZeroMargin,
                                           }
                 );
             ContentLayout.Content.Add(new ControlWrapper(ShopPanel, gridRow++, 0, 1, ContentLayout.Cols.Count)
                                           {
-                                              Margin = Margin.ZeroMargin,
+                                              Margin = Layouts.Margin.ZeroMargin,
                                           }
                 );
             ContentLayout.Content.Add(new ControlWrapper(StoragePanel, gridRow++, 0, 1, ContentLayout.Cols.Count)
                                           {
-                                              Margin = Margin.ZeroMargin,
+                                              Margin = Layouts.Margin.ZeroMargin,
                                           }
                 );
             ContentLayout.Content.Add(new ControlWrapper(ContractPanel, gridRow++, 0, 1, ContentLayout.Cols.Count)
                                           {
-                                              Margin = Margin.ZeroMargin,
+                                              Margin = Layouts.Margin.ZeroMargin,
                                           }
                 );
             ContentLayout.Content.Add(new ControlWrapper(CommentPanel, gridRow++, 0, 1, ContentLayout.Cols.Count)
                                           {
-                                              Margin = Margin.ZeroMargin,
+                                              Margin = Layouts.Margin.ZeroMargin,
                                           }
                 );
 

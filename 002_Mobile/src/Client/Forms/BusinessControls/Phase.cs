@@ -13,7 +13,7 @@ namespace BraroLin.TeldeLin.Mobile.Client.Forms.BusinessControls
     /// </summary>
     public static readonly Phase AnyPhase = new Phase("AnyPhase", string.Empty);
 
-    private readonly Func<string> _hint;
+    private Func<string> _hint;
 
     public Phase(string name, string hint)
       : this(name, () => hint)
@@ -28,9 +28,13 @@ namespace BraroLin.TeldeLin.Mobile.Client.Forms.BusinessControls
 
     public string Name { get; private set; }
 
+    /// <summary>
+    /// Подсказка; присвоенный текст заменяет вычисляемую подсказку.
+    /// </summary>
     public string Hint
     {
       get { return _hint != null ? _hint() : null; }
+      set { _hint = () => value; }
     }
 
     public override string ToString()

@@ -552,12 +552,12 @@ namespace BraroLin.TeldeLin.Mobile.Client.Forms
 
         private void OnBatteryPicPaint(object sender, PaintEventArgs e)
         {
-            BatteryChargeStatus chargeStatus = BatteryChargeStatus.Unknown;
+            BraroLin.Terminal.Hardware.BatteryChargeStatus chargeStatus = BraroLin.Terminal.Hardware.BatteryChargeStatus.Unknown;
             int percentage = 0;
             if (Site == null || !Site.DesignMode)
                 try
                 {
-                    var powerStatus = new PowerStatus();
+                    var powerStatus = new BraroLin.Terminal.Hardware.PowerStatus();
                     chargeStatus = powerStatus.BatteryChargeStatus;
                     percentage = powerStatus.BatteryLifePercent;
                 }
@@ -565,7 +565,7 @@ namespace BraroLin.TeldeLin.Mobile.Client.Forms
 
             var greenColor = Color.FromArgb(32, 128, 32);
             var redColor = Color.FromArgb(128, 32, 32);
-            if (chargeStatus == BatteryChargeStatus.Charging)
+            if (chargeStatus == BraroLin.Terminal.Hardware.BatteryChargeStatus.Charging)
             {
                 if (_chargingCoefficient >= 100) _chargingCoefficient = 0;
                 _chargingCoefficient += 10;

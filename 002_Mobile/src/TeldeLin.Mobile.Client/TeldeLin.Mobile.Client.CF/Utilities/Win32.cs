@@ -22,6 +22,15 @@ namespace BraroLin.TeldeLin.Mobile.Client.Utilities
 
         [DllImport("coredll.dll")]
         internal static extern bool SetLocalTime([In] ref SystemTime time);
+
+        [DllImport("coredll.dll", CharSet = CharSet.Unicode)]
+        internal static extern IntPtr FindWindow(string className, string windowName);
+
+        [DllImport("coredll.dll")]
+        internal static extern bool ShowWindow(IntPtr hWnd, int cmdShow);
+
+        [DllImport("coredll.dll")]
+        internal static extern bool EnableWindow(IntPtr hWnd, bool enable);
 	}
 
     internal struct SystemTime

@@ -1,7 +1,7 @@
 using System;
 using System.Runtime.CompilerServices;
 using log4net;
-using BraroLin.TeldeLin.Common.WebService;
+using BraroLin.IxbeNiaOnline.Common.WebService;
 using BraroLin.TeldeLin.Mobile.Client.Communication;
 using BraroLin.TeldeLin.Mobile.Client.Utilities;
 using BraroLin.TeldeLin.Mobile.Client.WebService;

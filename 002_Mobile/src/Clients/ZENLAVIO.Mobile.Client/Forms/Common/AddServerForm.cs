@@ -79,7 +79,7 @@ namespace BraroLin.TeldeLin.Mobile.Client.Forms.Common
                 InputSource = InputSources.Keyboard,
                 SelectAll = true
             };
-            _serverAddressField.Inputted += BusinessControlLogger.WrapInputted<InputtedEventArgs>(OnServerAddressInputted);
+            _serverAddressField.Inputted += BusinessControlLogger.WrapInputted(OnServerAddressInputted);
             _serverAddressField.AvailablePhases.Add(Phase.AnyPhase);
             _serverAddressField.InputSinkPhases.Add(_enterServerAddressPhase);
             BusinessControls.Add(_serverAddressField);

@@ -15,9 +15,9 @@ using BraroLin.TeldeLin.Mobile.Client.Utilities;
 using BraroLin.Common.Translation;
 using BraroLin.UI.Grid;
 
-using Button = BraroLin.TeldeLin.Mobile.Client.Forms.BusinessControls.Button;
+using Button = BraroLin.TeldeLin.Mobile.Client.Forms.BusinessControls.PushingButton;
 using Grid = BraroLin.TeldeLin.Mobile.Client.Forms.BusinessControls.Grid;
-using TextBox = BraroLin.TeldeLin.Mobile.Client.Forms.BusinessControls.TextBox;
+using TextBox = BraroLin.TeldeLin.Mobile.Client.Forms.BusinessControls.InputField;
 
 #endregion
 

@@ -11,7 +11,7 @@ using BraroLin.Common.Translation;
 
 namespace BraroLin.TeldeLin.Mobile.Client.Forms.Alcohol
 {
-	public class AlcoholForm : ApplicationForm
+	public partial class AlcoholForm : ApplicationForm
 	{
 	    private static log4net.ILog _log = log4net.LogManager.GetLogger("AcceptanceForm");
 
@@ -27,35 +27,35 @@ namespace BraroLin.TeldeLin.Mobile.Client.Forms.Alcohol
 
 	    private Layouts.GridRow _barcodeRow;
 
-	    private readonly BusinessControls.Phase _barcodePhase;
+	    private readonly Forms.BusinessControls.Phase _barcodePhase;
 
-	    private readonly BusinessControls.Phase _qtyPhase;
+	    private readonly Forms.BusinessControls.Phase _qtyPhase;
 
-	    private readonly BusinessControls.Phase _exciseMarkPhase;
+	    private readonly Forms.BusinessControls.Phase _exciseMarkPhase;
 
 	    private string _barcode;
 
 	    private string _exciseMark;
 
-	    private BusinessControls.InputField _barcodeField;
+	    private Forms.BusinessControls.InputField _barcodeField;
 
-	    private BusinessControls.InputField _qtyField;
+	    private Forms.BusinessControls.InputField _qtyField;
 
-	    private BusinessControls.InputField _exciseMarkField;
+	    private Forms.BusinessControls.InputField _exciseMarkField;
 
-	    private BusinessControls.PushingButton _menuButton;
+	    private Forms.BusinessControls.PushingButton _menuButton;
 
-	    private BusinessControls.HotKey _menuHotKey;
+	    private Forms.BusinessControls.HotKey _menuHotKey;
 
-	    private BusinessControls.HotKey _processDiscrepanciesHotKey;
+	    private Forms.BusinessControls.HotKey _processDiscrepanciesHotKey;
 
-	    private BusinessControls.HotKey _findNomenclatureHotKey;
+	    private Forms.BusinessControls.HotKey _findNomenclatureHotKey;
 
-	    private BusinessControls.HotKey _finishDocumentHotKey;
+	    private Forms.BusinessControls.HotKey _finishDocumentHotKey;
 
-	    private BusinessControls.HotKey _switchEntryTypeHotKey;
+	    private Forms.BusinessControls.HotKey _switchEntryTypeHotKey;
 
-	    private BusinessControls.HotKey _switchScanModeHotKey;
+	    private Forms.BusinessControls.HotKey _switchScanModeHotKey;
 
 		public override bool ShowUserName { get { return true; } }
 
@@ -88,9 +88,9 @@ namespace BraroLin.TeldeLin.Mobile.Client.Forms.Alcohol
 
         public AlcoholForm(DocumentDto document)
 		{
-            _barcodePhase = new BusinessControls.Phase("BarcodePhase", () => TranslationTools.Translate(CreateBarcodePhaseHintText()));
-            _qtyPhase = new BusinessControls.Phase("QtyPhase", () => TranslationTools.Translate("Введите кол-во (F1 - меню)"));
-            _exciseMarkPhase = new BusinessControls.Phase("ExciseMarkPhase", () => TranslationTools.Translate("Введите акцизную марку (F1 - меню)"));
+            _barcodePhase = new Forms.BusinessControls.Phase("BarcodePhase", () => TranslationTools.Translate(CreateBarcodePhaseHintText()));
+            _qtyPhase = new Forms.BusinessControls.Phase("QtyPhase", () => TranslationTools.Translate("Введите кол-во (F1 - меню)"));
+            _exciseMarkPhase = new Forms.BusinessControls.Phase("ExciseMarkPhase", () => TranslationTools.Translate("Введите акцизную марку (F1 - меню)"));
 
             _document = document;
 		    _isSinglePieceEntry = Utilities.Settings.IsSinglePieceEntry;
@@ -169,86 +169,86 @@ namespace BraroLin.TeldeLin.Mobile.Client.Forms.Alcohol
 
         private void InitializeBusinessControls ()
         {
-            _barcodeField = new BusinessControls.InputField ("BarcodeField", new []{
-                      new BusinessControls.SymbologyEnabled (Symbology.Ean13, true),
-                      new BusinessControls.SymbologyEnabled (Symbology.Ean8, true),
-                      new BusinessControls.SymbologyEnabled (Symbology.Gs1_128, true),
-                      new BusinessControls.SymbologyEnabled (Symbology.DmCode, () => IsScanOfExciseMarkOnly),
-                      new BusinessControls.SymbologyEnabled (Symbology.DataMatrix, () => IsScanOfExciseMarkOnly)
+            _barcodeField = new Forms.BusinessControls.InputField ("BarcodeField", new []{
+                      new Forms.BusinessControls.SymbologyEnabled (Symbology.Ean13, true),
+                      new Forms.BusinessControls.SymbologyEnabled (Symbology.Ean8, true),
+                      new Forms.BusinessControls.SymbologyEnabled (Symbology.Gs1_128, true),
+                      new Forms.BusinessControls.SymbologyEnabled (Symbology.DmCode, () => IsScanOfExciseMarkOnly),
+                      new Forms.BusinessControls.SymbologyEnabled (Symbology.DataMatrix, () => IsScanOfExciseMarkOnly)
             });
             _barcodeField.TextBox = BarcodeTextBox;
             _barcodeField.Label = BarcodeLabel;
-            _barcodeField.InputSource = BusinessControls.InputSources.Keyboard |
-                                        BusinessControls.InputSources.BarcodeScanner;
+            _barcodeField.InputSource = Forms.BusinessControls.InputSources.Keyboard |
+                                        Forms.BusinessControls.InputSources.BarcodeScanner;
             _barcodeField.Inputted +=
-                BusinessControls.BusinessControlLogger.WrapInputted (OnBarcodeInputted);
+                Forms.BusinessControls.BusinessControlLogger.WrapInputted (OnBarcodeInputted);
             _barcodeField.AvailablePhases.Add (_barcodePhase);
             _barcodeField.ResetPhases.Add (_barcodePhase);
             _barcodeField.InputSinkPhases.Add (_barcodePhase);
             BusinessControls.Add (_barcodeField);
 
-            _qtyField = new BusinessControls.InputField ("QtyField")
+            _qtyField = new Forms.BusinessControls.InputField ("QtyField")
             {
-                TextBox = QtyTextBox, Label = QtyLabel, ValidSymbols = BusinessControls.SymbolCategory.FloatNumbers,
-                InputSource = BusinessControls.InputSources.Keyboard
+                TextBox = QtyTextBox, Label = QtyLabel, ValidSymbols = Forms.BusinessControls.SymbolCategory.FloatNumbers,
+                InputSource = Forms.BusinessControls.InputSources.Keyboard
             };
-            _qtyField.Inputted += BusinessControls.BusinessControlLogger.WrapInputted (OnQtyInputted);
+            _qtyField.Inputted += Forms.BusinessControls.BusinessControlLogger.WrapInputted (OnQtyInputted);
             _qtyField.AvailablePhases.Add (_qtyPhase, () => _line != null);
             _qtyField.ResetPhases.Add (_barcodePhase);
             _qtyField.ResetPhases.Add (_qtyPhase);
             _qtyField.InputSinkPhases.Add (_qtyPhase);
             BusinessControls.Add (_qtyField);
 
-            _exciseMarkField = new BusinessControls.InputField ("ExciseMarkField",
+            _exciseMarkField = new Forms.BusinessControls.InputField ("ExciseMarkField",
                 new []{
-                    new BusinessControls.SymbologyEnabled (Symbology.DmCode, true),
-                    new BusinessControls.SymbologyEnabled (Symbology.DataMatrix, true),
-                    new BusinessControls.SymbologyEnabled (Symbology.Ean13, false),
-                    new BusinessControls.SymbologyEnabled (Symbology.Ean8, false),
-                    new BusinessControls.SymbologyEnabled (Symbology.Gs1_128, false)
+                    new Forms.BusinessControls.SymbologyEnabled (Symbology.DmCode, true),
+                    new Forms.BusinessControls.SymbologyEnabled (Symbology.DataMatrix, true),
+                    new Forms.BusinessControls.SymbologyEnabled (Symbology.Ean13, false),
+                    new Forms.BusinessControls.SymbologyEnabled (Symbology.Ean8, false),
+                    new Forms.BusinessControls.SymbologyEnabled (Symbology.Gs1_128, false)
                 });
             _exciseMarkField.TextBox = MarkTextBox;
             _exciseMarkField.Label = MarkLabel;
-            _exciseMarkField.InputSource = BusinessControls.InputSources.Keyboard |
-                                            BusinessControls.InputSources.BarcodeScanner;
+            _exciseMarkField.InputSource = Forms.BusinessControls.InputSources.Keyboard |
+                                            Forms.BusinessControls.InputSources.BarcodeScanner;
             _exciseMarkField.Inputted +=
-                BusinessControls.BusinessControlLogger.WrapInputted (OnExciseMarkInputted);
+                Forms.BusinessControls.BusinessControlLogger.WrapInputted (OnExciseMarkInputted);
             _exciseMarkField.AvailablePhases.Add (_exciseMarkPhase);
             _exciseMarkField.ResetPhases.Add (_exciseMarkPhase);
             _exciseMarkField.InputSinkPhases.Add (_exciseMarkPhase);
             BusinessControls.Add (_exciseMarkField);
 
-            _menuButton = new BusinessControls.PushingButton ("MenuButton") {Button = MenuButton, HotKey = Keys.F1};
-            _menuButton.AvailablePhases.Add(BusinessControls.Phase.AnyPhase);
-            _menuButton.Pressed += BusinessControls.BusinessControlLogger.WrapPressed(OnMenuButtonPressed);
+            _menuButton = new Forms.BusinessControls.PushingButton ("MenuButton") {Button = MenuButton, HotKey = Keys.F1};
+            _menuButton.AvailablePhases.Add(Forms.BusinessControls.Phase.AnyPhase);
+            _menuButton.Pressed += Forms.BusinessControls.BusinessControlLogger.WrapPressed(OnMenuButtonPressed);
             BusinessControls.Add(_menuButton);
 
-            _menuHotKey = new BusinessControls.HotKey ("MenuHotKey") {Combination = Keys.Escape};
-            _menuHotKey.AvailablePhases.Add (BusinessControls.Phase.AnyPhase);
+            _menuHotKey = new Forms.BusinessControls.HotKey ("MenuHotKey") {Combination = Keys.Escape};
+            _menuHotKey.AvailablePhases.Add (Forms.BusinessControls.Phase.AnyPhase);
             _menuHotKey.Pressed += OnMenuHotKeyPressed;
             BusinessControls.Add (_menuHotKey);
 
-            _processDiscrepanciesHotKey = new BusinessControls.HotKey ("ProcessDiscrepanciesHotKey") {Combination = Keys.F2};
-            _processDiscrepanciesHotKey.AvailablePhases.Add (BusinessControls.Phase.AnyPhase);
+            _processDiscrepanciesHotKey = new Forms.BusinessControls.HotKey ("ProcessDiscrepanciesHotKey") {Combination = Keys.F2};
+            _processDiscrepanciesHotKey.AvailablePhases.Add (Forms.BusinessControls.Phase.AnyPhase);
             _processDiscrepanciesHotKey.Pressed += OnProcessDiscrepanciesHotKeyPressed;
             BusinessControls.Add (_processDiscrepanciesHotKey);
 
-            _findNomenclatureHotKey = new BusinessControls.HotKey ("FindNomenclatureHotKey") {Combination = Keys.F3};
-            _findNomenclatureHotKey.AvailablePhases.Add (BusinessControls.Phase.AnyPhase);
+            _findNomenclatureHotKey = new Forms.BusinessControls.HotKey ("FindNomenclatureHotKey") {Combination = Keys.F3};
+            _findNomenclatureHotKey.AvailablePhases.Add (Forms.BusinessControls.Phase.AnyPhase);
             _findNomenclatureHotKey.Pressed += OnFindNomenclatureHotKeyPressed;
             BusinessControls.Add (_findNomenclatureHotKey);
 
-            _finishDocumentHotKey = new BusinessControls.HotKey ("FinishDocumentHotKey") {Combination = Keys.F4};
-            _finishDocumentHotKey.AvailablePhases.Add (BusinessControls.Phase.AnyPhase);
+            _finishDocumentHotKey = new Forms.BusinessControls.HotKey ("FinishDocumentHotKey") {Combination = Keys.F4};
+            _finishDocumentHotKey.AvailablePhases.Add (Forms.BusinessControls.Phase.AnyPhase);
             _finishDocumentHotKey.Pressed += OnFinishDocumentHotKeyPressed;
             BusinessControls.Add (_finishDocumentHotKey);
 
-            _switchEntryTypeHotKey = new BusinessControls.HotKey("SwitchEntryTypeHotKey") { Combination = Keys.F5 };
+            _switchEntryTypeHotKey = new Forms.BusinessControls.HotKey("SwitchEntryTypeHotKey") { Combination = Keys.F5 };
             _switchEntryTypeHotKey.AvailablePhases.Add(_barcodePhase);
             _switchEntryTypeHotKey.Pressed += OnSwitchEntryTypeHotKeyPressed;
             BusinessControls.Add(_switchEntryTypeHotKey);
 
-            _switchScanModeHotKey = new BusinessControls.HotKey("SwitchScanModeHotKey") { Combination = Keys.F6 };
+            _switchScanModeHotKey = new Forms.BusinessControls.HotKey("SwitchScanModeHotKey") { Combination = Keys.F6 };
             _switchScanModeHotKey.AvailablePhases.Add(_barcodePhase);
             _switchScanModeHotKey.Pressed += OnSwitchScanModeHotKeyPressed;
             BusinessControls.Add(_switchScanModeHotKey);
@@ -381,7 +381,7 @@ namespace BraroLin.TeldeLin.Mobile.Client.Forms.Alcohol
             Render();
         }
 
-		private void OnBarcodeInputted(object sender, BusinessControls.InputtedEventArgs e)
+		private void OnBarcodeInputted(object sender, Forms.BusinessControls.InputtedEventArgs e)
 		{
 			var barcode = e.Text;
 			if (string.IsNullOrEmpty (barcode))
@@ -390,7 +390,7 @@ namespace BraroLin.TeldeLin.Mobile.Client.Forms.Alcohol
             ProcessBarcode(barcode);
 		}
 
-		private void OnQtyInputted(object sender, BusinessControls.InputtedEventArgs e)
+		private void OnQtyInputted(object sender, Forms.BusinessControls.InputtedEventArgs e)
 		{
             var qtyNullable = Utilities.Utils.SafeParseDecimal (e.Text);
 
@@ -403,7 +403,7 @@ namespace BraroLin.TeldeLin.Mobile.Client.Forms.Alcohol
 		    ProcessQty(qtyNullable.Value);
 		}
 
-		private void OnExciseMarkInputted (object sender, BusinessControls.InputtedEventArgs e)
+		private void OnExciseMarkInputted (object sender, Forms.BusinessControls.InputtedEventArgs e)
 		{
 			var mark = e.Text;
 			if (string.IsNullOrEmpty (mark))
@@ -561,9 +561,9 @@ namespace BraroLin.TeldeLin.Mobile.Client.Forms.Alcohol
             catch (Exception ex)
             {
                 Program.Log.Error ("Ошибка при обработке ШК", ex);
-				if (CitySoftOnline.Common.WebService.FaultCodes.IsInvalidSession (ex))
+				if (IxbeNiaOnline.Common.WebService.FaultCodes.IsInvalidSession (ex))
 				{
-					Utilities.Utils.ShowErrorMessage (CitySoftOnline.Common.WebService.FaultCodes.InvalidSessionDescription);
+					Utilities.Utils.ShowErrorMessage (IxbeNiaOnline.Common.WebService.FaultCodes.InvalidSessionDescription);
 					DialogResult = DialogResult.Abort;
 				}
 				else
@@ -590,9 +590,9 @@ namespace BraroLin.TeldeLin.Mobile.Client.Forms.Alcohol
 			catch (Exception exception)
 			{
                 Program.Log.Error("Ошибка при обработке кол-ва", exception);
-			    if (CitySoftOnline.Common.WebService.FaultCodes.IsInvalidSession(exception))
+			    if (IxbeNiaOnline.Common.WebService.FaultCodes.IsInvalidSession(exception))
 			    {
-			        Utilities.Utils.ShowErrorMessage(CitySoftOnline.Common.WebService.FaultCodes.InvalidSessionDescription);
+			        Utilities.Utils.ShowErrorMessage(IxbeNiaOnline.Common.WebService.FaultCodes.InvalidSessionDescription);
 			        DialogResult = DialogResult.Abort;
 			    }
 			    else
@@ -861,9 +861,9 @@ namespace BraroLin.TeldeLin.Mobile.Client.Forms.Alcohol
 	        catch (Exception exception)
 	        {
                 Program.Log.Error("Ошибка при обработке нажатия на кнопку завершения", exception);
-				if (CitySoftOnline.Common.WebService.FaultCodes.IsInvalidSession (exception))
+				if (IxbeNiaOnline.Common.WebService.FaultCodes.IsInvalidSession (exception))
 				{
-					Utilities.Utils.ShowErrorMessage (CitySoftOnline.Common.WebService.FaultCodes.InvalidSessionDescription);
+					Utilities.Utils.ShowErrorMessage (IxbeNiaOnline.Common.WebService.FaultCodes.InvalidSessionDescription);
 					DialogResult = DialogResult.Abort;
 				}
 				else

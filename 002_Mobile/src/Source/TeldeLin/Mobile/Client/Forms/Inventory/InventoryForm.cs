@@ -5,7 +5,7 @@ using System.Data;
 using System.Linq;
 using System.Windows.Forms;
 using BraroLin.Common.Translation;
-using BraroLin.TeldeLin.Common.WebService;
+using BraroLin.IxbeNiaOnline.Common.WebService;
 using BraroLin.TeldeLin.Mobile.Client.Communication;
 using BraroLin.TeldeLin.Mobile.Client.Forms.BusinessControls;
 using BraroLin.TeldeLin.Mobile.Client.Forms.Common;

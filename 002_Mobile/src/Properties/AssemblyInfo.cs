@@ -1,0 +1,6 @@
+using System.Reflection;
+
+[assembly: AssemblyTitle("TeldeLin.Mobile.Client")]
+[assembly: AssemblyProduct("CitySoft Online")]
+[assembly: AssemblyVersion(VersionConsts.VersionString)]
+[assembly: AssemblyFileVersion(VersionConsts.VersionString)]
