@@ -1,4 +1,5 @@
 using System;
+using System.Reflection;
 using System.Windows.Forms;
 using log4net;
 using BraroLin.TeldeLin.Mobile.Client.Communication;
@@ -42,7 +43,16 @@ namespace BraroLin.TeldeLin.Mobile.Client
             Application.ThreadException += (sender, e) => Utils.ShowUnhandledExceptionMessage(e.Exception);
             try
             {
-                Application.Run(new SplashForm());
+                var splashForm = new SplashForm();
+                // Заставка начинает загрузку по Activated; без оконного менеджера (Xvfb) окно не становится
+                // активным, и событие поднимается здесь
+                splashForm.Shown += (sender, e) =>
+                    {
+                        if (Form.ActiveForm != splashForm)
+                            typeof(Form).GetMethod("OnActivated", BindingFlags.Instance | BindingFlags.NonPublic)
+                                .Invoke(splashForm, new object[] { EventArgs.Empty });
+                    };
+                Application.Run(splashForm);
             }
             finally
             {
@@ -59,19 +69,20 @@ namespace BraroLin.TeldeLin.Mobile.Client
         }
 
         /// <summary>
-        /// Шаги загрузки: настройки, журнал, службы.
+        /// Шаги загрузки: журнал, сканер, настройки, контроль батареи.
         /// </summary>
         public static Initializer[] GetInitializers()
         {
             return new[]
                 {
-                    new Initializer("настройки", Settings.Read),
                     new Initializer("журнал", () =>
                         {
                             ServiceLocator.AddServiceAndStart("Logging", new LoggingService());
                             Log.InfoFormat("Запуск приложения, версия {0}", Utils.AppVersion);
                         }),
+                    // Папка настроек - во флэш-памяти терминала, которую определяет ридер, поэтому сканер - раньше настроек
                     new Initializer("сканер штрихкодов", () => ServiceLocator.AddServiceAndStart("BarcodeScanner", new ScannerService())),
+                    new Initializer("настройки", Settings.Read),
                     new Initializer("контроль батареи", () => ServiceLocator.AddServiceAndStart("LowBatteryAlert", new LowBatteryAlert()))
                 };
         }
