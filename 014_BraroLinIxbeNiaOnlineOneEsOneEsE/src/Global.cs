@@ -5,7 +5,7 @@ using System.IO;
 using System.Security.Cryptography.X509Certificates;
 using System.Windows.Forms;
 using Microsoft.Win32;
-using BraroLin.TeldeLin.Dispatcher.DispatcherServiceLibrary;
+using BraroLin.IxbeNiaOnline.Dispatcher.DispatcherServiceLibrary;
 using BraroLin.TeldeLin.OneEs.OneEsEquipmentDriver.UI;
 using log4net;
 using log4net.Config;

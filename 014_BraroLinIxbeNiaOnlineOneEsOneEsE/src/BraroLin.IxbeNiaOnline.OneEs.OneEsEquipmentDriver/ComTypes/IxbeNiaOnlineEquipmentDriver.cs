@@ -6,9 +6,11 @@ using System.Reflection;
 using System.IO;
 using System.ServiceModel;
 using System.Security.Cryptography.X509Certificates;
-using BraroLin.IxbeNiaOnline.OneEs.OneEsEquipmentDriver.Util;
-using BraroLin.IxbeNiaOnline.OneEs.OneEsEquipmentDriver.Exceptions;
-using BraroLin.IxbeNiaOnline.OneEs.OneEsEquipmentDriver.XmlEntites;
+using BraroLin.TeldeLin.OneEs.OneEsEquipmentDriver;
+using BraroLin.TeldeLin.OneEs.OneEsEquipmentDriver.Properties;
+using BraroLin.TeldeLin.OneEs.OneEsEquipmentDriver.Util;
+using BraroLin.TeldeLin.OneEs.OneEsEquipmentDriver.Exceptions;
+using BraroLin.TeldeLin.OneEs.OneEsEquipmentDriver.XmlEntites;
 using BraroLin.IxbeNiaOnline.Dispatcher.DispatcherServiceLibrary;
 using BraroLin.IxbeNiaOnline.Dispatcher.DispatcherServiceLibrary.Dtos;
 using log4net;
@@ -81,7 +83,7 @@ namespace BraroLin.IxbeNiaOnline.OneEs.OneEsEquipmentDriver.ComTypes {
         }
 
         public bool GetParameters(out string parameters) {
-            parameters = Properties.Resources.ParametersXml;
+            parameters = Resources.ParametersXml;
             return true;
         }
 
@@ -140,7 +142,7 @@ namespace BraroLin.IxbeNiaOnline.OneEs.OneEsEquipmentDriver.ComTypes {
         }
 
         public bool GetAdditionalActions(out string actions) {
-            actions = Properties.Resources.ActionsXml;
+            actions = Resources.ActionsXml;
             return true;
         }
 
