@@ -1,6 +1,6 @@
 using System;
 
-namespace BraroLin.TeldeLin.Dispatcher.QuareRix
+namespace BraroLin.IxbeNiaOnline.Dispatcher.QuareRix
 {
     internal static class Consts
     {

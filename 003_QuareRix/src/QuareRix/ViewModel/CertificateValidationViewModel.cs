@@ -3,6 +3,7 @@ using System.Windows;
 using System.Windows.Interop;
 using log4net;
 using BraroLin.IxbeNiaOnline.Dispatcher.QuareRix.Util;
+using BraroLin.TeldeLin.OneEs.OneEsEquipmentDriver.UI;
 
 namespace BraroLin.IxbeNiaOnline.Dispatcher.QuareRix.ViewModel
 {

@@ -4,6 +4,7 @@ using System.Linq;
 using System.Windows;
 using log4net;
 using BraroLin.IxbeNiaOnline.Dispatcher.QuareRix.Util;
+using BraroLin.TeldeLin.OneEs.OneEsEquipmentDriver.UI;
 using BraroLin.IxbeNiaOnline.Dispatcher.QuareRix.Wrappers;
 using BraroLin.IxbeNiaOnline.Dispatcher.DispatcherServiceLibrary;
 using BraroLin.IxbeNiaOnline.Dispatcher.DispatcherServiceLibrary.Dtos;

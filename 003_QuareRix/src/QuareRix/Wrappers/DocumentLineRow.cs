@@ -1,7 +1,7 @@
 using System;
-using BraroLin.TeldeLin.Dispatcher.DispatcherServiceLibrary.Dtos;
+using BraroLin.IxbeNiaOnline.Dispatcher.DispatcherServiceLibrary.Dtos;
 
-namespace BraroLin.TeldeLin.Dispatcher.QuareRix.Wrappers
+namespace BraroLin.IxbeNiaOnline.Dispatcher.QuareRix.Wrappers
 {
     internal class DocumentLineRow
     {

@@ -1,9 +1,9 @@
 using System;
 using System.Globalization;
-using BraroLin.TeldeLin.Common;
-using BraroLin.TeldeLin.Dispatcher.DispatcherServiceLibrary.Dtos;
+using BraroLin.IxbeNiaOnline.Common;
+using BraroLin.IxbeNiaOnline.Dispatcher.DispatcherServiceLibrary.Dtos;
 
-namespace BraroLin.TeldeLin.Dispatcher.QuareRix.Wrappers
+namespace BraroLin.IxbeNiaOnline.Dispatcher.QuareRix.Wrappers
 {
     public class DocumentRow
     {

@@ -5,6 +5,7 @@ using System.Windows;
 using System.Collections.ObjectModel;
 using log4net;
 using BraroLin.IxbeNiaOnline.Dispatcher.QuareRix.Util;
+using BraroLin.TeldeLin.OneEs.OneEsEquipmentDriver.UI;
 using BraroLin.IxbeNiaOnline.Dispatcher.QuareRix.Wrappers;
 using BraroLin.IxbeNiaOnline.Dispatcher.QuareRix.Windows;
 using BraroLin.IxbeNiaOnline.Dispatcher.DispatcherServiceLibrary.Dtos;
