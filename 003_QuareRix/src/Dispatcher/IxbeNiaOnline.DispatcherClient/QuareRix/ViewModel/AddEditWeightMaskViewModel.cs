@@ -328,7 +328,7 @@ namespace BraroLin.IxbeNiaOnline.Dispatcher.QuareRix.ViewModel
                     for( ; j < text.Length && text[j] == groupChar; j++ ) ;
                     string group = text.Substring(i, j - i);
                     groups.Add( group );
-                    i = j;
+                    i = j - 1;
                 }
             }
 
