@@ -1,5 +1,6 @@
 // Замена PresentationFramework для тестов под Mono: MessageBox пишет сообщение в поток ошибок,
-// как если бы пользователь прочёл его и нажал единственную кнопку OK.
+// как если бы пользователь прочёл его и нажал единственную кнопку OK; Window — только тип поля
+// ServiceConnection.Owner, чтобы класс загрузился (окна в тестах не создаются).
 using System.Reflection;
 
 [assembly: AssemblyVersion("4.0.0.0")]
@@ -31,5 +32,9 @@ namespace System.Windows
 			Console.Error.WriteLine(caption + ": " + messageBoxText);
 			return MessageBoxResult.OK;
 		}
+	}
+
+	public class Window
+	{
 	}
 }
