@@ -31,6 +31,7 @@ namespace AutoDownloaderWin.Tests
 			}
 			finally
 			{
+				File.WriteAllText(file, string.Empty);
 				TranslationTools.SetLanguageFile(file);
 				File.Delete(file);
 			}
