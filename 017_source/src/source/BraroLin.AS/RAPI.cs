@@ -24,7 +24,7 @@ namespace BraroLin.Common.ActiveSync
 		/// </summary>
 		public RAPI()
 		{
-			_session = RapiComFactory.CreateSession();
+			_session = new RAPISession() as IRAPISession;
 			_session.CeRapiInit();
 			_version = RAPISession.CeRapiGetVersion();
 			_error = BitConverter.GetBytes(_session.CeRapiGetError());

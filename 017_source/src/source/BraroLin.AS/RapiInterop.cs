@@ -32,29 +32,17 @@ namespace BraroLin.Common.ActiveSync.Interop
 	}
 
 	/// <summary>
-	/// Создание COM-объектов rapi2. Под Mono COM нет: если в appSettings задано имя типа .NET
-	/// ("RapiDesktopType", "RapiSessionType"), создается он.
+	/// Создание COM-объекта RAPIDesktop (rapi2). Под Mono COM нет: если в appSettings задано
+	/// имя типа .NET ("RapiDesktopType"), создается он.
 	/// </summary>
 	internal static class RapiComFactory
 	{
 		internal static IRAPIDesktop CreateDesktop()
 		{
-			object obj = CreateConfigured("RapiDesktopType");
-			return obj != null ? (IRAPIDesktop)obj : new RAPIDesktop();
-		}
-
-		internal static IRAPISession CreateSession()
-		{
-			object obj = CreateConfigured("RapiSessionType");
-			return obj != null ? (IRAPISession)obj : new RAPISession() as IRAPISession;
-		}
-
-		private static object CreateConfigured(string key)
-		{
-			string typeName = System.Configuration.ConfigurationManager.AppSettings[key];
+			string typeName = System.Configuration.ConfigurationManager.AppSettings["RapiDesktopType"];
 			if (string.IsNullOrEmpty(typeName))
-				return null;
-			return Activator.CreateInstance(Type.GetType(typeName, true));
+				return new RAPIDesktop();
+			return (IRAPIDesktop)Activator.CreateInstance(Type.GetType(typeName, true));
 		}
 	}
 
