@@ -5,6 +5,7 @@ using System.Windows;
 using log4net;
 using BraroLin.IxbeNiaOnline.Dispatcher.QuareRix.Properties;
 using BraroLin.IxbeNiaOnline.Dispatcher.QuareRix.Util;
+using BraroLin.TeldeLin.OneEs.OneEsEquipmentDriver.UI;
 using BraroLin.IxbeNiaOnline.Dispatcher.QuareRix.Wrappers;
 using BraroLin.IxbeNiaOnline.Dispatcher.DispatcherServiceLibrary.Dtos;
 using BraroLin.IxbeNiaOnline.Common;
@@ -327,7 +328,7 @@ namespace BraroLin.IxbeNiaOnline.Dispatcher.QuareRix.ViewModel
                     for( ; j < text.Length && text[j] == groupChar; j++ ) ;
                     string group = text.Substring(i, j - i);
                     groups.Add( group );
-                    i = j;
+                    i = j - 1;
                 }
             }
 
