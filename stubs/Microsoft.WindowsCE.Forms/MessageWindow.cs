@@ -43,8 +43,10 @@ namespace Microsoft.WindowsCE.Forms
             {
                 if (receiver == null)
                 {
+                    System.Windows.Forms.CreateParams cp = new System.Windows.Forms.CreateParams();
+                    cp.Caption = string.Empty;
                     receiver = new Receiver(this);
-                    receiver.CreateHandle(new System.Windows.Forms.CreateParams());
+                    receiver.CreateHandle(cp);
                 }
                 return receiver.Handle;
             }

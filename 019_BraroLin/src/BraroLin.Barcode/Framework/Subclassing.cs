@@ -29,8 +29,10 @@ namespace BraroLin.Barcode
     internal static void InitializeSubclass() {
       lock( mobjSync ) {
         if( mobjWindow == null ) {
+          CreateParams cp = new CreateParams();
+          cp.Caption = string.Empty;
           mobjWindow = new HookWindow();
-          mobjWindow.CreateHandle( new CreateParams() );
+          mobjWindow.CreateHandle( cp );
         }
         mintRefCount++;
       }
