@@ -69,12 +69,18 @@ namespace BraroLin.Barcode.SymbolMotorola
         {
             string oem = oemInfo.ToUpper().Replace(" ", string.Empty);
             if (oem.IndexOf("MC9190") >= 0) return TerminalModel.SymbolMC9190;
+            if (oem.IndexOf("MC9090") >= 0 || oem.IndexOf("MC9000") >= 0) return TerminalModel.SymbolMC9000;
+            if (oem.IndexOf("MC75") >= 0) return TerminalModel.SymbolMC75;
+            if (oem.IndexOf("MC70") >= 0) return TerminalModel.SymbolMC70_WM500;
+            if (oem.IndexOf("MC67") >= 0) return TerminalModel.SymbolMC67;
+            if (oem.IndexOf("MC65") >= 0) return TerminalModel.SymbolMC65;
+            if (oem.IndexOf("MC55") >= 0) return TerminalModel.SymbolMC55;
+            if (oem.IndexOf("MC3090") >= 0) return TerminalModel.SymbolMC3090;
+            if (oem.IndexOf("MC31") >= 0) return TerminalModel.SymbolMC3100_CE600;
+            if (oem.IndexOf("MC3000") >= 0) return TerminalModel.SymbolMC3000_500Prof;
             if (oem.IndexOf("MC2180") >= 0) return TerminalModel.SymbolMC2180;
             if (oem.IndexOf("MC2100") >= 0) return TerminalModel.SymbolMC2100;
-            if (oem.IndexOf("MC31") >= 0) return TerminalModel.SymbolMC3100_CE600;
-            if (oem.IndexOf("MC3000") >= 0 || oem.IndexOf("MC3090") >= 0) return TerminalModel.SymbolMC3000_500Prof;
             if (oem.IndexOf("MC1000") >= 0) return TerminalModel.SymbolMC1000_500;
-            if (oem.IndexOf("MC70") >= 0) return TerminalModel.SymbolMC70_WM500;
             if (oem.IndexOf("WT4090") >= 0 || oem.IndexOf("WT4000") >= 0) return TerminalModel.SymbolWT4090_500;
             return TerminalModel.Unknown;
         }
