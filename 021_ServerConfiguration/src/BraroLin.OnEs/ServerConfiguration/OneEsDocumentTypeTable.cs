@@ -1,7 +1,7 @@
 using System;
 using System.Collections.Generic;
 using System.Xml.Serialization;
-using BraroLin.TeldeLin.Common;
+using BraroLin.IxbeNiaOnline.Common;
 
 namespace BraroLin.TeldeLin.ServerConfiguration.ConfigurationList
 {

@@ -2,7 +2,7 @@ using System;
 using System.ComponentModel;
 using System.Linq;
 using System.Xml.Serialization;
-using BraroLin.TeldeLin.Common;
+using BraroLin.IxbeNiaOnline.Common;
 
 namespace BraroLin.TeldeLin.ServerConfiguration.ConfigurationList
 {
