@@ -5,12 +5,12 @@ namespace BraroLin.IxbeNiaOnline.Server.Model
 	using Printing;
 	using Providers;
 	using BraroLin.IxbeNiaOnline.Common;
-	using BraroLin.IxbeNiaOnline.Common.MobilePrinting.Templates;
+	using BraroLin.TeldeLin.Common.MobilePrinting.Templates;
 	using BraroLin.IxbeNiaOnline.Common.Tools;
 	using BraroLin.IxbeNiaOnline.Common.WebService;
 	using BraroLin.IxbeNiaOnline.Mobile.MobileServiceLibrary.Dtos;
 	using BraroLin.IxbeNiaOnline.Server.Model.Synchronization;
-    using BraroLin.IxbeNiaOnline.Server.OneEsInterop;
+    using BraroLin.TeldeLin.Server.OneEsInterop;
     using BraroLin.IxbeNiaOnline.Server.Utilities;
     using System;
 	using System.Collections.Generic;

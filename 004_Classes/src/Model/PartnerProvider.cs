@@ -1,7 +1,7 @@
 using System;
 using System.Collections.Generic;
 using BraroLin.IxbeNiaOnline.Server.Model.Entities;
-using BraroLin.IxbeNiaOnline.Server.OneEsInterop;
+using BraroLin.TeldeLin.Server.OneEsInterop;
 
 namespace BraroLin.IxbeNiaOnline.Server.Model.Providers
 {

@@ -3,7 +3,7 @@ using System.Text;
 using System.Collections.Generic;
 using BraroLin.TeldeLin.Common.MobilePrinting.Templates;
 
-namespace BraroLin.TeldeLin.Server
+namespace BraroLin.IxbeNiaOnline.Server
 {
   internal static class Consts
   {

@@ -5,7 +5,7 @@ using System.ServiceModel.Dispatcher;
 using log4net;
 using BraroLin.IxbeNiaOnline.Common.WebService;
 using BraroLin.IxbeNiaOnline.Server.Model.Exceptions;
-using BraroLin.IxbeNiaOnline.Server.OneEsInterop;
+using BraroLin.TeldeLin.Server.OneEsInterop;
 
 namespace BraroLin.IxbeNiaOnline.Server.WebService.ErrorHandling
 {

@@ -1,4 +1,4 @@
-namespace BraroLin.TeldeLin.Server
+namespace BraroLin.IxbeNiaOnline.Server
 {
   using System;
   using System.Diagnostics;
@@ -7,7 +7,7 @@ namespace BraroLin.TeldeLin.Server
   using System.Security.Principal;
   using log4net;
 
-  using BraroLin.TeldeLin.Server.WindowsService;
+  using BraroLin.IxbeNiaOnline.Server.WindowsService;
 
   internal static class Program
   {

@@ -5,27 +5,27 @@ using System.Linq;
 using System.Runtime.InteropServices;
 using System.ServiceModel;
 using log4net;
-using BraroLin.TeldeLin.Common;
-using BraroLin.TeldeLin.Common.Attributes;
+using BraroLin.IxbeNiaOnline.Common;
+using BraroLin.IxbeNiaOnline.Common.Attributes;
 using BraroLin.TeldeLin.Common.MobilePrinting.Templates;
-using BraroLin.TeldeLin.Common.Tools;
-using BraroLin.TeldeLin.Common.WebService;
+using BraroLin.IxbeNiaOnline.Common.Tools;
+using BraroLin.IxbeNiaOnline.Common.WebService;
 using BraroLin.Licensing;
-using BraroLin.TeldeLin.Mobile.MobileServiceLibrary;
-using BraroLin.TeldeLin.Mobile.MobileServiceLibrary.Dtos;
-using BraroLin.TeldeLin.Mobile.MobileServiceLibrary.Results;
-using BraroLin.TeldeLin.Server.Model;
-using BraroLin.TeldeLin.Server.Model.Entities;
-using BraroLin.TeldeLin.Server.Model.Exceptions;
-using BraroLin.TeldeLin.Server.Model.Synchronization;
+using BraroLin.IxbeNiaOnline.Mobile.MobileServiceLibrary;
+using BraroLin.IxbeNiaOnline.Mobile.MobileServiceLibrary.Dtos;
+using BraroLin.IxbeNiaOnline.Mobile.MobileServiceLibrary.Results;
+using BraroLin.IxbeNiaOnline.Server.Model;
+using BraroLin.IxbeNiaOnline.Server.Model.Entities;
+using BraroLin.IxbeNiaOnline.Server.Model.Exceptions;
+using BraroLin.IxbeNiaOnline.Server.Model.Synchronization;
 using BraroLin.TeldeLin.Server.OneEsInterop;
-using BraroLin.TeldeLin.Server.WebService.ErrorHandling;
-using BraroLin.TeldeLin.Server.WebService.Mobile.Watches;
-using Consts = BraroLin.TeldeLin.Server.Consts;
-using DescriptionAttribute = BraroLin.TeldeLin.Common.Attributes.DescriptionAttribute;
-using BraroLin.TeldeLin.Server.Utilities;
+using BraroLin.IxbeNiaOnline.Server.WebService.ErrorHandling;
+using BraroLin.IxbeNiaOnline.Server.WebService.Mobile.Watches;
+using Consts = BraroLin.IxbeNiaOnline.Server.Consts;
+using DescriptionAttribute = BraroLin.IxbeNiaOnline.Common.Attributes.DescriptionAttribute;
+using BraroLin.IxbeNiaOnline.Server.Utilities;
 
-namespace BraroLin.TeldeLin.Server.WebService.Mobile
+namespace BraroLin.IxbeNiaOnline.Server.WebService.Mobile
 {
     #region Mobile Service
 

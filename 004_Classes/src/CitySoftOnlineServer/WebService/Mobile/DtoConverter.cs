@@ -1,16 +1,16 @@
-namespace BraroLin.TeldeLin.Server.WebService.Mobile;
+namespace BraroLin.IxbeNiaOnline.Server.WebService.Mobile;
 
 using System;
 using System.Linq;
 using CitySoftOnlineServer.Controllers;
-using BraroLin.TeldeLin.Common;
-using BraroLin.TeldeLin.Common.Tools;
-using BraroLin.TeldeLin.Mobile.MobileServiceLibrary.Dtos;
-using BraroLin.TeldeLin.Mobile.MobileServiceLibrary.Results;
-using BraroLin.TeldeLin.Server.Model;
-using BraroLin.TeldeLin.Server.Model.Entities;
-using BraroLin.TeldeLin.Server.Utilities;
-using OnlineModel = BraroLin.TeldeLin.Server.Model.OnlineModel;
+using BraroLin.IxbeNiaOnline.Common;
+using BraroLin.IxbeNiaOnline.Common.Tools;
+using BraroLin.IxbeNiaOnline.Mobile.MobileServiceLibrary.Dtos;
+using BraroLin.IxbeNiaOnline.Mobile.MobileServiceLibrary.Results;
+using BraroLin.IxbeNiaOnline.Server.Model;
+using BraroLin.IxbeNiaOnline.Server.Model.Entities;
+using BraroLin.IxbeNiaOnline.Server.Utilities;
+using OnlineModel = BraroLin.IxbeNiaOnline.Server.Model.OnlineModel;
 
 internal static class DtoConverter
 {

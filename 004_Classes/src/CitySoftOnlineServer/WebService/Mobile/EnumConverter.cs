@@ -1,8 +1,8 @@
-namespace BraroLin.TeldeLin.Server.WebService.Mobile;
+namespace BraroLin.IxbeNiaOnline.Server.WebService.Mobile;
 
-using Common.Tools;
-using BraroLin.TeldeLin.Mobile.MobileServiceLibrary.Dtos;
-using BraroLin.TeldeLin.Server.Model.Entities;
+using BraroLin.IxbeNiaOnline.Common.Tools;
+using BraroLin.IxbeNiaOnline.Mobile.MobileServiceLibrary.Dtos;
+using BraroLin.IxbeNiaOnline.Server.Model.Entities;
 
 internal static class EnumConverter
 {

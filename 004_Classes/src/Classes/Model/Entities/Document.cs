@@ -3,7 +3,7 @@ using System.Collections.Generic;
 using System.ComponentModel.DataAnnotations.Schema;
 using System.Linq;
 using BraroLin.IxbeNiaOnline.Common;
-using BraroLin.IxbeNiaOnline.Server.OneEsInterop;
+using BraroLin.TeldeLin.Server.OneEsInterop;
 
 namespace BraroLin.IxbeNiaOnline.Server.Model.Entities
 {
@@ -38,6 +38,7 @@ namespace BraroLin.IxbeNiaOnline.Server.Model.Entities
         public DocumentLineCollection Lines
         {
             get { return _lines; }
+            private set { _lines = value; }
         }
 
         public List<DocumentBox> Boxes { get; set; }

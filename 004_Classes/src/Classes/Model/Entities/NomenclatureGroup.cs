@@ -1,5 +1,5 @@
 using System;
-using BraroLin.IxbeNiaOnline.Server.OneEsInterop;
+using BraroLin.TeldeLin.Server.OneEsInterop;
 
 namespace BraroLin.IxbeNiaOnline.Server.Model.Entities
 {
@@ -12,7 +12,7 @@ namespace BraroLin.IxbeNiaOnline.Server.Model.Entities
         {
             
         }
-        public NomenclatureGroup(OneEsInterop.NomenclatureGroup oneEsNomenclature) : base(oneEsNomenclature.Reference)
+        public NomenclatureGroup(BraroLin.TeldeLin.Server.OneEsInterop.NomenclatureGroup oneEsNomenclature) : base(oneEsNomenclature.Reference)
         {
             
         }
@@ -22,7 +22,7 @@ namespace BraroLin.IxbeNiaOnline.Server.Model.Entities
             return this.Name;
         }
 
-        public void CopyFrom(OneEsInterop.NomenclatureGroup oneEsGroup)
+        public void CopyFrom(BraroLin.TeldeLin.Server.OneEsInterop.NomenclatureGroup oneEsGroup)
         {
             this.Name = oneEsGroup.Name;
         }

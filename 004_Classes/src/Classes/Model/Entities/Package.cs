@@ -1,5 +1,5 @@
 using System;
-using BraroLin.IxbeNiaOnline.Server.OneEsInterop;
+using BraroLin.TeldeLin.Server.OneEsInterop;
 
 namespace BraroLin.IxbeNiaOnline.Server.Model.Entities
 {

@@ -12,6 +12,7 @@ namespace BraroLin.IxbeNiaOnline.Server.Model.Entities
 
         public String DeviceId { get; set; }
         public Guid? DocumentId { get; set; }
+        [ForeignKey("DocumentId")]
         public Document CurrentDocument { get; set; }
         public DateTime DateStarted { get; set; }
         public Boolean DemoMode { get; set; }

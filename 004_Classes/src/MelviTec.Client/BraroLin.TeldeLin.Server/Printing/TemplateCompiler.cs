@@ -11,7 +11,7 @@ using System.Xml.Linq;
 using BraroLin.TeldeLin.Common.MobilePrinting.Templates;
 using log4net;
 
-namespace BraroLin.TeldeLin.Server.Printing
+namespace BraroLin.IxbeNiaOnline.Server.Printing
 {
 	internal sealed class TemplateCompiler : IDisposable
 	{

@@ -6,7 +6,7 @@ using System.Threading;
 using BraroLin.TeldeLin.Common.MobilePrinting.Templates;
 using log4net;
 
-namespace BraroLin.TeldeLin.Server.Printing
+namespace BraroLin.IxbeNiaOnline.Server.Printing
 {
 	internal class TemplateRegistry : IDisposable
 	{

@@ -3,19 +3,19 @@ using System.Collections.Generic;
 using System.Linq;
 using System.ServiceModel;
 using System.ServiceModel.Channels;
-using BraroLin.TeldeLin.Dispatcher.DispatcherServiceLibrary;
-using BraroLin.TeldeLin.Common;
-using BraroLin.TeldeLin.Common.WebService;
-using BraroLin.TeldeLin.Dispatcher.DispatcherServiceLibrary.Dtos;
-using BraroLin.TeldeLin.Server.Model;
-using BraroLin.TeldeLin.Server.Model.Entities;
-using BraroLin.TeldeLin.Server.Model.Synchronization;
+using BraroLin.IxbeNiaOnline.Dispatcher.DispatcherServiceLibrary;
+using BraroLin.IxbeNiaOnline.Common;
+using BraroLin.IxbeNiaOnline.Common.WebService;
+using BraroLin.IxbeNiaOnline.Dispatcher.DispatcherServiceLibrary.Dtos;
+using BraroLin.IxbeNiaOnline.Server.Model;
+using BraroLin.IxbeNiaOnline.Server.Model.Entities;
+using BraroLin.IxbeNiaOnline.Server.Model.Synchronization;
 using BraroLin.TeldeLin.Server.OneEsInterop;
-using BraroLin.TeldeLin.Server.RecurrentOperations;
-using BraroLin.TeldeLin.Server.WebService.Authorization;
-using BraroLin.TeldeLin.Server.WebService.ErrorHandling;
+using BraroLin.IxbeNiaOnline.Server.RecurrentOperations;
+using BraroLin.IxbeNiaOnline.Server.WebService.Authorization;
+using BraroLin.IxbeNiaOnline.Server.WebService.ErrorHandling;
 
-namespace BraroLin.TeldeLin.Server.WebService.Dispatcher
+namespace BraroLin.IxbeNiaOnline.Server.WebService.Dispatcher
 {
     [ServiceBehavior(InstanceContextMode = InstanceContextMode.PerCall, ConcurrencyMode = ConcurrencyMode.Multiple)]
     [AuthorizationCheckBehavior]

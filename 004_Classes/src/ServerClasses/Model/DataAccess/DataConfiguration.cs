@@ -14,6 +14,7 @@ namespace BraroLin.IxbeNiaOnline.Server.Model.DataAccess
             SetProviderFactoryResolver(new SQLiteProviderResolver());
             SetProviderFactory("System.Data.SQLite", SQLiteFactory.Instance);
             SetProviderServices("System.Data.SQLite", (DbProviderServices) SQLiteProviderFactory.Instance.GetService(typeof (DbProviderServices)));
+            SetProviderServices("System.Data.SQLite.EF6", (DbProviderServices) SQLiteProviderFactory.Instance.GetService(typeof (DbProviderServices)));
             SetDefaultConnectionFactory(new SQLiteConnectionFactory());
         }
     }

@@ -1,7 +1,7 @@
 using System;
 using System.ComponentModel.DataAnnotations;
 using BraroLin.IxbeNiaOnline.Common.Tools;
-using BraroLin.IxbeNiaOnline.Server.OneEsInterop;
+using BraroLin.TeldeLin.Server.OneEsInterop;
 
 namespace BraroLin.IxbeNiaOnline.Server.Model.Entities
 {

@@ -1,10 +1,10 @@
 using System;
 using System.Collections.Generic;
 using System.Linq;
-using BraroLin.TeldeLin.Server.Model.Entities;
+using BraroLin.IxbeNiaOnline.Server.Model.Entities;
 using BraroLin.TeldeLin.Server.OneEsInterop;
 
-namespace BraroLin.TeldeLin.Server.Model.Providers
+namespace BraroLin.IxbeNiaOnline.Server.Model.Providers
 {
 	/// <summary>
 	/// Провайдер штрихкодов

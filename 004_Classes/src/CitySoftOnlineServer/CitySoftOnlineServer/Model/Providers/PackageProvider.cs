@@ -1,9 +1,9 @@
 using System;
 using System.Collections.Generic;
-using BraroLin.TeldeLin.Server.Model.Entities;
+using BraroLin.IxbeNiaOnline.Server.Model.Entities;
 using BraroLin.TeldeLin.Server.OneEsInterop;
 
-namespace BraroLin.TeldeLin.Server.Model.Providers
+namespace BraroLin.IxbeNiaOnline.Server.Model.Providers
 {
 	/// <summary>
 	/// Провайдер упаковок

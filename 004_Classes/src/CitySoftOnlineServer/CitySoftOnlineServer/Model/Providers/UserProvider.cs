@@ -1,12 +1,12 @@
 using System;
 using System.Collections.Generic;
 using System.Linq;
-using BraroLin.TeldeLin.Server.Model.DataAccess;
-using BraroLin.TeldeLin.Server.Model.Entities;
-using BraroLin.TeldeLin.Server.Model.Synchronization;
+using BraroLin.IxbeNiaOnline.Server.Model.DataAccess;
+using BraroLin.IxbeNiaOnline.Server.Model.Entities;
+using BraroLin.IxbeNiaOnline.Server.Model.Synchronization;
 using BraroLin.TeldeLin.Server.OneEsInterop;
 
-namespace BraroLin.TeldeLin.Server.Model.Providers
+namespace BraroLin.IxbeNiaOnline.Server.Model.Providers
 {
 	/// <summary>
 	/// Провайдер пользователей

@@ -2,13 +2,13 @@ using System;
 using System.Collections.Generic;
 using System.Linq;
 using log4net;
-using BraroLin.TeldeLin.Common;
-using BraroLin.TeldeLin.Server.Model.DataAccess;
-using BraroLin.TeldeLin.Server.Model.Entities;
-using BraroLin.TeldeLin.Server.Model.Synchronization;
+using BraroLin.IxbeNiaOnline.Common;
+using BraroLin.IxbeNiaOnline.Server.Model.DataAccess;
+using BraroLin.IxbeNiaOnline.Server.Model.Entities;
+using BraroLin.IxbeNiaOnline.Server.Model.Synchronization;
 using BraroLin.TeldeLin.Server.OneEsInterop;
 
-namespace BraroLin.TeldeLin.Server.Model.Providers
+namespace BraroLin.IxbeNiaOnline.Server.Model.Providers
 {
 	class WeightMaskProvider
 	{

@@ -1,4 +1,4 @@
-namespace BraroLin.TeldeLin.Server.Properties {
+namespace BraroLin.IxbeNiaOnline.Server.Properties {
     using System;
     
     

@@ -1,14 +1,14 @@
 using log4net;
-using BraroLin.TeldeLin.Server.Model;
-using BraroLin.TeldeLin.Server.Model.DataAccess;
-using BraroLin.TeldeLin.Server.Model.Entities;
-using BraroLin.TeldeLin.Server.Model.Synchronization;
+using BraroLin.IxbeNiaOnline.Server.Model;
+using BraroLin.IxbeNiaOnline.Server.Model.DataAccess;
+using BraroLin.IxbeNiaOnline.Server.Model.Entities;
+using BraroLin.IxbeNiaOnline.Server.Model.Synchronization;
 using BraroLin.TeldeLin.Server.OneEsInterop;
 using BraroLin.TeldeLin.Server.OneEsInterop.Factory;
-using BraroLin.TeldeLin.Server.RecurrentOperations;
-using BraroLin.TeldeLin.Server.WebService.Discovery;
-using BraroLin.TeldeLin.Server.WebService.Dispatcher;
-using BraroLin.TeldeLin.Server.WebService.Mobile;
+using BraroLin.IxbeNiaOnline.Server.RecurrentOperations;
+using BraroLin.IxbeNiaOnline.Server.WebService.Discovery;
+using BraroLin.IxbeNiaOnline.Server.WebService.Dispatcher;
+using BraroLin.IxbeNiaOnline.Server.WebService.Mobile;
 using System;
 using System.Configuration;
 using System.Data;
@@ -20,7 +20,7 @@ using System.ServiceModel.Description;
 using System.ServiceProcess;
 using System.Text;
 
-namespace BraroLin.TeldeLin.Server.WindowsService
+namespace BraroLin.IxbeNiaOnline.Server.WindowsService
 {
     internal partial class CitySoftOnlineWindowsService : ServiceBase
     {

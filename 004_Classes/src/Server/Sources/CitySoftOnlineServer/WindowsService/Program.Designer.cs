@@ -1,6 +1,6 @@
 using System.ServiceProcess;
 
-namespace BraroLin.TeldeLin.Server.WindowsService
+namespace BraroLin.IxbeNiaOnline.Server.WindowsService
 {
     partial class CitySoftOnlineWindowsService
     {
