@@ -12,6 +12,8 @@ namespace BraroLin.IxbeNiaOnline.Server.Model
 	using BraroLin.IxbeNiaOnline.Server.Model.Synchronization;
     using BraroLin.TeldeLin.Server.OneEsInterop;
     using BraroLin.IxbeNiaOnline.Server.Utilities;
+    using NomenclatureGroup = BraroLin.IxbeNiaOnline.Server.Model.Entities.NomenclatureGroup;
+    using Consts = BraroLin.IxbeNiaOnline.Server.Consts;
     using System;
 	using System.Collections.Generic;
     using System.Data.Entity;

@@ -70,7 +70,7 @@ namespace BraroLin.IxbeNiaOnline.Server
         { "inch", MeasureUnit.Inch },
         { "in", MeasureUnit.Inch },
       };
-      internal static readonly Dictionary<PrinterType, PrinterLanguage> DefaultPrinterLanguages = new Dictionary<PrinterType, PrinterLanguage> { { PrinterType.LaserPrinter, PrinterLanguage.Pdf }, {PrinterType.ThermalPrinter, PrinterLanguage.Zpl}, };
+      internal static readonly Dictionary<PrinterType, PrinterLanguage> DefaultPrinterLanguages = new Dictionary<PrinterType, PrinterLanguage> { { PrinterType.Zebra, PrinterLanguage.Zpl }, { PrinterType.Tsc, PrinterLanguage.Tspl }, };
     }
 
 

@@ -22,7 +22,7 @@ namespace BraroLin.IxbeNiaOnline.Server.Model.Entities
             get { return DocumentType.Acceptance; }
         }
 
-        public DateTime Date { get; set; }
+        public DateTime? Date { get; set; }
         public String Number { get; set; }
         public Company Company { get; set; }
         public Partner Partner { get; set; }

@@ -22,6 +22,7 @@ using BraroLin.TeldeLin.Server.OneEsInterop;
 using BraroLin.IxbeNiaOnline.Server.WebService.ErrorHandling;
 using BraroLin.IxbeNiaOnline.Server.WebService.Mobile.Watches;
 using Consts = BraroLin.IxbeNiaOnline.Server.Consts;
+using NomenclatureGroup = BraroLin.IxbeNiaOnline.Server.Model.Entities.NomenclatureGroup;
 using DescriptionAttribute = BraroLin.IxbeNiaOnline.Common.Attributes.DescriptionAttribute;
 using BraroLin.IxbeNiaOnline.Server.Utilities;
 
@@ -34,7 +35,7 @@ namespace BraroLin.IxbeNiaOnline.Server.WebService.Mobile
     /// </summary>
     [ServiceBehavior(InstanceContextMode = InstanceContextMode.Single, ConcurrencyMode = ConcurrencyMode.Multiple)]
     [UnhandledErrorFaultInfo(FaultCode = "ServerError", FaultReason = "Серверная ошибка.")]
-    internal class CitySoftOnlineService : ICitySoftOnlineService, IDisposable
+    internal class CitySoftOnlineService : IIxbeNiaOnlineService, IDisposable
     {
         private readonly OnlineModel _model;
         private readonly ILog _log;

@@ -2,7 +2,7 @@ namespace BraroLin.IxbeNiaOnline.Server.WebService.Mobile;
 
 using System;
 using System.Linq;
-using CitySoftOnlineServer.Controllers;
+using BraroLin.IxbeNiaOnline.Server.Model.Exceptions;
 using BraroLin.IxbeNiaOnline.Common;
 using BraroLin.IxbeNiaOnline.Common.Tools;
 using BraroLin.IxbeNiaOnline.Mobile.MobileServiceLibrary.Dtos;
@@ -286,7 +286,7 @@ internal static class DtoConverter
         }
     }
 
-    public static PrintingTemplateDto ToDto(this Common.MobilePrinting.Templates.TemplateDescriptionBase template)
+    public static PrintingTemplateDto ToDto(this BraroLin.TeldeLin.Common.MobilePrinting.Templates.TemplateDescriptionBase template)
     {
         return new PrintingTemplateDto
         {

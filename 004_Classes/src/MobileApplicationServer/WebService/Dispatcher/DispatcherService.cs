@@ -358,7 +358,7 @@ namespace BraroLin.IxbeNiaOnline.Server.WebService.Dispatcher
                 {
                     Id = weightMaskDto.Id,
                     Name = weightMaskDto.Name,
-                    Type = weightMaskDto.Type,
+                    Type = (WeightMaskType)weightMaskDto.Type,
                     MaskText = weightMaskDto.MaskText
                 };
                 _model.AddWeightMask(writer, weightMask);
@@ -374,7 +374,7 @@ namespace BraroLin.IxbeNiaOnline.Server.WebService.Dispatcher
                 {
                     Id = weightMaskDto.Id,
                     Name = weightMaskDto.Name,
-                    Type = weightMaskDto.Type,
+                    Type = (WeightMaskType)weightMaskDto.Type,
                     MaskText = weightMaskDto.MaskText
                 };
                 _model.UpdateWeightMask(writer, weightMask);

@@ -2,7 +2,7 @@ using System.Net.Security;
 using System.Runtime.Remoting.Messaging;
 using System.ServiceModel;
 using System.ServiceModel.Dispatcher;
-using BraroLin.IxbeNiaOnline.Server.RemoteContracts;
+using BraroLin.IxbeNiaOnline.Dispatcher.DispatcherServiceLibrary;
 
 namespace BraroLin.IxbeNiaOnline.Server.WebService.Authorization
 {
