@@ -1,4 +1,7 @@
 using System.IO;
+using System.Net;
+using System.Net.Sockets;
+using System.Text;
 using System.ServiceModel;
 using BraroLin.IxbeNiaOnline.Mobile.MobileServiceLibrary;
 using Xunit;
@@ -31,6 +34,23 @@ namespace CitySoftOnlineServer.Tests
             {
                 ((ICommunicationObject)service).Abort();
                 factory.Close();
+            }
+        }
+
+        [Fact]
+        public void DiscoveryAnswersTheAskingAddressWithHostAndDatabaseType()
+        {
+            using (var udp = new UdpClient(new IPEndPoint(IPAddress.Loopback, 0)))
+            {
+                udp.Client.ReceiveTimeout = 5000;
+                var request = Encoding.UTF8.GetBytes("CitySoftOnline.Discover");
+                udp.Send(request, request.Length, new IPEndPoint(IPAddress.Loopback, 8765));
+
+                var from = new IPEndPoint(IPAddress.Any, 0);
+                var reply = Encoding.UTF8.GetString(udp.Receive(ref from)).Split('\n');
+
+                Assert.Equal(8765, from.Port);
+                Assert.Equal(new[] { "CitySoftOnline.Server", "HostName=" + Dns.GetHostName(), "DataBaseType=Заменитель 1С (файл данных XML)" }, reply);
             }
         }
     }

@@ -155,6 +155,7 @@ namespace BraroLin.IxbeNiaOnline.Server.Model.DataAccess
                         createSchemaCmd.ExecuteNonQuery();
                         transaction.Commit();
                     }
+                    Program.GetLogger(typeof(DataContextBase)).InfoFormat("Создана новая база данных {0}", filename);
                 }
             }
             catch
