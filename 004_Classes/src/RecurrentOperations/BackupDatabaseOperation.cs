@@ -2,7 +2,6 @@ using System;
 using System.Data.Entity;
 using System.Data.SQLite;
 using System.IO;
-using System.Transactions;
 using BraroLin.IxbeNiaOnline.Server.Model;
 using BraroLin.IxbeNiaOnline.Server.Model.DataAccess;
 using BraroLin.IxbeNiaOnline.Server.Model.Synchronization;
@@ -74,12 +73,8 @@ namespace BraroLin.IxbeNiaOnline.Server.RecurrentOperations
             var path = Path.Combine(folder, string.Format("{0}_{1:yyyyMMdd_HHmmss}.db",
                 Path.GetFileNameWithoutExtension(_settings.LocalDatabasePath), DateTime.Now));
 
-            // VACUUM INTO пишет согласованную копию базы через уже открытое соединение; вне окружающей транзакции
-            // (под Mono после закрытия хостов WCF в потоке остаётся завершённая TransactionScope)
-            using (new TransactionScope(TransactionScopeOption.Suppress))
-            {
-                _db.Database.ExecuteSqlCommand(TransactionalBehavior.DoNotEnsureTransaction, "vacuum into @path", new SQLiteParameter("@path", path));
-            }
+            // VACUUM INTO пишет согласованную копию базы через уже открытое соединение
+            _db.Database.ExecuteSqlCommand(TransactionalBehavior.DoNotEnsureTransaction, "vacuum into @path", new SQLiteParameter("@path", path));
             _log.InfoFormat("Создана резервная копия базы данных {0}", path);
             return path;
         }

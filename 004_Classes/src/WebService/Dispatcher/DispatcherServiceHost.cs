@@ -31,6 +31,15 @@ namespace BraroLin.IxbeNiaOnline.Server.WebService.Dispatcher
         public SynchronizeDataOperation SynchronizeDataOperation { get; private set; }
 
         /// <summary>
+        /// Mono: ServiceHost.Open оставляет в потоке окружающую транзакцию, с которой в этом потоке не работает база данных.
+        /// </summary>
+        protected override void OnOpened()
+        {
+            base.OnOpened();
+            System.Transactions.Transaction.Current = null;
+        }
+
+        /// <summary>
         /// HttpListener в Mono берёт сертификат https не из хранилища, а из файлов &lt;порт&gt;.cer и &lt;порт&gt;.pvk
         /// в ApplicationData/.mono/httplistener: записывает туда сертификат сервера.
         /// </summary>

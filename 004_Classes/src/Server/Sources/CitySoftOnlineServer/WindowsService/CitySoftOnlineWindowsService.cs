@@ -84,6 +84,7 @@ namespace BraroLin.IxbeNiaOnline.Server.WindowsService
             _mobileServiceInstance = new CitySoftOnlineService(_model, _settings);
             _mobileServiceHost = new ServiceHost(_mobileServiceInstance);
             _mobileServiceHost.Open();
+            System.Transactions.Transaction.Current = null; // Mono: ServiceHost.Open оставляет в потоке окружающую транзакцию
 
             _log.Debug("Веб-сервис терминалов запущен. Список адресов:");
             foreach (ServiceEndpoint item in _mobileServiceHost.Description.Endpoints)
