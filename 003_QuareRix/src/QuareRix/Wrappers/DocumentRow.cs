@@ -3,7 +3,7 @@ using System.Globalization;
 using BraroLin.IxbeNiaOnline.Common;
 using BraroLin.IxbeNiaOnline.Dispatcher.DispatcherServiceLibrary.Dtos;
 
-namespace BraroLin.TeldeLin.Dispatcher.QuareRix.Wrappers
+namespace BraroLin.IxbeNiaOnline.Dispatcher.QuareRix.Wrappers
 {
     public class DocumentRow
     {

@@ -2,7 +2,7 @@ using System;
 using BraroLin.IxbeNiaOnline.Common;
 using BraroLin.IxbeNiaOnline.Dispatcher.DispatcherServiceLibrary.Dtos;
 
-namespace BraroLin.TeldeLin.Dispatcher.QuareRix.Wrappers
+namespace BraroLin.IxbeNiaOnline.Dispatcher.QuareRix.Wrappers
 {
     public class WeightMaskRow
     {
