@@ -3,7 +3,7 @@ using System.Text;
 using System.Collections.Generic;
 using BraroLin.TeldeLin.Common.MobilePrinting.Templates;
 
-namespace BraroLin.TeldeLin.Server
+namespace BraroLin.IxbeNiaOnline.Server
 {
   internal static class Consts
   {
@@ -70,7 +70,7 @@ namespace BraroLin.TeldeLin.Server
         { "inch", MeasureUnit.Inch },
         { "in", MeasureUnit.Inch },
       };
-      internal static readonly Dictionary<PrinterType, PrinterLanguage> DefaultPrinterLanguages = new Dictionary<PrinterType, PrinterLanguage> { { PrinterType.LaserPrinter, PrinterLanguage.Pdf }, {PrinterType.ThermalPrinter, PrinterLanguage.Zpl}, };
+      internal static readonly Dictionary<PrinterType, PrinterLanguage> DefaultPrinterLanguages = new Dictionary<PrinterType, PrinterLanguage> { { PrinterType.Zebra, PrinterLanguage.Zpl }, { PrinterType.Tsc, PrinterLanguage.Tspl }, };
     }
 
 

@@ -7,15 +7,15 @@ using BraroLin.IxbeNiaOnline.Dispatcher.DispatcherServiceLibrary;
 using BraroLin.IxbeNiaOnline.Common;
 using BraroLin.IxbeNiaOnline.Common.WebService;
 using BraroLin.IxbeNiaOnline.Dispatcher.DispatcherServiceLibrary.Dtos;
-using BraroLin.TeldeLin.Server.Model;
-using BraroLin.TeldeLin.Server.Model.Entities;
-using BraroLin.TeldeLin.Server.Model.Synchronization;
+using BraroLin.IxbeNiaOnline.Server.Model;
+using BraroLin.IxbeNiaOnline.Server.Model.Entities;
+using BraroLin.IxbeNiaOnline.Server.Model.Synchronization;
 using BraroLin.TeldeLin.Server.OneEsInterop;
-using BraroLin.TeldeLin.Server.RecurrentOperations;
-using BraroLin.TeldeLin.Server.WebService.Authorization;
-using BraroLin.TeldeLin.Server.WebService.ErrorHandling;
+using BraroLin.IxbeNiaOnline.Server.RecurrentOperations;
+using BraroLin.IxbeNiaOnline.Server.WebService.Authorization;
+using BraroLin.IxbeNiaOnline.Server.WebService.ErrorHandling;
 
-namespace BraroLin.TeldeLin.Server.WebService.Dispatcher
+namespace BraroLin.IxbeNiaOnline.Server.WebService.Dispatcher
 {
     [ServiceBehavior(InstanceContextMode = InstanceContextMode.PerCall, ConcurrencyMode = ConcurrencyMode.Multiple)]
     [AuthorizationCheckBehavior]
@@ -358,7 +358,7 @@ namespace BraroLin.TeldeLin.Server.WebService.Dispatcher
                 {
                     Id = weightMaskDto.Id,
                     Name = weightMaskDto.Name,
-                    Type = weightMaskDto.Type,
+                    Type = (WeightMaskType)weightMaskDto.Type,
                     MaskText = weightMaskDto.MaskText
                 };
                 _model.AddWeightMask(writer, weightMask);
@@ -374,7 +374,7 @@ namespace BraroLin.TeldeLin.Server.WebService.Dispatcher
                 {
                     Id = weightMaskDto.Id,
                     Name = weightMaskDto.Name,
-                    Type = weightMaskDto.Type,
+                    Type = (WeightMaskType)weightMaskDto.Type,
                     MaskText = weightMaskDto.MaskText
                 };
                 _model.UpdateWeightMask(writer, weightMask);
