@@ -3,12 +3,13 @@ namespace BraroLin.Barcode.SymbolMotorola.Adapter
 	using log4net;
 	using BraroLin.Common.ActiveSync;
 
-	using Symbol.Barcode;
-	using Symbol.Display;
-	using Symbol.Exceptions;
-	using Symbol.Notification;
-	using Symbol.ResourceCoordination;
-	using Symbol.StandardForms;
+	using Symbol = global::Symbol;
+	using global::Symbol.Barcode;
+	using global::Symbol.Display;
+	using global::Symbol.Exceptions;
+	using global::Symbol.Notification;
+	using global::Symbol.ResourceCoordination;
+	using global::Symbol.StandardForms;
 
 	using System;
 	using System.IO;
