@@ -4,3 +4,4 @@ using System.Reflection;
 [assembly: AssemblyProduct("CitySoft Online")]
 [assembly: AssemblyVersion(VersionConsts.VersionString)]
 [assembly: AssemblyFileVersion(VersionConsts.VersionString)]
+[assembly: System.Runtime.CompilerServices.InternalsVisibleTo("TeldeLin.Mobile.Client.Tests")]

@@ -5,6 +5,7 @@ using System.Threading;
 using System.Windows.Forms;
 using log4net;
 using BraroLin.Barcode;
+using BraroLin.Common.ActiveSync;
 using BraroLin.Common;
 using BraroLin.TeldeLin.Mobile.Client.Utilities;
 using BraroLin.Terminal.Hardware;

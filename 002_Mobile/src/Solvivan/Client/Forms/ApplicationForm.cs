@@ -5,6 +5,7 @@ using System.Drawing;
 using System.Linq;
 using System.Windows.Forms;
 using BraroLin.Barcode;
+using BraroLin.Common.ActiveSync;
 using BraroLin.TeldeLin.Mobile.Client.Forms.BusinessControls;
 using BraroLin.TeldeLin.Mobile.Client.Layouts;
 using BraroLin.TeldeLin.Mobile.Client.Services;

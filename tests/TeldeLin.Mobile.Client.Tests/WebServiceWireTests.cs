@@ -1,0 +1,91 @@
+using System;
+using System.Linq;
+using System.Net;
+using System.Net.Sockets;
+using System.ServiceModel;
+using System.Threading;
+using BraroLin.IxbeNiaOnline.Common.WebService;
+using BraroLin.IxbeNiaOnline.Mobile.MobileServiceLibrary;
+using BraroLin.TeldeLin.Mobile.Client.Communication;
+using BraroLin.TeldeLin.Mobile.Client.WebService;
+using TeldeLin.Mobile.Client.Tests.Server;
+using Xunit;
+
+namespace TeldeLin.Mobile.Client.Tests
+{
+    /// <summary>
+    /// Прокси терминала (Reference.cs) против контракта сервера (MobileServiceLibrary) на basicHttp.
+    /// </summary>
+    public class WebServiceWireTests : IDisposable
+    {
+        private readonly FakeMobileService _service = new FakeMobileService();
+        private readonly ServiceHost _host;
+        private readonly string _url;
+
+        public WebServiceWireTests()
+        {
+            var listener = new TcpListener(IPAddress.Loopback, 0);
+            listener.Start();
+            int port = ((IPEndPoint)listener.LocalEndpoint).Port;
+            listener.Stop();
+            _url = string.Format("http://127.0.0.1:{0}/CitySoftOnline/", port);
+            _host = new ServiceHost(_service, new Uri(_url));
+            _host.AddServiceEndpoint(typeof(IIxbeNiaOnlineService), new BasicHttpBinding(), "")
+                 .Behaviors.Add(new WindowsLikeFaults());
+            _host.Open();
+        }
+
+        public void Dispose()
+        {
+            _host.Close();
+        }
+
+        [Fact]
+        public void CallsReachTheServerContractAndResultsComeBack()
+        {
+            using (var access = new ServerAccess("проверки", _url))
+            {
+                var users = access.Service.GetUsers();
+                Assert.Equal("ivanov", users.Single().Login);
+                Assert.True(users[0].CanAppendBarcode);
+
+                var nomenclatureId = Guid.NewGuid().ToString();
+                var line = access.Service.GetLine(FakeMobileService.Session.ToString(),
+                                                  new NomenclatureDto { Id = nomenclatureId, Name = "Молоко" }, null,
+                                                  new PackageDto { Id = Guid.NewGuid().ToString(), Name = "шт" }).Line;
+                Assert.Equal(nomenclatureId, _service.LastNomenclature.Id.ToString());
+                Assert.Equal("Молоко", _service.LastNomenclature.Name);
+                Assert.Equal(FakeMobileService.LineId.ToString(), line.Id);
+                Assert.Equal(2.5m, line.FactQty);
+                Assert.Equal(4m, line.GivenQty);
+                Assert.Equal("шт", line.Package.Name);
+
+                DocumentState state;
+                bool stateSpecified;
+                access.Service.GetDocumentState(FakeMobileService.Session.ToString(), out state, out stateSpecified);
+                Assert.True(stateSpecified);
+                Assert.Equal(DocumentState.OverdeliveryLines, state);
+
+                var done = new ManualResetEvent(false);
+                WatchableObject changed = null;
+                access.Service.BeginGetObjectChange(FakeMobileService.Session.ToString(), new DiscrepancyLines { Id = Guid.NewGuid().ToString() },
+                                                    25, true, ar => { changed = access.Service.EndGetObjectChange(ar); done.Set(); }, null);
+                Assert.True(done.WaitOne(TimeSpan.FromSeconds(30)));
+                var discrepancies = Assert.IsType<DiscrepancyLines>(changed);
+                Assert.Equal(7, discrepancies.TotalDiscrepancyLineCount);
+                Assert.Equal(1m, discrepancies.Lines.Single().FactQty);
+            }
+        }
+
+        [Fact]
+        public void InvalidSessionFaultIsRecognised()
+        {
+            using (var access = new ServerAccess("проверки", _url))
+            {
+                var exception = Record.Exception(() => access.Service.GetLine(Guid.NewGuid().ToString(), new NomenclatureDto { Id = Guid.NewGuid().ToString() }, null, null));
+                Assert.NotNull(exception);
+                Assert.True(FaultCodes.IsInvalidSession(exception));
+            }
+        }
+    }
+}
