@@ -52,6 +52,10 @@ namespace TeldeLin.Mobile.Client.Tests
                 Assert.Equal(3, grid.SelectedRowIndex);
                 Assert.Same(items[0], grid.SelectedItem);
                 Assert.Equal(new[] { 2, 1, 0, 1, 2, 3 }, changes);
+
+                grid.DataSource = Enumerable.Range(0, 40).Select(i => new Item { Name = "N" + i }).ToList();
+                grid.Scroll(5);
+                Assert.Equal(3, grid.SelectedRowIndex);
             }
         }
 

@@ -7,6 +7,7 @@ using System.Reflection;
 using System.Windows.Forms;
 using BraroLin.Common.Translation;
 using BraroLin.IxbeNiaOnline.Common.WebService;
+using BraroLin.Terminal.Hardware.Bluetooth;
 
 namespace BraroLin.TeldeLin.Mobile.Client.Utilities
 {
@@ -119,7 +120,7 @@ namespace BraroLin.TeldeLin.Mobile.Client.Utilities
         }
 
         /// <summary>
-        /// Отправляет данные на Bluetooth-принтер (RFCOMM, последовательный порт) по адресу вида 0012F3A1B2C3.
+        /// Отправляет данные на Bluetooth-принтер (RFCOMM, последовательный порт) по адресу вида 0012F3A1B2C3 или 00:12:F3:A1:B2:C3.
         /// </summary>
         public static void SendBluetoothData(byte[] data, string address)
         {
@@ -136,12 +137,12 @@ namespace BraroLin.TeldeLin.Mobile.Client.Utilities
         /// </summary>
         private sealed class BluetoothEndPoint : EndPoint
         {
-            private readonly ulong _address;
+            private readonly long _address;
             private readonly Guid _service;
 
             public BluetoothEndPoint(string address, Guid service)
             {
-                _address = ulong.Parse(address.Replace(":", string.Empty), NumberStyles.HexNumber);
+                _address = BluetoothAddress.Parse(address).ToInt64();
                 _service = service;
             }
 
