@@ -6,6 +6,7 @@ using System.Security.Cryptography.X509Certificates;
 using System.Text.RegularExpressions;
 using BraroLin.IxbeNiaOnline.Server;
 using BraroLin.IxbeNiaOnline.Server.WindowsService;
+using Xunit;
 
 namespace CitySoftOnlineServer.Tests
 {
@@ -28,6 +29,8 @@ namespace CitySoftOnlineServer.Tests
             {
                 Directory.Delete(dataDir, true);
             }
+            // Заменитель 1С пишет документы в свой файл данных: каждый запуск — с чистой базой
+            File.Copy(Path.Combine(baseDir, "../../../../stubs/OneEs/Base/OneEsData.xml"), Path.Combine(baseDir, "Base", "OneEsData.xml"), true);
 
             _certificateDir = Path.Combine(Path.GetTempPath(), "citysoft-cert-" + Guid.NewGuid().ToString("N"));
             Directory.CreateDirectory(_certificateDir);
@@ -82,5 +85,13 @@ namespace CitySoftOnlineServer.Tests
                 }
             }
         }
+    }
+
+    /// <summary>
+    /// Все тесты через запущенный сервер — одна коллекция: один сервер на порту из App.config
+    /// </summary>
+    [CollectionDefinition("Server")]
+    public class ServerCollection : ICollectionFixture<ServerFixture>
+    {
     }
 }

@@ -1,4 +1,5 @@
 using System;
+using System.Linq;
 using System.ServiceModel.Channels;
 using System.ServiceModel.Description;
 using System.ServiceModel.Dispatcher;
@@ -24,6 +25,11 @@ namespace BraroLin.IxbeNiaOnline.Server.WebService.ErrorHandling
         {
             var operation = new ErrorHandlingOperationInfo(operationDescription);
             dispatchOperation.Invoker = new ErrorHandlingInvoker(operation, dispatchOperation.Invoker);
+            var errorHandlers = dispatchOperation.Parent.ChannelDispatcher.ErrorHandlers;
+            if (!errorHandlers.OfType<FaultErrorHandler>().Any())
+            {
+                errorHandlers.Add(new FaultErrorHandler());
+            }
         }
 
         public void Validate(OperationDescription operationDescription)

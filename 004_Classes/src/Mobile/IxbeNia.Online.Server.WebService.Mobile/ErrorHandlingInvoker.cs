@@ -60,12 +60,18 @@ namespace BraroLin.IxbeNiaOnline.Server.WebService.ErrorHandling
             }
             catch (Exception exc)
             {
+                // Mono отдаёт исключение метода сервиса обёрнутым в TargetInvocationException
+                if (exc is System.Reflection.TargetInvocationException && exc.InnerException != null)
+                {
+                    exc = exc.InnerException;
+                }
+
                 _log.Error("Ошибка при вызове " + _operation.Name, exc);
                 _log.Debug("<<< " + _operation.Name + "()");
 
                 if (exc is FaultException)
                 {
-                    throw;
+                    throw exc;
                 }
 
                 if (exc is BusinessLogicException)

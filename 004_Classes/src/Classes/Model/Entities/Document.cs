@@ -159,6 +159,21 @@ namespace BraroLin.IxbeNiaOnline.Server.Model.Entities
                         return true;
                     case DocumentType.CirculationOutcome:
                         return true;
+                    case DocumentType.Generic:
+                        return true;
+                    case DocumentType.Virtual:
+                        return true;
+                    // ЕГАИС: приёмка и отгрузка алкоголя — только по плану (марки сверяются с планом документа)
+                    case DocumentType.AlcoholAcceptance:
+                        return false;
+                    case DocumentType.AlcoholRealization:
+                        return false;
+                    case DocumentType.AlcoholWriteOff:
+                        return true;
+                    case DocumentType.AlcoholInventory:
+                        return true;
+                    case DocumentType.AlcoholRegistration:
+                        return true;
                     default:
                         throw new Exception("Свойство AllowOverdelivery не определено для типа документа " + this.DocumentType);
                 }
