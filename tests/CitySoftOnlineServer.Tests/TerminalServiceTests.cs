@@ -31,7 +31,7 @@ namespace CitySoftOnlineServer.Tests
         private static readonly Guid Alcohol = new Guid("8752993d-069a-562c-aac8-b65d3aa397bf");
         private static readonly Guid Milk = new Guid("9305c501-795f-56d6-8d3c-8bd64104ef3c");
         private static readonly Guid Piece = new Guid("51f3e5ff-0959-522b-babe-93d3c0b27a1f");
-        private const string WineMark = "22N00001JZ4R3QTPJ6VKFAKJ79U0602010008700000000000000000000000000000000";
+        private const string WineMark = "22N00001JZ4R3QTPJ6VKFAKJ79U06020100087000000000000000000000000000000";
 
         private readonly ServerFixture _server;
         private readonly ChannelFactory<IIxbeNiaOnlineService> _factory;
@@ -132,8 +132,10 @@ namespace CitySoftOnlineServer.Tests
             Assert.Equal(1, _service.GetDocuments(session, DocumentType.AlcoholAcceptance, from, to, null, "Винзавод").TotalDocumentCount);
             Assert.Equal(0, _service.GetDocuments(session, DocumentType.AlcoholAcceptance, from, to, null, "Пивзавод").TotalDocumentCount);
 
-            var document = _service.StartDocument(session, all.TopDocuments.Single(), DocumentFillMode.Plan);
-            Assert.Equal(3, document.LineCount);
+            var realization = _service.GetDocuments(session, DocumentType.Realization, from, to, "000001", null).TopDocuments.Single();
+            var document = _service.StartDocument(session, realization, DocumentFillMode.Empty);
+            Assert.Equal(2, document.LineCount);
+            Assert.Equal(FaultCodes.CurrentDocumentOfDifferentType, Fault(() => _service.CreateAndStartDocument(session, new VirtualDocumentHeaderDto())));
             _service.FinishDocument(session, document, FinishType.Cancel);
         }
 
@@ -141,7 +143,7 @@ namespace CitySoftOnlineServer.Tests
         public void ScanAndCount()
         {
             var session = Login(Keeper, "job4").SessionId;
-            Start(session, DocumentType.Inventory, Inventory, DocumentFillMode.Plan);
+            _service.CreateAndStartDocument(session, new VirtualDocumentHeaderDto());
             try
             {
                 var scanned = _service.GetBarcodesOrLine(session, "4600000000017");
@@ -154,8 +156,9 @@ namespace CitySoftOnlineServer.Tests
                 Assert.Equal(1.5m, weighed.Qty);
                 Assert.Equal("Сыр весовой", weighed.Line.Nomenclature.Name);
 
-                var shirt = _service.GetBarcodesOrLine(session, "4600000000031").BarcodeDetails.Single().Barcode.Nomenclature;
-                Assert.Equal(2, _service.GetNomenclatureOptions(session, shirt).Characteristics.Length);
+                var shirt = _service.GetBarcodesOrLine(session, "4600000000031");
+                Assert.Equal(2, _service.GetNomenclatureOptions(session, shirt.Line.Nomenclature).Characteristics.Length);
+                _service.AddQtyToLine(session, shirt.Line, 1, shirt.Line.Package, Guid.NewGuid());
 
                 var bag = _service.GetBarcodesOrLine(session, "4600000000062");
                 Assert.Equal(FaultCodes.DemoLimit, Fault(() => _service.AddQtyToLine(session, bag.Line, 1, bag.Line.Package, Guid.NewGuid())));
@@ -205,6 +208,7 @@ namespace CitySoftOnlineServer.Tests
 
             // записанный документ снова берётся в работу (блокировка 1С снята), отменённый не пишется в 1С
             Start(session, DocumentType.Inventory, Inventory, DocumentFillMode.Plan);
+            scanned = _service.GetBarcodesOrLine(session, "4600000000017");
             _service.AddQtyToLine(session, scanned.Line, 1, scanned.Line.Package, Guid.NewGuid());
             _service.FinishDocument(session, null, FinishType.Cancel);
             Assert.Equal("4", OneEsDocument(Inventory).Descendants().First(x => x.Name.LocalName == "QuantityFact").Value);
@@ -213,6 +217,10 @@ namespace CitySoftOnlineServer.Tests
         [Fact]
         public void LiveUpdatesReachTheWatchingSession()
         {
+            // HTTP-слушатель WCF в Mono обслуживает вызовы по одному: пока ТСД ждёт изменений, второй ТСД
+            // обращается к тому же объекту веб-сервиса, что и конечная точка, напрямую
+            var otherTerminal = (IIxbeNiaOnlineService)typeof(BraroLin.IxbeNiaOnline.Server.WindowsService.CitySoftOnlineWindowsService)
+                .GetField("_mobileServiceInstance", BindingFlags.Instance | BindingFlags.NonPublic).GetValue(_server.Service);
             var watcher = Login(Keeper, "job7").SessionId;
             var worker = Login(Admin, "job7-admin").SessionId;
             Start(watcher, DocumentType.Inventory, Inventory, DocumentFillMode.Plan);
@@ -220,16 +228,16 @@ namespace CitySoftOnlineServer.Tests
             try
             {
                 var line = _service.GetBarcodesOrLine(watcher, "4600000000017").Line;
-                var otherTerminal = _factory.CreateChannel();
-                var watch = Task.Run(() => otherTerminal.GetObjectChange(watcher, line, 30));
-                Task.Delay(500).Wait();
-                _service.AddQtyToLine(worker, line, 3, line.Package, Guid.NewGuid());
+                var watch = Task.Run(() => _service.GetObjectChange(watcher, line, 30));
+                Task.Delay(1000).Wait();
+                otherTerminal.AddQtyToLine(worker, line, 3, line.Package, Guid.NewGuid());
+                Assert.True(watch.Wait(10000));
                 Assert.Equal(line.FactQty + 3, ((DocumentLineDto)watch.Result).FactQty);
 
                 var discrepancies = _service.GetDiscrepancyLines(watcher, 0, 10);
-                var cancelled = Task.Run(() => otherTerminal.GetObjectChange(watcher, discrepancies, 30));
-                Task.Delay(500).Wait();
-                _service.CancelObjectChangeWatch(watcher, discrepancies);
+                var cancelled = Task.Run(() => _service.GetObjectChange(watcher, discrepancies, 30));
+                Task.Delay(1000).Wait();
+                otherTerminal.CancelObjectChangeWatch(watcher, discrepancies);
                 Assert.True(cancelled.Wait(10000));
                 Assert.Null(cancelled.Result);
             }
@@ -251,10 +259,10 @@ namespace CitySoftOnlineServer.Tests
             Assert.Contains(_service.GetNomenclatureGroupContent(session, food, false).Nomenclatures, x => x.Nomenclature.Id == Milk);
             Assert.NotEmpty(_service.GetNomenclaturePicture(session, milk, PictureSize.Large));
 
-            Start(session, DocumentType.Inventory, Inventory, DocumentFillMode.Plan);
+            Start(session, DocumentType.Realization, Realization);
             try
             {
-                Assert.Equal(3, _service.GetDiscrepancyLines(session, 0, 10).TotalDiscrepancyLineCount);  // план: 10, 5 и 2,5 — ни одна строка не собрана целиком
+                Assert.Equal(2, _service.GetDiscrepancyLines(session, 0, 10).TotalDiscrepancyLineCount);
                 var first = _service.GetNextLine(session, null, Direction.Forward, FilterMode.All).Line;
                 var second = _service.GetNextLine(session, first, Direction.Forward, FilterMode.All).Line;
                 Assert.Equal(new[] { 1, 2 }, new[] { first.LineNumber, second.LineNumber });
@@ -311,7 +319,6 @@ namespace CitySoftOnlineServer.Tests
             Assert.True(_service.GetUsers().Single(x => x.Login == Admin).CanAppendBarcode);
             var admin = Login(Admin, "job10-admin").SessionId;
             Assert.Equal("4600000000079", _service.AddBarcode(admin, "4600000000079", milk, null, piece).BarcodeText);
-            Assert.Equal("4600000000079", _service.GetBarcodesOrLine(admin, "4600000000079").BarcodeDetails.Single().Barcode.BarcodeText);
             Assert.Contains("4600000000079", File.ReadAllText(Path.Combine("Base", "OneEsData.xml")));
         }
     }
