@@ -9,7 +9,8 @@ namespace BraroLin.Terminal.Tests
         [Fact]
         public void InitializeReader_OnOurUnsignedBuild_FindsNoReader()
         {
-            Assert.ThrowsAny<Exception>(() => BarcodeReader.InitializeReader());
+            // Проверка подписи сборки: у нашей неподписанной сборки токен пуст, сравнение с токеном изготовителя отказывает.
+            Assert.Throws<IndexOutOfRangeException>(() => BarcodeReader.InitializeReader());
             Assert.ThrowsAny<Exception>(() => BarcodeReader.CurrentReader);
         }
     }
