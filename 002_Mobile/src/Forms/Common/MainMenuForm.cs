@@ -396,7 +396,7 @@ namespace BraroLin.TeldeLin.Mobile.Client.Forms.Common
 			{
 				using (ServerAccess access = new ServerAccess("начала работы с документом"))
 				{
-					document = access.Service.StartDocument(Program.Session.SessionId, document, document.FillMode, true, null);
+					document = access.Service.StartDocument(Program.Session.SessionId, document, document.FillMode, true, tableName);
 					Program.Session.CurrentDocument = document;
 				}
 			}
@@ -493,7 +493,7 @@ namespace BraroLin.TeldeLin.Mobile.Client.Forms.Common
 				}
 			}
 
-			string tableName = string.Empty;
+			string tableName = null;
 			DocumentDto document;
 			if (documentTypeName.TypeName == Consts.WithoutDocumentName)
 			{

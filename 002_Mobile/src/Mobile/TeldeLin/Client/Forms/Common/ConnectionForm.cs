@@ -314,7 +314,7 @@ namespace BraroLin.TeldeLin.Mobile.Client.Forms.Common
             BeginInvoke( new Action( () =>
             {
                 DiscoveryServiceHost serviceHost = e.Host;
-                string serverUrl = ConnectionManager.GetServerUrl( serviceHost.Address.ToString() );
+                string serverUrl = ConnectionManager.GetServerUrl( serviceHost.Address.Address.ToString() );
                 _log.DebugFormat( "Найден сервер {0}", serverUrl );
 
                 var server = new ServerWrapper

@@ -96,6 +96,7 @@ namespace BraroLin.TeldeLin.Mobile.Client.Forms.Alcohol
 		    _isSinglePieceEntry = Utilities.Settings.IsSinglePieceEntry;
 		    IsScanOfExciseMarkOnly = Utilities.Settings.IsScanOfExciseMarkOnly;
 		    IsScanOfExciseMarkGroup = Utilities.Settings.IsScanOfExciseMarkGroup;
+		    IsBoxUsed = document.DocumentType == DocumentType.AlcoholAcceptance || document.DocumentType == DocumentType.AlcoholRealization;
 
 			InitializeComponent();
 			WindowState = FormWindowState.Maximized;
