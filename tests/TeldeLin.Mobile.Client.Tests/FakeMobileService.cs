@@ -32,7 +32,12 @@ namespace TeldeLin.Mobile.Client.Tests.Server
 
 		public SessionDto Authorize(string deviceId, string login, string password, byte[] license, string version) { throw new NotSupportedException(); }
 		public void FinishSession(Guid sessionId) { throw new NotSupportedException(); }
-		public DocumentsResult GetDocuments(Guid sessionId, DocumentType type, DateTime dateFrom, DateTime dateTo, string textToSearchByDocumentNumber, string textToSearchByCargoSenderNameOrCode, DocumentTypeNameDto typeName) { throw new NotSupportedException(); }
+		public object[] LastDocumentsRequest;
+		public DocumentsResult GetDocuments(Guid sessionId, DocumentType type, DateTime dateFrom, DateTime dateTo, string textToSearchByDocumentNumber, string textToSearchByCargoSenderNameOrCode, DocumentTypeNameDto typeName)
+		{
+			LastDocumentsRequest = new object[] { type, dateFrom, dateTo, textToSearchByDocumentNumber, textToSearchByCargoSenderNameOrCode, typeName == null ? null : typeName.TypeName };
+			return new DocumentsResult { TotalDocumentCount = 1, TopDocuments = new[] { new DocumentDto { Id = Guid.NewGuid(), Number = "00012", Date = dateTo.Date } } };
+		}
 		public DocumentTypeNameDto[] GetDocumentTypeNames(Guid sessionId, DocumentType type) { throw new NotSupportedException(); }
 		public DocumentDto StartDocument(Guid sessionId, DocumentDto document, DocumentFillMode? fillMode, string tableName) { throw new NotSupportedException(); }
 		public FinishResult FinishDocument(Guid sessionId, DocumentDto document, FinishType? finishType) { throw new NotSupportedException(); }

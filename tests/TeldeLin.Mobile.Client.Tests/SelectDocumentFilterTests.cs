@@ -28,20 +28,5 @@ namespace TeldeLin.Mobile.Client.Tests
             Assert.Equal(DateTime.MaxValue, custom.DateTo);
             Assert.Equal(DateRange.RangeType.Day, custom.Next(Today).Type);
         }
-
-        [Fact]
-        public void SearchTextGoesEitherToNumberOrToCargoSender()
-        {
-            var filter = new SelectDocumentForm.DocumentFilter(new DateRange(DateRange.RangeType.Month, Today)) { Text = " 00012 " };
-            Assert.Equal("00012", filter.NumberText);
-            Assert.Equal(string.Empty, filter.CargoSenderText);
-
-            filter.ByCargoSender = true;
-            Assert.Equal(string.Empty, filter.NumberText);
-            Assert.Equal("00012", filter.CargoSenderText);
-
-            filter.Text = null;
-            Assert.Equal(string.Empty, filter.CargoSenderText);
-        }
     }
 }

@@ -7,9 +7,11 @@ using System.Threading;
 using BraroLin.IxbeNiaOnline.Common.WebService;
 using BraroLin.IxbeNiaOnline.Mobile.MobileServiceLibrary;
 using BraroLin.TeldeLin.Mobile.Client.Communication;
+using BraroLin.TeldeLin.Mobile.Client.Forms.Common;
 using BraroLin.TeldeLin.Mobile.Client.WebService;
 using TeldeLin.Mobile.Client.Tests.Server;
 using Xunit;
+using MobileDocumentType = BraroLin.IxbeNiaOnline.Common.DocumentType;
 
 namespace TeldeLin.Mobile.Client.Tests
 {
@@ -74,6 +76,28 @@ namespace TeldeLin.Mobile.Client.Tests
                 var discrepancies = Assert.IsType<DiscrepancyLines>(changed);
                 Assert.Equal(7, discrepancies.TotalDiscrepancyLineCount);
                 Assert.Equal(1m, discrepancies.Lines.Single().FactQty);
+            }
+        }
+
+        [Fact]
+        public void DocumentListRequestCarriesRangeAndSearchTextAsSelectDocumentFormBuildsIt()
+        {
+            var today = new DateTime(2026, 3, 15);
+            var filter = new SelectDocumentForm.DocumentFilter(new DateRange(DateRange.RangeType.Week, today)) { Text = " 00012 " };
+            using (var access = new ServerAccess("проверки", _url))
+            {
+                var result = filter.GetDocuments(access.Service, FakeMobileService.Session.ToString(), DocumentType.BarcodeCollection,
+                                                 new DocumentTypeNameDto { TypeName = "ПересчетТоваров" });
+                Assert.Equal("00012", result.TopDocuments.Single().Number);
+                Assert.Equal(new object[] { MobileDocumentType.BarcodeCollection, new DateTime(2026, 3, 9), today.AddDays(1).AddTicks(-1), "00012", "", "ПересчетТоваров" },
+                             _service.LastDocumentsRequest);
+
+                // Поиск по отправителю за период без границ
+                filter.ByCargoSender = true;
+                filter.Range = new DateRange(null, null);
+                filter.GetDocuments(access.Service, FakeMobileService.Session.ToString(), DocumentType.Acceptance, null);
+                Assert.Equal(new object[] { MobileDocumentType.Acceptance, DateTime.MinValue, DateTime.MaxValue, "", "00012", null },
+                             _service.LastDocumentsRequest);
             }
         }
 

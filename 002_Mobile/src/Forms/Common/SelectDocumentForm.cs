@@ -49,6 +49,15 @@ namespace BraroLin.TeldeLin.Mobile.Client.Forms.Common
             {
                 get { return ByCargoSender ? (Text ?? string.Empty).Trim() : string.Empty; }
             }
+
+            /// <summary>
+            /// Запрос GetDocuments по этим условиям.
+            /// </summary>
+            public DocumentsResult GetDocuments(CitySoftOnlineService service, string sessionId, DocumentType type, DocumentTypeNameDto typeName)
+            {
+                return service.GetDocuments(sessionId, type, true, Range.DateFrom, true, Range.DateTo, true,
+                                            NumberText, CargoSenderText, typeName);
+            }
         }
 
         /// <summary>
@@ -250,13 +259,7 @@ namespace BraroLin.TeldeLin.Mobile.Client.Forms.Common
                 DocumentsResult result;
                 using (var server = new ServerAccess("запроса списка документов"))
                 {
-                    result = server.Service.GetDocuments(Program.Session.SessionId,
-                                                         _documentType, true,
-                                                         _filter.Range.DateFrom, true,
-                                                         _filter.Range.DateTo, true,
-                                                         _filter.NumberText,
-                                                         _filter.CargoSenderText,
-                                                         _documentTypeName);
+                    result = _filter.GetDocuments(server.Service, Program.Session.SessionId, _documentType, _documentTypeName);
                 }
 
                 _lines = (result.TopDocuments ?? new DocumentDto[0]).Select(x => new DocumentLine(x)).ToList();
@@ -330,6 +333,16 @@ namespace BraroLin.TeldeLin.Mobile.Client.Forms.Common
 
         private void OnCreateButtonPressed(object sender, EventArgs e)
         {
+            if (_documentTypeName != null)
+            {
+                // Документ сбора штрихкодов: в шапке только тип, табличную часть выбирает главное меню
+                using (var server = new ServerAccess("создания документа"))
+                    SelectedDocument = server.Service.CreateAndStartDocument(Program.Session.SessionId,
+                        new BarcodeCollectionDocumentHeaderDto { TypeName = _documentTypeName });
+                Program.Log.InfoFormat("Создан документ {0}", SelectedDocument);
+                DialogResult = DialogResult.OK;
+                return;
+            }
             using (var form = new CreateDocumentCommonForm(_documentType))
             {
                 if (form.ShowDialog() == DialogResult.OK && form.CreatedDocument != null)
