@@ -70,6 +70,11 @@ namespace BraroLin.TeldeLin.Mobile.Client.Utilities
         public static string DiscoveryAddress { get; private set; }
 
         /// <summary>
+        /// Адрес:порт заменителя Bluetooth-принтера (stubs/BluetoothPrinter), которому идёт печать вне Windows CE
+        /// </summary>
+        public static string PrinterStandInAddress { get; private set; }
+
+        /// <summary>
         /// Имя устройства печати
         /// </summary>
         public static string PrintingDeviceName { get; set; }
@@ -134,6 +139,7 @@ namespace BraroLin.TeldeLin.Mobile.Client.Utilities
             // для инициализация при создании нового файла настроек
             DefaultWebServiceAddress = (string)GetValue(root, "WebServiceAddress");
             DiscoveryAddress = (string)GetValue(root, "DiscoveryAddress");
+            PrinterStandInAddress = (string)GetValue(root, "PrinterStandInAddress");
 
             #region Инициализация путей
 

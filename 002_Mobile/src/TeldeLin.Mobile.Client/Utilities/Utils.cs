@@ -124,6 +124,14 @@ namespace BraroLin.TeldeLin.Mobile.Client.Utilities
         /// </summary>
         public static void SendBluetoothData(byte[] data, string address)
         {
+            if (!IsWinCe)
+            {
+                // Стека Bluetooth Windows CE нет: данные получает заменитель принтера
+                var standIn = Settings.PrinterStandInAddress.Split(':');
+                using (var client = new TcpClient(standIn[0], int.Parse(standIn[1])))
+                    client.GetStream().Write(data, 0, data.Length);
+                return;
+            }
             using (var socket = new Socket(Consts.BluetoothAddressFamily, SocketType.Stream, Consts.RfcommProtocol))
             {
                 socket.Connect(new BluetoothEndPoint(address, Consts.SerialPortService));
