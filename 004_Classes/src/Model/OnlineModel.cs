@@ -10,8 +10,10 @@ namespace BraroLin.IxbeNiaOnline.Server.Model
 	using BraroLin.IxbeNiaOnline.Common.WebService;
 	using BraroLin.IxbeNiaOnline.Mobile.MobileServiceLibrary.Dtos;
 	using BraroLin.IxbeNiaOnline.Server.Model.Synchronization;
-    using BraroLin.IxbeNiaOnline.Server.OneEsInterop;
+    using BraroLin.TeldeLin.Server.OneEsInterop;
     using BraroLin.IxbeNiaOnline.Server.Utilities;
+    using NomenclatureGroup = BraroLin.IxbeNiaOnline.Server.Model.Entities.NomenclatureGroup;
+    using Consts = BraroLin.IxbeNiaOnline.Server.Consts;
     using System;
 	using System.Collections.Generic;
     using System.Data.Entity;

@@ -14,18 +14,19 @@ using BraroLin.Licensing;
 using BraroLin.IxbeNiaOnline.Mobile.MobileServiceLibrary;
 using BraroLin.IxbeNiaOnline.Mobile.MobileServiceLibrary.Dtos;
 using BraroLin.IxbeNiaOnline.Mobile.MobileServiceLibrary.Results;
-using BraroLin.TeldeLin.Server.Model;
-using BraroLin.TeldeLin.Server.Model.Entities;
-using BraroLin.TeldeLin.Server.Model.Exceptions;
-using BraroLin.TeldeLin.Server.Model.Synchronization;
+using BraroLin.IxbeNiaOnline.Server.Model;
+using BraroLin.IxbeNiaOnline.Server.Model.Entities;
+using BraroLin.IxbeNiaOnline.Server.Model.Exceptions;
+using BraroLin.IxbeNiaOnline.Server.Model.Synchronization;
 using BraroLin.TeldeLin.Server.OneEsInterop;
-using BraroLin.TeldeLin.Server.WebService.ErrorHandling;
-using BraroLin.TeldeLin.Server.WebService.Mobile.Watches;
-using Consts = BraroLin.TeldeLin.Server.Consts;
+using BraroLin.IxbeNiaOnline.Server.WebService.ErrorHandling;
+using BraroLin.IxbeNiaOnline.Server.WebService.Mobile.Watches;
+using Consts = BraroLin.IxbeNiaOnline.Server.Consts;
+using NomenclatureGroup = BraroLin.IxbeNiaOnline.Server.Model.Entities.NomenclatureGroup;
 using DescriptionAttribute = BraroLin.IxbeNiaOnline.Common.Attributes.DescriptionAttribute;
-using BraroLin.TeldeLin.Server.Utilities;
+using BraroLin.IxbeNiaOnline.Server.Utilities;
 
-namespace BraroLin.TeldeLin.Server.WebService.Mobile
+namespace BraroLin.IxbeNiaOnline.Server.WebService.Mobile
 {
     #region Mobile Service
 
@@ -34,7 +35,7 @@ namespace BraroLin.TeldeLin.Server.WebService.Mobile
     /// </summary>
     [ServiceBehavior(InstanceContextMode = InstanceContextMode.Single, ConcurrencyMode = ConcurrencyMode.Multiple)]
     [UnhandledErrorFaultInfo(FaultCode = "ServerError", FaultReason = "Серверная ошибка.")]
-    internal class CitySoftOnlineService : ICitySoftOnlineService, IDisposable
+    internal class CitySoftOnlineService : IIxbeNiaOnlineService, IDisposable
     {
         private readonly OnlineModel _model;
         private readonly ILog _log;
