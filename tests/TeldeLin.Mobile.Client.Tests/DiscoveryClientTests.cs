@@ -42,8 +42,8 @@ namespace TeldeLin.Mobile.Client.Tests
                 Assert.Equal("sklad-1", host.HostName);
                 Assert.Equal("УТ 11", host.DataBaseType);
                 Assert.Equal(new IPEndPoint(IPAddress.Loopback, port), host.Address);
-                Assert.Equal(string.Format("http://127.0.0.1:{0}/CitySoftOnline/", port), ConnectionManager.GetServerUrl(host.Address.ToString()));
-                Assert.Equal("http://127.0.0.2:8765/CitySoftOnline/", ConnectionManager.GetServerUrl("127.0.0.2"));
+                // ConnectionForm: URL и хранимый адрес сервера - из host.Address.Address, порт - из адреса по умолчанию
+                Assert.Equal("http://127.0.0.1:8765/CitySoftOnline/", ConnectionManager.GetServerUrl(host.Address.Address.ToString()));
             }
         }
     }
