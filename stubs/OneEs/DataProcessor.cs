@@ -16,11 +16,23 @@ namespace OneEs
         /// </summary>
         public const string IncomeTypeName = "ПриобретениеТоваровУслуг";
 
-        private readonly OneEsData _data;
+        private readonly OneEsData _base;
+
+        /// <summary>
+        /// Данные базы с изменениями других сеансов
+        /// </summary>
+        private OneEsData _data
+        {
+            get
+            {
+                _base.Refresh();
+                return _base;
+            }
+        }
 
         internal DataProcessor(OneEsData data)
         {
-            _data = data;
+            _base = data;
         }
 
         private static string ToXml<T>(T value)

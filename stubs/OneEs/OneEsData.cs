@@ -48,12 +48,20 @@ namespace OneEs
         [XmlIgnore]
         public string FileName;
 
+        /// <summary>
+        /// Время изменения файла, прочитанного или записанного этим сеансом
+        /// </summary>
+        [XmlIgnore]
+        public System.DateTime FileTime;
+
         public static OneEsData Load(string fileName)
         {
+            var fileTime = File.GetLastWriteTimeUtc(fileName);
             using (var stream = File.OpenRead(fileName))
             {
                 var data = (OneEsData)new XmlSerializer(typeof(OneEsData)).Deserialize(stream);
                 data.FileName = fileName;
+                data.FileTime = fileTime;
                 return data;
             }
         }
@@ -65,6 +73,19 @@ namespace OneEs
                 new XmlSerializer(typeof(OneEsData)).Serialize(stream, this);
             File.Copy(temp, FileName, true);
             File.Delete(temp);
+            FileTime = File.GetLastWriteTimeUtc(FileName);
+        }
+
+        /// <summary>
+        /// Перечитывает файл, изменённый другим сеансом: как 1С показывает сеансу изменения, сделанные другими
+        /// </summary>
+        public void Refresh()
+        {
+            if (File.GetLastWriteTimeUtc(FileName) == FileTime)
+                return;
+            var data = Load(FileName);
+            foreach (var field in typeof(OneEsData).GetFields())
+                field.SetValue(this, field.GetValue(data));
         }
     }
 

@@ -28,6 +28,7 @@ namespace CitySoftOnlineServer.Tests
             {
                 Directory.Delete(dataDir, true);
             }
+            File.Copy(Path.Combine(baseDir, "Base.Original", "OneEsData.xml"), Path.Combine(baseDir, "Base", "OneEsData.xml"), true);
 
             _certificateDir = Path.Combine(Path.GetTempPath(), "citysoft-cert-" + Guid.NewGuid().ToString("N"));
             Directory.CreateDirectory(_certificateDir);

@@ -70,7 +70,7 @@ namespace BraroLin.IxbeNiaOnline.Server.RecurrentOperations
         {
             var folder = Path.Combine(_settings.DataFolder, "Backup");
             Directory.CreateDirectory(folder);
-            var path = Path.Combine(folder, string.Format("{0}_{1:yyyyMMdd_HHmmss}.db",
+            var path = Path.Combine(folder, string.Format("{0}_{1:yyyyMMdd_HHmmss_fff}.db",
                 Path.GetFileNameWithoutExtension(_settings.LocalDatabasePath), DateTime.Now));
 
             // VACUUM INTO пишет согласованную копию базы через уже открытое соединение

@@ -1,0 +1,152 @@
+using System;
+using System.Data.SQLite;
+using System.IO;
+using System.Linq;
+using System.Reflection;
+using System.ServiceModel;
+using System.Threading;
+using BraroLin.IxbeNiaOnline.Mobile.MobileServiceLibrary;
+using BraroLin.IxbeNiaOnline.Server;
+using BraroLin.IxbeNiaOnline.Server.Model;
+using BraroLin.IxbeNiaOnline.Server.WindowsService;
+using BraroLin.TeldeLin.Server.OneEsInterop;
+using log4net.Appender;
+using log4net.Repository.Hierarchy;
+using OneEs;
+using Xunit;
+
+// Каждый сервер занимает порт 8765: классы тестов запускаются по очереди
+[assembly: CollectionBehavior(DisableTestParallelization = true)]
+
+namespace CitySoftOnlineServer.Tests
+{
+    /// <summary>
+    /// Периодические операции сервера, запущенного как Program -console, со свежей базой и короткими интервалами,
+    /// которые задаёт тест (в настройках запущенного сервера).
+    /// </summary>
+    public sealed class RecurrentOperationsTests : IDisposable
+    {
+        private const string BaseFile = "Base/OneEsData.xml";
+        private const string CheeseCode = "00-00000004";
+
+        private readonly ServerFixture _server = new ServerFixture();
+        private readonly MemoryAppender _log = new MemoryAppender();
+        private readonly ChannelFactory<IIxbeNiaOnlineService> _terminal =
+            new ChannelFactory<IIxbeNiaOnlineService>(new BasicHttpBinding(), "http://127.0.0.1:8765/CitySoftOnline/");
+
+        public RecurrentOperationsTests()
+        {
+            ((Hierarchy)log4net.LogManager.GetRepository()).Root.AddAppender(_log);
+            Field<Settings>("_settings").SynchronizeDataInterval = TimeSpan.FromSeconds(1);
+        }
+
+        public void Dispose()
+        {
+            ((Hierarchy)log4net.LogManager.GetRepository()).Root.RemoveAppender(_log);
+            _terminal.Abort();
+            _server.Dispose();
+        }
+
+        [Fact]
+        public void ChangedNomenclatureBarcodeAndPictureReachTheTerminal()
+        {
+            var terminal = Terminal();
+            var sessionId = Authorize(terminal);
+
+            var data = OneEsData.Load(BaseFile);
+            var cheese = data.Nomenclatures.Single(x => x.Code == CheeseCode);
+            cheese.Name = "Сыр твёрдый";
+            cheese.Version = "2";
+            data.Barcodes.Add(new BarcodeRecord { Barcode = "4600000000079", NomenclatureRef = cheese.Reference, PackageRef = cheese.UnitRef });
+            data.Pictures.Add(new Picture { Nomenclature = cheese.Reference, Data = data.Pictures[0].Data });
+            data.Save();
+
+            Wait(() => terminal.FindNomenclature(sessionId, null, "Сыр твёрдый", false).Length == 1);
+            Wait(() => terminal.FindNomenclature(sessionId, null, "4600000000079", false).Any(x => x.IsFoundByBarcode));
+            Wait(() => terminal.FindNomenclature(sessionId, null, CheeseCode, true).Any(x => x.Nomenclature.PreviewPicture != null));
+        }
+
+        [Fact]
+        public void DatabaseIsBackedUpAtTheTimeOfDay()
+        {
+            Field<Settings>("_settings").BackupTime = DateTime.Now.TimeOfDay + TimeSpan.FromSeconds(2);
+
+            Wait(() => Directory.Exists("Data/Backup") && Directory.GetFiles("Data/Backup").Any());
+
+            AssertIsDatabase(Directory.GetFiles("Data/Backup").Single());
+        }
+
+        [Fact]
+        public void FailedOperationIsLoggedAndRunsAgainWhileOthersGoOn()
+        {
+            var terminal = Terminal();
+            var sessionId = Authorize(terminal);
+            var processor = Field<IExternalProcessor>("_processor");
+
+            processor.Pause();
+            Field<Settings>("_settings").BackupTime = DateTime.Now.TimeOfDay + TimeSpan.FromSeconds(2);
+            Wait(() => _log.GetEvents().Any(x => x.RenderedMessage == "Ошибка при выполнении периодической операции"));
+            Wait(() => Directory.Exists("Data/Backup") && Directory.GetFiles("Data/Backup").Any());
+
+            var data = OneEsData.Load(BaseFile);
+            data.Barcodes.Add(new BarcodeRecord { Barcode = "4600000000079", NomenclatureRef = data.Nomenclatures.Single(x => x.Code == CheeseCode).Reference });
+            data.Save();
+            processor.Resume();
+
+            Wait(() => terminal.FindNomenclature(sessionId, null, "4600000000079", false).Length == 1);
+        }
+
+        [Fact]
+        public void StopBacksUpAndEndsTheOperations()
+        {
+            _server.Service.DoStop();
+            _log.Clear();
+
+            AssertIsDatabase(Directory.GetFiles("Data/Backup").Single());
+            Thread.Sleep(TimeSpan.FromSeconds(3));
+            Assert.Empty(_log.GetEvents());
+        }
+
+        private T Field<T>(string name)
+        {
+            return (T)typeof(CitySoftOnlineWindowsService).GetField(name, BindingFlags.Instance | BindingFlags.NonPublic).GetValue(_server.Service);
+        }
+
+        private IIxbeNiaOnlineService Terminal()
+        {
+            return _terminal.CreateChannel();
+        }
+
+        private Guid Authorize(IIxbeNiaOnlineService terminal)
+        {
+            var model = Field<OnlineModel>("_model");
+            using (var writer = model.EnterWriteLock())
+            {
+                var user = model.GetUser(writer, "Кладовщик");
+                model.UpdateUser(writer, user, true);
+                model.SetUserPassword(writer, user, "1");
+            }
+            return terminal.Authorize("test", "Кладовщик", "1", null, VersionConsts.MinimumMobileVersion.ToString()).SessionId;
+        }
+
+        private static void AssertIsDatabase(string path)
+        {
+            using (var connection = new SQLiteConnection("Data Source=" + path))
+            using (var command = new SQLiteCommand("select count(*) from User", connection))
+            {
+                connection.Open();
+                Assert.Equal(2L, command.ExecuteScalar());
+            }
+        }
+
+        private static void Wait(Func<bool> condition)
+        {
+            var deadline = DateTime.Now.AddSeconds(20);
+            while (!condition())
+            {
+                Assert.True(DateTime.Now < deadline, "Не дождались выполнения операции");
+                Thread.Sleep(200);
+            }
+        }
+    }
+}
