@@ -37,7 +37,6 @@ namespace CitySoftOnlineServer.Tests
         public RecurrentOperationsTests()
         {
             ((Hierarchy)log4net.LogManager.GetRepository()).Root.AddAppender(_log);
-            Field<Settings>("_settings").SynchronizeDataInterval = TimeSpan.FromSeconds(1);
         }
 
         public void Dispose()
@@ -50,6 +49,7 @@ namespace CitySoftOnlineServer.Tests
         [Fact]
         public void ChangedNomenclatureBarcodeAndPictureReachTheTerminal()
         {
+            Field<Settings>("_settings").SynchronizeDataInterval = TimeSpan.FromSeconds(1);
             var terminal = Terminal();
             var sessionId = Authorize(terminal);
 
@@ -71,7 +71,7 @@ namespace CitySoftOnlineServer.Tests
         {
             Field<Settings>("_settings").BackupTime = DateTime.Now.TimeOfDay + TimeSpan.FromSeconds(2);
 
-            Wait(() => Directory.Exists("Data/Backup") && Directory.GetFiles("Data/Backup").Any());
+            Wait(() => _log.GetEvents().Any(x => x.RenderedMessage.StartsWith("Создана резервная копия")));
 
             AssertIsDatabase(Directory.GetFiles("Data/Backup").Single());
         }
@@ -79,6 +79,7 @@ namespace CitySoftOnlineServer.Tests
         [Fact]
         public void FailedOperationIsLoggedAndRunsAgainWhileOthersGoOn()
         {
+            Field<Settings>("_settings").SynchronizeDataInterval = TimeSpan.FromSeconds(1);
             var terminal = Terminal();
             var sessionId = Authorize(terminal);
             var processor = Field<IExternalProcessor>("_processor");
@@ -86,7 +87,7 @@ namespace CitySoftOnlineServer.Tests
             processor.Pause();
             Field<Settings>("_settings").BackupTime = DateTime.Now.TimeOfDay + TimeSpan.FromSeconds(2);
             Wait(() => _log.GetEvents().Any(x => x.RenderedMessage == "Ошибка при выполнении периодической операции"));
-            Wait(() => Directory.Exists("Data/Backup") && Directory.GetFiles("Data/Backup").Any());
+            Wait(() => _log.GetEvents().Any(x => x.RenderedMessage.StartsWith("Создана резервная копия")));
 
             var data = OneEsData.Load(BaseFile);
             data.Barcodes.Add(new BarcodeRecord { Barcode = "4600000000079", NomenclatureRef = data.Nomenclatures.Single(x => x.Code == CheeseCode).Reference });
@@ -97,8 +98,26 @@ namespace CitySoftOnlineServer.Tests
         }
 
         [Fact]
+        public void LogLineReachesItsFileWithinTheFlushInterval()
+        {
+            var file = (FileAppender)log4net.LogManager.GetRepository().GetAppenders().Single(x => x is FileAppender);
+            var line = "Проверка сброса журнала " + Guid.NewGuid();
+            log4net.LogManager.GetLogger(GetType()).Info(line);
+
+            Wait(() =>
+            {
+                using (var reader = new StreamReader(new FileStream(file.File, FileMode.Open, FileAccess.Read, FileShare.ReadWrite)))
+                {
+                    return reader.ReadToEnd().Contains(line);
+                }
+            });
+        }
+
+        [Fact]
         public void StopBacksUpAndEndsTheOperations()
         {
+            Field<Settings>("_settings").SynchronizeDataInterval = TimeSpan.FromSeconds(1);
+            Thread.Sleep(TimeSpan.FromSeconds(2));
             _server.Service.DoStop();
             _log.Clear();
 

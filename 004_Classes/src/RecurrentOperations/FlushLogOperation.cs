@@ -8,12 +8,15 @@ namespace BraroLin.IxbeNiaOnline.Server.RecurrentOperations
     /// </summary>
     class FlushLogOperation : IRecurrentOperation
     {
+        /// <summary>Дата и время запуска сервера</summary>
+        DateTime _startDate = DateTime.Now;
+
         /// <summary>
         /// Вычисляет время следующего запуска операции
         /// </summary>
         public DateTime GetNextRunTime(DateTime? lastSuccessfulRunTime)
         {
-            return (lastSuccessfulRunTime ?? DateTime.Now) + Consts.LogFlushInterval;
+            return (lastSuccessfulRunTime ?? _startDate) + Consts.LogFlushInterval;
         }
 
         /// <summary>
