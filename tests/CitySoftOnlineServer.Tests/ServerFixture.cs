@@ -29,8 +29,7 @@ namespace CitySoftOnlineServer.Tests
             {
                 Directory.Delete(dataDir, true);
             }
-            // Заменитель 1С пишет документы в свой файл данных: каждый запуск — с чистой базой
-            File.Copy(Path.Combine(baseDir, "../../../../stubs/OneEs/Base/OneEsData.xml"), Path.Combine(baseDir, "Base", "OneEsData.xml"), true);
+            File.Copy(Path.Combine(baseDir, "Base.Original", "OneEsData.xml"), Path.Combine(baseDir, "Base", "OneEsData.xml"), true);
 
             _certificateDir = Path.Combine(Path.GetTempPath(), "citysoft-cert-" + Guid.NewGuid().ToString("N"));
             Directory.CreateDirectory(_certificateDir);

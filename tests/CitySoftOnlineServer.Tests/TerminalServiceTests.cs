@@ -316,7 +316,7 @@ namespace CitySoftOnlineServer.Tests
             Assert.Equal("4600000000017", _service.GetAnyBarcode(keeper, milk, null, piece).BarcodeText);
 
             // право добавлять штрихкоды (из 1С) сервер отдаёт терминалу, который по нему и предлагает добавить штрихкод
-            Assert.True(_service.GetUsers().Single(x => x.Login == Admin).CanAppendBarcode);
+            Assert.Equal(new[] { true, false }, new[] { Admin, Keeper }.Select(x => _service.GetUsers().Single(u => u.Login == x).CanAppendBarcode));
             var admin = Login(Admin, "job10-admin").SessionId;
             Assert.Equal("4600000000079", _service.AddBarcode(admin, "4600000000079", milk, null, piece).BarcodeText);
             Assert.Contains("4600000000079", File.ReadAllText(Path.Combine("Base", "OneEsData.xml")));
