@@ -21,7 +21,7 @@ namespace BraroLin.IxbeNiaOnline.Server.WebService.ErrorHandling
             var faultException = error as FaultException;
             if (faultException != null)
             {
-                fault = Message.CreateMessage(version, faultException.CreateMessageFault(), faultException.Action);
+                fault = Message.CreateMessage(version, faultException.CreateMessageFault(), string.IsNullOrEmpty(faultException.Action) ? null : faultException.Action);
             }
         }
     }
