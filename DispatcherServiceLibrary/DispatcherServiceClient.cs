@@ -4,6 +4,9 @@ using System.Net;
 using System.Net.Security;
 using System.Security.Cryptography.X509Certificates;
 using System.ServiceModel;
+using System.ServiceModel.Channels;
+using System.ServiceModel.Description;
+using System.ServiceModel.Dispatcher;
 using System.Xml;
 using BraroLin.IxbeNiaOnline.Dispatcher.DispatcherServiceLibrary.Dtos;
 
@@ -25,6 +28,13 @@ namespace BraroLin.IxbeNiaOnline.Dispatcher.DispatcherServiceLibrary
         /// </summary>
         public const string ServicePath = "Dispatcher";
 
+        /// <summary>
+        /// Заголовок, которым каждое сообщение клиента называет его (по нему сервер помнит, что клиент прошёл Authorize:
+        /// у https под Mono нет сеанса).
+        /// </summary>
+        public const string ClientIdHeaderName = "ClientId";
+        public const string ClientIdHeaderNamespace = "http://tempuri.org/";
+
         // Клиенты, ждущие проверки сертификата: ServicePointManager один на процесс
         private static readonly List<DispatcherServiceClient> _clients = new List<DispatcherServiceClient>();
 
@@ -41,6 +51,7 @@ namespace BraroLin.IxbeNiaOnline.Dispatcher.DispatcherServiceLibrary
         public DispatcherServiceClient(string host, int? port, Func<X509Certificate2, bool> validateCertificate)
             : base(CreateBinding(), new EndpointAddress(GetAddress(host, port)))
         {
+            Endpoint.Behaviors.Add(new ClientIdBehavior());
             _validateCertificate = validateCertificate;
             lock (_clients)
             {
@@ -88,6 +99,41 @@ namespace BraroLin.IxbeNiaOnline.Dispatcher.DispatcherServiceLibrary
 
             return client._validateCertificate != null
                 && client._validateCertificate(certificate as X509Certificate2 ?? new X509Certificate2(certificate));
+        }
+
+        /// <summary>
+        /// Добавляет к каждому сообщению клиента заголовок с идентификатором этого клиента.
+        /// </summary>
+        private class ClientIdBehavior : IEndpointBehavior, IClientMessageInspector
+        {
+            private readonly string _clientId = Guid.NewGuid().ToString();
+
+            public void AddBindingParameters(ServiceEndpoint endpoint, BindingParameterCollection bindingParameters)
+            {
+            }
+
+            public void ApplyClientBehavior(ServiceEndpoint endpoint, ClientRuntime clientRuntime)
+            {
+                clientRuntime.MessageInspectors.Add(this);
+            }
+
+            public void ApplyDispatchBehavior(ServiceEndpoint endpoint, EndpointDispatcher endpointDispatcher)
+            {
+            }
+
+            public void Validate(ServiceEndpoint endpoint)
+            {
+            }
+
+            public object BeforeSendRequest(ref Message request, IClientChannel channel)
+            {
+                request.Headers.Add(MessageHeader.CreateHeader(ClientIdHeaderName, ClientIdHeaderNamespace, _clientId));
+                return null;
+            }
+
+            public void AfterReceiveReply(ref Message reply, object correlationState)
+            {
+            }
         }
 
         #region IDispatcherService

@@ -94,7 +94,7 @@ namespace BraroLin.TeldeLin.Server.OneEsInterop
             lock (_sync)
             {
                 if (_processor == null)
-                    throw new InvalidOperationException("Соединение с 1С приостановлено или закрыто");
+                    throw new ComConnectionIsPausedException("Соединение с 1С приостановлено или закрыто");
                 try
                 {
                     return Invoke(_processor, method, BindingFlags.InvokeMethod, args);

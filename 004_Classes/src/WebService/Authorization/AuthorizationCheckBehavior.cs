@@ -6,6 +6,7 @@ using System.ServiceModel.Channels;
 using System.ServiceModel.Description;
 using System.ServiceModel.Dispatcher;
 using BraroLin.IxbeNiaOnline.Common.WebService;
+using BraroLin.IxbeNiaOnline.Dispatcher.DispatcherServiceLibrary;
 
 namespace BraroLin.IxbeNiaOnline.Server.WebService.Authorization
 {
@@ -15,7 +16,7 @@ namespace BraroLin.IxbeNiaOnline.Server.WebService.Authorization
 	/// клиент запоминается и его последующие вызовы пропускаются, вызовы прочих клиентов отклоняются.
 	/// </summary>
 	[AttributeUsage( AttributeTargets.Class, AllowMultiple = false )]
-	internal class AuthorizationCheckBehavior : Attribute, IServiceBehavior
+	internal class AuthorizationCheckBehavior : Attribute, IServiceBehavior, IOperationBehavior
 	{
 		private const string AuthorizeOperationName = "Authorize";
 
@@ -25,18 +26,36 @@ namespace BraroLin.IxbeNiaOnline.Server.WebService.Authorization
 		{
 		}
 
+		/// <summary>
+		/// Операции получают проверку через поведение операции: их вызывающие объекты (Invoker) создаются после поведений сервиса.
+		/// </summary>
 		public void ApplyDispatchBehavior( ServiceDescription serviceDescription, ServiceHostBase serviceHostBase )
 		{
-			foreach( ChannelDispatcher channelDispatcher in serviceHostBase.ChannelDispatchers )
+			foreach( var endpoint in serviceDescription.Endpoints )
 			{
-				foreach( var endpointDispatcher in channelDispatcher.Endpoints )
+				foreach( var operation in endpoint.Contract.Operations )
 				{
-					foreach( var operation in endpointDispatcher.DispatchRuntime.Operations )
-					{
-						operation.Invoker = new AuthorizationCheckInvoker( this, operation.Name, operation.Invoker );
-					}
+					if( !operation.Behaviors.Contains( typeof( AuthorizationCheckBehavior ) ) )
+						operation.Behaviors.Add( this );
 				}
 			}
+		}
+
+		public void AddBindingParameters( OperationDescription operationDescription, BindingParameterCollection bindingParameters )
+		{
+		}
+
+		public void ApplyClientBehavior( OperationDescription operationDescription, ClientOperation clientOperation )
+		{
+		}
+
+		public void ApplyDispatchBehavior( OperationDescription operationDescription, DispatchOperation dispatchOperation )
+		{
+			dispatchOperation.Invoker = new AuthorizationCheckInvoker( this, dispatchOperation.Name, dispatchOperation.Invoker );
+		}
+
+		public void Validate( OperationDescription operationDescription )
+		{
 		}
 
 		public void Validate( ServiceDescription serviceDescription, ServiceHostBase serviceHostBase )
@@ -44,13 +63,18 @@ namespace BraroLin.IxbeNiaOnline.Server.WebService.Authorization
 		}
 
 		/// <summary>
-		/// Ключ клиента: сессия канала, если она есть, иначе адрес и порт отправителя.
+		/// Ключ клиента: сессия канала, если она есть, иначе заголовок, которым называет себя DispatcherServiceClient
+		/// (https под Mono сеанса не даёт), иначе адрес и порт отправителя.
 		/// </summary>
 		private static string GetClientKey()
 		{
 			var context = OperationContext.Current;
 			if( !string.IsNullOrEmpty( context.SessionId ) )
 				return context.SessionId;
+
+			int header = context.IncomingMessageHeaders.FindHeader( DispatcherServiceClient.ClientIdHeaderName, DispatcherServiceClient.ClientIdHeaderNamespace );
+			if( header >= 0 )
+				return context.IncomingMessageHeaders.GetHeader<string>( header );
 
 			var endpoint = (RemoteEndpointMessageProperty)context.IncomingMessageProperties[RemoteEndpointMessageProperty.Name];
 			return endpoint.Address + ":" + endpoint.Port;
@@ -86,7 +110,16 @@ namespace BraroLin.IxbeNiaOnline.Server.WebService.Authorization
 					}
 				}
 
-				var result = _invoker.Invoke( instance, inputs, out outputs );
+				object result;
+				try
+				{
+					result = _invoker.Invoke( instance, inputs, out outputs );
+				}
+				catch( System.Reflection.TargetInvocationException error ) when( error.InnerException is FaultException )
+				{
+					// Mono отдаёт исключение метода сервиса (отказ Authorize) обёрнутым в TargetInvocationException
+					throw error.InnerException;
+				}
 
 				var context = instance as IAuthorizationContext;
 				if( context != null && context.IsAuthorized )

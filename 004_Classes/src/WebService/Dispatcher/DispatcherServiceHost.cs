@@ -3,6 +3,7 @@ using System.IO;
 using System.Security.Cryptography;
 using System.Security.Cryptography.X509Certificates;
 using System.ServiceModel;
+using System.ServiceModel.Description;
 using BraroLin.IxbeNiaOnline.Server.Model;
 using BraroLin.IxbeNiaOnline.Server.RecurrentOperations;
 using BraroLin.TeldeLin.Server.OneEsInterop;
@@ -23,6 +24,15 @@ namespace BraroLin.IxbeNiaOnline.Server.WebService.Dispatcher
             ExternalProcessor = processor;
             RecurrentOperationManager = recurrentOperationManager;
             SynchronizeDataOperation = synchronizeDataOperation;
+
+            // Mono берёт из атрибутов класса сервиса только ServiceBehaviorAttribute: прочие поведения сервиса (проверка авторизации) добавляются здесь
+            foreach (IServiceBehavior behavior in typeof(DispatcherService).GetCustomAttributes(typeof(IServiceBehavior), true))
+            {
+                if (!Description.Behaviors.Contains(behavior.GetType()))
+                {
+                    Description.Behaviors.Add(behavior);
+                }
+            }
         }
 
         public OnlineModel Model { get; private set; }

@@ -117,6 +117,8 @@ namespace BraroLin.TeldeLin.Server.OneEsInterop.Proxy
             }
             catch (FaultException<ExceptionFault> fault)
             {
+                if (fault.Detail.ExceptionType == typeof(ComConnectionIsPausedException).FullName)
+                    throw new ComConnectionIsPausedException(fault.Detail.Message, fault);
                 if (fault.Detail.OriginalMessage != null)
                     throw new OneEsException(fault.Detail.Method, fault.Detail.OriginalMessage, fault);
                 throw new Exception(fault.Detail.Message, fault);
