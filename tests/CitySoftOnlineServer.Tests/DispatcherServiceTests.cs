@@ -2,6 +2,7 @@ using System;
 using System.IO;
 using System.Linq;
 using System.Net;
+using System.Reflection;
 using System.ServiceModel;
 using BraroLin.IxbeNiaOnline.Common;
 using BraroLin.IxbeNiaOnline.Common.Tools;
@@ -9,8 +10,10 @@ using BraroLin.IxbeNiaOnline.Common.WebService;
 using BraroLin.IxbeNiaOnline.Dispatcher.DispatcherServiceLibrary;
 using BraroLin.IxbeNiaOnline.Dispatcher.DispatcherServiceLibrary.Dtos;
 using BraroLin.IxbeNiaOnline.Mobile.MobileServiceLibrary;
+using BraroLin.IxbeNiaOnline.Server.Model;
 using BraroLin.IxbeNiaOnline.Server.Model.DataAccess;
 using BraroLin.IxbeNiaOnline.Server.Model.Entities;
+using BraroLin.IxbeNiaOnline.Server.WindowsService;
 using Xunit;
 using Mobile = BraroLin.IxbeNiaOnline.Mobile.MobileServiceLibrary.Dtos;
 using PasswordHash = BraroLin.IxbeNiaOnline.Common.Consts.PasswordHash;
@@ -173,25 +176,24 @@ namespace CitySoftOnlineServer.Tests
                 Assert.Equal(FaultCodes.DocumentInUse, Assert.Throws<FaultException>(() => dispatcher.DeleteDocument(inWork)).Code.Name);
                 _terminal.FinishDocument(session, inventory, FinishType.Cancel);
 
-                // сбор штрихкодов: завершённый уходит в архив, диспетчер возвращает его с данными и без них
+                // сбор штрихкодов: завершённый уходит в архив, диспетчер возвращает его с собранным или очищает
                 var typeName = _terminal.GetDocumentTypeNames(session, DocumentType.BarcodeCollection).Single();
-                var collection = _terminal.CreateAndStartDocument(session, new Mobile.BarcodeCollectionDocumentHeaderDto { TypeName = typeName, TableName = "Товары" });
-                line = _terminal.GetBarcodesOrLine(session, Milk).Line;
-                _terminal.AddQtyToLine(session, line, 3, line.Package, Guid.NewGuid());
-                _terminal.FinishDocument(session, collection, FinishType.Normal);
-                var archived = dispatcher.GetDocumentsInWork().Single(x => x.Id == collection.Id);
-                Assert.Equal(DocumentArchiveStatus.Archived, archived.ArchiveStatus);
+                foreach (var clear in new[] { false, true })
+                {
+                    var collection = _terminal.CreateAndStartDocument(session, new Mobile.BarcodeCollectionDocumentHeaderDto { TypeName = typeName, TableName = "Товары" });
+                    line = _terminal.GetBarcodesOrLine(session, Milk).Line;
+                    _terminal.AddQtyToLine(session, line, 3, line.Package, Guid.NewGuid());
+                    _terminal.FinishDocument(session, collection, FinishType.Normal);
+                    var archived = dispatcher.GetDocumentsInWork().Single(x => x.Id == collection.Id);
+                    Assert.Equal(DocumentArchiveStatus.Archived, archived.ArchiveStatus);
 
-                dispatcher.UnarchiveDocument(archived, false);
-                Assert.Equal(DocumentArchiveStatus.Available, dispatcher.GetDocumentsInWork().Single(x => x.Id == collection.Id).ArchiveStatus);
-                Assert.Equal(3, dispatcher.GetDocumentLines(archived).Sum(x => x.FactQty));
-                _terminal.StartDocument(session, collection, DocumentFillMode.Empty, "Товары");
-                _terminal.FinishDocument(session, collection, FinishType.Normal);
-                dispatcher.UnarchiveDocument(archived, true);
-                Assert.Equal(0, dispatcher.GetDocumentLines(archived).Sum(x => x.FactQty));
+                    dispatcher.UnarchiveDocument(archived, clear);
+                    Assert.Equal(DocumentArchiveStatus.Available, dispatcher.GetDocumentsInWork().Single(x => x.Id == collection.Id).ArchiveStatus);
+                    Assert.Equal(clear ? 0 : 3, dispatcher.GetDocumentLines(archived).Sum(x => x.FactQty));
 
-                dispatcher.DeleteDocument(archived);
-                Assert.DoesNotContain(dispatcher.GetDocumentsInWork(), x => x.Id == collection.Id);
+                    dispatcher.DeleteDocument(archived);
+                    Assert.DoesNotContain(dispatcher.GetDocumentsInWork(), x => x.Id == collection.Id);
+                }
             }
         }
 
@@ -235,11 +237,16 @@ namespace CitySoftOnlineServer.Tests
                 }
                 Assert.NotNull(Login(Admin, "1"));
 
-                Assert.Equal(SynchronizationStatus.Started, dispatcher.SynchronizeNomenclature());
-                var status = SynchronizationStatus.Started;
-                for (int i = 0; i < 100 && status == SynchronizationStatus.Started; i++)
-                    status = dispatcher.SynchronizeNomenclature();
-                Assert.Equal(SynchronizationStatus.AlreadyRunning, status);
+                // синхронизация справочников ждёт блокировку записи модели, пока тест держит блокировку чтения
+                var model = (OnlineModel)typeof(CitySoftOnlineWindowsService).GetField("_model", BindingFlags.NonPublic | BindingFlags.Instance).GetValue(_server.Service);
+                using (model.EnterReadLock())
+                {
+                    Assert.Equal(SynchronizationStatus.Started, dispatcher.SynchronizeNomenclature());
+                    var status = SynchronizationStatus.Started;
+                    for (int i = 0; i < 100 && status == SynchronizationStatus.Started; i++)
+                        status = dispatcher.SynchronizeNomenclature();
+                    Assert.Equal(SynchronizationStatus.AlreadyRunning, status);
+                }
             }
         }
 
