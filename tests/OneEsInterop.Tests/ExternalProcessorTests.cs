@@ -131,7 +131,7 @@ namespace OneEsInterop.Tests
             using (var processor = Create(false))
             {
                 processor.Pause();
-                Assert.Throws<InvalidOperationException>(() => processor.GetUsers());
+                Assert.Throws<ComConnectionIsPausedException>(() => processor.GetUsers());
                 var dataFile = Path.Combine(_baseDir, "OneEsData.xml");
                 File.WriteAllText(dataFile, File.ReadAllText(dataFile).Replace("<Name>Кладовщик</Name>", "<Name>Кладовщик2</Name>"));
                 processor.Resume();
