@@ -6,6 +6,7 @@ using System.Security.Cryptography.X509Certificates;
 using System.Text.RegularExpressions;
 using BraroLin.IxbeNiaOnline.Server;
 using BraroLin.IxbeNiaOnline.Server.WindowsService;
+using Xunit;
 
 namespace CitySoftOnlineServer.Tests
 {
@@ -82,5 +83,13 @@ namespace CitySoftOnlineServer.Tests
                 }
             }
         }
+    }
+
+    /// <summary>
+    /// Один сервер на все тесты, которым он нужен: порты у него постоянные.
+    /// </summary>
+    [CollectionDefinition("Server")]
+    public class ServerCollection : ICollectionFixture<ServerFixture>
+    {
     }
 }

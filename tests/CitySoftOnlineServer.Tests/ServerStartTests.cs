@@ -8,7 +8,8 @@ using Xunit;
 
 namespace CitySoftOnlineServer.Tests
 {
-    public class ServerStartTests : IClassFixture<ServerFixture>
+    [Collection("Server")]
+    public class ServerStartTests
     {
         private readonly ServerFixture _server;
 

@@ -60,6 +60,12 @@ namespace BraroLin.IxbeNiaOnline.Server.WebService.ErrorHandling
             }
             catch (Exception exc)
             {
+                // Mono отдаёт исключение операции обёрнутым в TargetInvocationException
+                if (exc is System.Reflection.TargetInvocationException && exc.InnerException != null)
+                {
+                    exc = exc.InnerException;
+                }
+
                 _log.Error("Ошибка при вызове " + _operation.Name, exc);
                 _log.Debug("<<< " + _operation.Name + "()");
 
