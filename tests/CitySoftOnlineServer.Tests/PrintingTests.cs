@@ -96,38 +96,42 @@ namespace CitySoftOnlineServer.Tests
         public void TemplatesAddedWhileRunningAreLoadedAndTheirErrorsReported()
         {
             var broken = Path.Combine("Templates", "Broken.xml");
-            var failing = Path.Combine("Templates", "Failing.xml");
+            var shelfLife = Path.Combine("Templates", "ShelfLife.xml");
             try
             {
                 File.WriteAllText(broken, TemplateText("Broken", "{NoSuchField}"));
-                File.WriteAllText(failing, TemplateText("Failing", "{this[\"НетТакогоПоля\"]}"));
+                // Доп. сведение номенклатуры из 1С; у номенклатуры без него шаблон падает при формировании
+                File.WriteAllText(shelfLife, TemplateText("ShelfLife", "{this[\"Срок годности\"]}"));
 
                 PrintingTemplateDto[] templates = null;
-                for (var i = 0; i < 60 && (templates == null || !templates.Any(x => x.Id == "Failing")); i++)
+                for (var i = 0; i < 60 && (templates == null || !templates.Any(x => x.Id == "ShelfLife")); i++)
                 {
                     Thread.Sleep(500);
                     templates = _service.GetPrintingTemplates(_sessionId, PrinterType.Zebra);
                 }
-                Assert.Contains(templates, x => x.Id == "Failing");
                 Assert.Contains(templates, x => x.Id == "Zebra58x40");
                 Assert.DoesNotContain(templates, x => x.Id == "Broken");
+                var template = templates.Single(x => x.Id == "ShelfLife");
 
                 var retail = _service.GetPriceKinds(_sessionId).Single(x => x.Name == "Розничная");
-                var fields = new PriceTagFieldsDto(_service.GetPriceTagInfoByBarcode(_sessionId, "4600000000017", retail, null));
-                var fault = Assert.Throws<FaultException>(() => _service.RenderPriceTagTemplate(_sessionId, templates.Single(x => x.Id == "Failing"), fields));
-                Assert.StartsWith("Ошибка формирования шаблона «Failing»", fault.Message);
+                var milk = new PriceTagFieldsDto(_service.GetPriceTagInfoByBarcode(_sessionId, "4600000000017", retail, null));
+                Assert.Equal("^XA^FD10 суток^FS^XZ", Encoding.GetEncoding(1251).GetString(_service.RenderPriceTagTemplate(_sessionId, template, milk)));
+
+                var wine = new PriceTagFieldsDto(_service.GetPriceTagInfoByBarcode(_sessionId, "4600000000055", retail, null));
+                var fault = Assert.Throws<FaultException>(() => _service.RenderPriceTagTemplate(_sessionId, template, wine));
+                Assert.StartsWith("Ошибка формирования шаблона «ShelfLife»", fault.Message);
             }
             finally
             {
                 File.Delete(broken);
-                File.Delete(failing);
+                File.Delete(shelfLife);
             }
         }
 
         private static string TemplateText(string id, string data)
         {
             return "<template xmlns=\"http://dorromex.ru/citysoft/schemas/PrintingTemplate.xsd\"><description><id>" + id + "</id><name>" + id +
-                "</name><printer type=\"Zebra\" /></description><data><![CDATA[^XA^FD" + data + "^FS^XZ]]></data></template>";
+                "</name><encoding>1251</encoding><printer type=\"Zebra\" /></description><data><![CDATA[^XA^FD" + data + "^FS^XZ]]></data></template>";
         }
     }
 }
