@@ -86,7 +86,7 @@ namespace CitySoftOnlineServer.Tests
     }
 
     /// <summary>
-    /// Один сервер на все тесты, которым он нужен: порты у него постоянные.
+    /// Все тесты через запущенный сервер — одна коллекция: один сервер на порту из App.config
     /// </summary>
     [CollectionDefinition("Server")]
     public class ServerCollection : ICollectionFixture<ServerFixture>

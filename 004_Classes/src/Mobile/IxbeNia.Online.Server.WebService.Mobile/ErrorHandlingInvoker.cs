@@ -60,7 +60,7 @@ namespace BraroLin.IxbeNiaOnline.Server.WebService.ErrorHandling
             }
             catch (Exception exc)
             {
-                // Mono отдаёт исключение операции обёрнутым в TargetInvocationException
+                // Mono отдаёт исключение метода сервиса обёрнутым в TargetInvocationException
                 if (exc is System.Reflection.TargetInvocationException && exc.InnerException != null)
                 {
                     exc = exc.InnerException;
@@ -71,7 +71,7 @@ namespace BraroLin.IxbeNiaOnline.Server.WebService.ErrorHandling
 
                 if (exc is FaultException)
                 {
-                    throw;
+                    throw exc;
                 }
 
                 if (exc is BusinessLogicException)
