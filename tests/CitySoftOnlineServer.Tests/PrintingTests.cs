@@ -4,6 +4,7 @@ using System.Linq;
 using System.ServiceModel;
 using System.Text;
 using System.Threading;
+using BraroLin.IxbeNiaOnline.Common.WebService;
 using BraroLin.IxbeNiaOnline.Dispatcher.DispatcherServiceLibrary;
 using BraroLin.IxbeNiaOnline.Mobile.MobileServiceLibrary;
 using BraroLin.IxbeNiaOnline.Mobile.MobileServiceLibrary.Dtos;
@@ -119,6 +120,7 @@ namespace CitySoftOnlineServer.Tests
 
                 var wine = new PriceTagFieldsDto(_service.GetPriceTagInfoByBarcode(_sessionId, "4600000000055", retail, null));
                 var fault = Assert.Throws<FaultException>(() => _service.RenderPriceTagTemplate(_sessionId, template, wine));
+                Assert.Equal(FaultCodes.TemplateRenderError, fault.Code.Name);
                 Assert.StartsWith("Ошибка формирования шаблона «ShelfLife»", fault.Message);
             }
             finally
