@@ -50,16 +50,22 @@ namespace CitySoftOnlineServer.Tests
 
         public void Dispose()
         {
-            Service.DoStop();
-            using (var store = new X509Store(StoreName.My, StoreLocation.LocalMachine))
+            try
             {
-                store.Open(OpenFlags.ReadWrite);
-                foreach (var certificate in store.Certificates.Find(X509FindType.FindByThumbprint, Thumbprint, false).Cast<X509Certificate2>())
-                {
-                    store.Remove(certificate);
-                }
+                Service.DoStop();
             }
-            Directory.Delete(_certificateDir, true);
+            finally
+            {
+                using (var store = new X509Store(StoreName.My, StoreLocation.LocalMachine))
+                {
+                    store.Open(OpenFlags.ReadWrite);
+                    foreach (var certificate in store.Certificates.Find(X509FindType.FindByThumbprint, Thumbprint, false).Cast<X509Certificate2>())
+                    {
+                        store.Remove(certificate);
+                    }
+                }
+                Directory.Delete(_certificateDir, true);
+            }
         }
 
         private void Run(string fileName, string arguments)
