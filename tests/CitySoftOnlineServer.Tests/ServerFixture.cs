@@ -33,11 +33,16 @@ namespace CitySoftOnlineServer.Tests
 
             _certificateDir = Path.Combine(Path.GetTempPath(), "citysoft-cert-" + Guid.NewGuid().ToString("N"));
             Directory.CreateDirectory(_certificateDir);
-            Run("openssl", "req -x509 -newkey rsa:2048 -nodes -keyout key.pem -out cert.pem -days 2 -subj /CN=dispatcher-test " +
-                "-addext subjectAltName=DNS:dispatcher-test,DNS:localhost,IP:127.0.0.1 -addext extendedKeyUsage=serverAuth");
-            Run("openssl", "pkcs12 -export -in cert.pem -inkey key.pem -out test.pfx -passout pass:test -keypbe PBE-SHA1-3DES -certpbe PBE-SHA1-3DES -macalg sha1");
-            Run("certmgr", "-add -c -m -p test My test.pfx");
-            Thumbprint = new X509Certificate2(Path.Combine(_certificateDir, "cert.pem")).Thumbprint;
+            // Mono не читает из хранилища закрытый ключ некоторых ключей RSA (примерно каждый десятый): тогда сертификат новый
+            do
+            {
+                Run("openssl", "req -x509 -newkey rsa:2048 -nodes -keyout key.pem -out cert.pem -days 2 -subj /CN=dispatcher-test " +
+                    "-addext subjectAltName=DNS:dispatcher-test,DNS:localhost,IP:127.0.0.1 -addext extendedKeyUsage=serverAuth");
+                Run("openssl", "pkcs12 -export -in cert.pem -inkey key.pem -out test.pfx -passout pass:test -keypbe PBE-SHA1-3DES -certpbe PBE-SHA1-3DES -macalg sha1");
+                Run("certmgr", "-add -c -m -p test My test.pfx");
+                Thumbprint = new X509Certificate2(Path.Combine(_certificateDir, "cert.pem")).Thumbprint;
+            }
+            while (!StoredCertificateHasPrivateKey());
 
             var serverConfig = Path.Combine(baseDir, "Server.config");
             File.WriteAllText(serverConfig, Regex.Replace(File.ReadAllText(serverConfig),
@@ -45,7 +50,15 @@ namespace CitySoftOnlineServer.Tests
 
             log4net.Config.XmlConfigurator.Configure();
             Service = new CitySoftOnlineWindowsService();
-            Service.DoStart();
+            try
+            {
+                Service.DoStart();
+            }
+            catch
+            {
+                Dispose();
+                throw;
+            }
         }
 
         public string Thumbprint { get; private set; }
@@ -58,15 +71,34 @@ namespace CitySoftOnlineServer.Tests
             }
             finally
             {
-                using (var store = new X509Store(StoreName.My, StoreLocation.LocalMachine))
-                {
-                    store.Open(OpenFlags.ReadWrite);
-                    foreach (var certificate in store.Certificates.Find(X509FindType.FindByThumbprint, Thumbprint, false).Cast<X509Certificate2>())
-                    {
-                        store.Remove(certificate);
-                    }
-                }
+                RemoveStoredCertificate();
                 Directory.Delete(_certificateDir, true);
+            }
+        }
+
+        private bool StoredCertificateHasPrivateKey()
+        {
+            using (var store = new X509Store(StoreName.My, StoreLocation.LocalMachine))
+            {
+                store.Open(OpenFlags.ReadOnly);
+                if (store.Certificates.Find(X509FindType.FindByThumbprint, Thumbprint, false).Cast<X509Certificate2>().Any(x => x.PrivateKey != null))
+                {
+                    return true;
+                }
+            }
+            RemoveStoredCertificate();
+            return false;
+        }
+
+        private void RemoveStoredCertificate()
+        {
+            using (var store = new X509Store(StoreName.My, StoreLocation.LocalMachine))
+            {
+                store.Open(OpenFlags.ReadWrite);
+                foreach (var certificate in store.Certificates.Find(X509FindType.FindByThumbprint, Thumbprint, false).Cast<X509Certificate2>())
+                {
+                    store.Remove(certificate);
+                }
             }
         }
 
