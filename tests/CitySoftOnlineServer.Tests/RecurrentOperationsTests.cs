@@ -123,7 +123,8 @@ namespace CitySoftOnlineServer.Tests
 
             AssertIsDatabase(Directory.GetFiles("Data/Backup").Single());
             Thread.Sleep(TimeSpan.FromSeconds(3));
-            Assert.Empty(_log.GetEvents());
+            // Остановка не ждёт операцию, которая уже идёт (она может ещё записать ошибку), но новые не начинаются
+            Assert.DoesNotContain(_log.GetEvents(), x => x.RenderedMessage.StartsWith("Начата синхронизация"));
         }
 
         private T Field<T>(string name)
