@@ -131,6 +131,20 @@ namespace CitySoftOnlineServer.Tests
         }
 
         [Fact]
+        public void MistakeFaultsReachTheCallerWithTheirTextAndTheServerGoesOn()
+        {
+            using (var dispatcher = Dispatcher())
+            {
+                var error = Assert.Throws<FaultException>(() => dispatcher.UnarchiveDocument(new DocumentDto { Id = Guid.NewGuid() }, false));
+                Assert.Equal("Документ не найден", error.Message);
+                Assert.Equal("Sender", error.Code.Name);
+                error = Assert.Throws<FaultException>(() => dispatcher.GetVirtualDocumentUser("Нет-такого"));
+                Assert.Equal("Пользователь \"Нет-такого\" не найден!", error.Message);
+                Assert.NotEmpty(dispatcher.GetUsers());
+            }
+        }
+
+        [Fact]
         public void UsersAreListedEnabledAndGivenTheTerminalPassword()
         {
             using (var dispatcher = Dispatcher())

@@ -21,7 +21,11 @@ namespace BraroLin.IxbeNiaOnline.Server.WebService.ErrorHandling
             var faultException = error as FaultException;
             if (faultException != null)
             {
-                fault = Message.CreateMessage(version, faultException.CreateMessageFault(), string.IsNullOrEmpty(faultException.Action) ? null : faultException.Action);
+                // Mono даёт FaultException из одного текста пустой код, который не пишется в ответ; .NET даёт ему код Sender
+                var messageFault = string.IsNullOrEmpty(faultException.Code.Name)
+                    ? MessageFault.CreateFault(FaultCode.CreateSenderFaultCode(null), faultException.Reason)
+                    : faultException.CreateMessageFault();
+                fault = Message.CreateMessage(version, messageFault, string.IsNullOrEmpty(faultException.Action) ? null : faultException.Action);
             }
         }
     }
