@@ -58,6 +58,7 @@ namespace BraroLin.IxbeNiaOnline.Server.WindowsService
             _processor = ExternalProcessorFactory.Create(_settings.OneEsObjectProgId,
                 _settings.OneEsObjectIsApp, _settings.OneEsConnectionString,
                 _settings.OneEsExternalProcessorPath, _settings.OneEsIs64, _settings.OneEsAppVersionMajor, _settings.OneEsAppVersion);
+            System.Transactions.Transaction.Current = null; // Mono: канал клиента моста к 1С (ProxyClient) оставляет в потоке окружающую транзакцию
 
             _log.InfoFormat("Конфигурация: {0}", _settings.OneEsConfigurationName);
             var documentTypeNames = _processor.GetDocumentTypes(null)
