@@ -41,11 +41,12 @@ namespace OneEsEquipmentDriverExample
             Report("SetParameter ClearTablesAfterDownload", _driver.SetParameter("ClearTablesAfterDownload", false));
             Report("SetParameter EqupimentType", _driver.SetParameter("EqupimentType", equipmentType));
 
-            string deviceId;
-            Report("Open", _driver.Open(out deviceId), "идентификатор устройства: " + deviceId);
-
+            // Тест устройства 1С вызывает из настроек драйвера, до подключения: он сам открывает и закрывает соединение
             string additionalDescription, demoModeIsActivated;
             Report("DeviceTest", _driver.DeviceTest(out additionalDescription, out demoModeIsActivated), demoModeIsActivated);
+
+            string deviceId;
+            Report("Open", _driver.Open(out deviceId), "идентификатор устройства: " + deviceId);
 
             string table;
             Report("DownloadTable", _driver.DownloadTable(deviceId, out table), Environment.NewLine + table);
