@@ -1,6 +1,7 @@
 using System;
 using System.IO;
 using System.Linq;
+using System.Threading.Tasks;
 using BraroLin.TeldeLin.Server.OneEsInterop;
 using BraroLin.TeldeLin.Server.OneEsInterop.Factory;
 using BraroLin.TeldeLin.Server.OneEsInterop.Proxy;
@@ -109,6 +110,22 @@ namespace OneEsInterop.Tests
             }
         }
     
+        [Fact]
+        public void ConcurrentCallsThroughProxyGetTheirOwnAnswers()
+        {
+            using (var processor = Create(true))
+            {
+                // как сервер: синхронизация и вызовы терминалов идут к 1С одновременно из разных потоков
+                Parallel.For(0, 200, new ParallelOptions { MaxDegreeOfParallelism = 8 }, i =>
+                {
+                    if (i % 2 == 0)
+                        Assert.Equal(2, processor.GetUsers().Count);
+                    else
+                        Assert.Equal(5, processor.GetNomenclatures(null).Count);
+                });
+            }
+        }
+
         [Fact]
         public void WriteDocIncomeCreatesDocumentWithHeader()
         {

@@ -32,6 +32,7 @@ namespace BraroLin.TeldeLin.Server.OneEsInterop.Proxy
         private ChannelFactory<IExternalProcessorService> _factory;
         private IExternalProcessorService _channel;
         private bool _disconnected;
+        private readonly object _callLock = new object();
 
         /// <summary>
         /// Привязка прокси: NetTcp без защиты, только на локальном адресе
@@ -113,7 +114,11 @@ namespace BraroLin.TeldeLin.Server.OneEsInterop.Proxy
         {
             try
             {
-                return call(_channel);
+                // Mono путает ответы одновременных вызовов по одному каналу NetTcp: вызовы идут по одному
+                lock (_callLock)
+                {
+                    return call(_channel);
+                }
             }
             catch (FaultException<ExceptionFault> fault)
             {
