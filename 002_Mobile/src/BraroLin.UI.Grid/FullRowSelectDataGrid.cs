@@ -140,7 +140,7 @@ namespace BraroLin.UI.Grid
             params ColumnSetting[] columnSettings)
         {
             var style = new DataGridTableStyle { MappingName = dataSource.GetType().Name };
-            var list = dataSource as IList ?? new object[0];
+            var list = dataSource as IList ?? (dataSource is IListSource ? ((IListSource)dataSource).GetList() : null) ?? new object[0];
             var properties = ListBindingHelper.GetListItemProperties(dataSource).Cast<PropertyDescriptor>().ToList();
             var settings = columnSettings ?? new ColumnSetting[0];
 
