@@ -124,6 +124,8 @@ namespace BraroLin.TeldeLin.Mobile.Client.Forms.Common
                 var selected = listForm.SelectedItem as CompanyGridLine;
                 if (selected == null) return;
 
+                if (_currentCompany == null || selected.Company == null || selected.Company.Id != _currentCompany.Id)
+                    _currentContract = null;
                 _currentCompany = selected.Company;
                 AutoSelectStorage();
             }
@@ -138,6 +140,8 @@ namespace BraroLin.TeldeLin.Mobile.Client.Forms.Common
                     DialogResult = DialogResult.Abort;
                 if (change != DialogResult.OK) return;
 
+                if (_currentContractor == null || changeContractorForm.Contractor == null || changeContractorForm.Contractor.Id != _currentContractor.Id)
+                    _currentContract = null;
                 _currentContractor = changeContractorForm.Contractor;
             }
         }
