@@ -311,6 +311,7 @@ namespace BraroLin.TeldeLin.Mobile.Client.Forms.Common
         private void OnSearchInputted(object sender, InputtedEventArgs e)
         {
             _filter.Text = e.Text;
+            _lines = new List<DocumentLine>();
             LoadDocuments();
             if (_lines.Count == 1 && e.Source == InputSources.BarcodeScanner)
                 SelectDocument();
