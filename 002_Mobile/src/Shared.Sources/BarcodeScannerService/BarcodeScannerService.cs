@@ -336,7 +336,8 @@ namespace BraroLin.TeldeLin.Mobile.Client.Services.BarcodeScannerService
           }
 
           var wasEnabled = currentSymbology.Enabled;
-          _symbologiesToRevert[kvp.Key] = wasEnabled;
+          if (!_symbologiesToRevert.ContainsKey(kvp.Key))
+            _symbologiesToRevert[kvp.Key] = wasEnabled;
           _enabledSymbologies[kvp.Key] = kvp.Value;
           currentSymbology.Enabled = kvp.Value;
         }
