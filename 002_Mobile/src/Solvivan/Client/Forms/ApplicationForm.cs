@@ -247,6 +247,7 @@ namespace BraroLin.TeldeLin.Mobile.Client.Forms
 
             bool gridFucus = false;
             InputField inputFieldForBarcodeScanner = null;
+            bool selectionFieldForBarcodeScanner = false;
 
             foreach (BusinessControl businessControl in _businessControls)
             {
@@ -285,7 +286,11 @@ namespace BraroLin.TeldeLin.Mobile.Client.Forms
                         ((SelectionField)businessControl).ComboBox.Focus();
                         if ((((SelectionField)businessControl).InputSource & InputSources.BarcodeScanner) == 0)
                             ServiceLocator.BarcodeScanningService.TurnOffScanner();
-                        else ServiceLocator.BarcodeScanningService.TurnOnScanner();
+                        else
+                        {
+                            ServiceLocator.BarcodeScanningService.TurnOnScanner();
+                            selectionFieldForBarcodeScanner = true;
+                        }
                     }
             }
 
@@ -301,7 +306,7 @@ namespace BraroLin.TeldeLin.Mobile.Client.Forms
                 var symbologies = inputFieldForBarcodeScanner.EnabledSymbologies.ToDictionary(x => x.Symbology, x => x.Enabled);
                 ServiceLocator.BarcodeScanningService.SetSymbologies(symbologies);
             }
-            else ServiceLocator.BarcodeScanningService.TurnOffScanner();
+            else if (!selectionFieldForBarcodeScanner) ServiceLocator.BarcodeScanningService.TurnOffScanner();
             
             if (!string.IsNullOrEmpty(_warnMessage))
             {
@@ -375,8 +380,10 @@ namespace BraroLin.TeldeLin.Mobile.Client.Forms
             if (DisableTriggerWhenNoInputExpected)
             {
                 foreach (var businessControl in _businessControls)
-                    if (businessControl is InputField &&
-                        (((InputField) businessControl).InputSource & InputSources.BarcodeScanner) == InputSources.BarcodeScanner &&
+                    if ((businessControl is InputField &&
+                        (((InputField) businessControl).InputSource & InputSources.BarcodeScanner) == InputSources.BarcodeScanner ||
+                        businessControl is SelectionField &&
+                        (((SelectionField) businessControl).InputSource & InputSources.BarcodeScanner) == InputSources.BarcodeScanner) &&
                        businessControl.InputSinkPhases.Contains(CurrentPhase))
                         {
                             ServiceLocator.BarcodeScanningService.TurnOnScanner();
