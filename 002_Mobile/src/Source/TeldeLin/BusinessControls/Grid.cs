@@ -291,7 +291,7 @@ namespace BraroLin.TeldeLin.Mobile.Client.Forms.BusinessControls
         {
             base.Lock();
 
-            _enabledBeforeLock = Enabled;
+            _enabledBeforeLock = DataGrid.Enabled;
             Enabled = false;
         }
 
