@@ -376,7 +376,8 @@ namespace BraroLin.TeldeLin.Mobile.Client.Forms.BusinessControls
                 if (_lockFormWhileInputHandling)
                     window = new WaitingWindow(form);
 
-                ValidateInput(args);
+                if (!ValidateInput(args))
+                    return;
 
                 // Помещаем текст только если текст не был помещен в TextBox ранее (сканер штрих-кодов)
                 if (_putBarcodeToField)
