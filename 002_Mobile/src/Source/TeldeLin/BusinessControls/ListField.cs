@@ -111,8 +111,9 @@ namespace BraroLin.TeldeLin.Mobile.Client.Forms.BusinessControls
                         Source = InputSources.Keyboard
                     });                    
                 }
-                catch
+                catch (Exception exc)
                 {
+                    Utilities.Utils.ShowUnhandledExceptionMessage(exc);
                 }
                 finally
                 {
@@ -229,8 +230,9 @@ namespace BraroLin.TeldeLin.Mobile.Client.Forms.BusinessControls
             {
                 _onInputtedDelegate(this, args);
             }
-            catch
+            catch (Exception exc)
             {
+                Utilities.Utils.ShowUnhandledExceptionMessage(exc);
             }
             finally
             {
