@@ -119,6 +119,7 @@ namespace BraroLin.TeldeLin.Mobile.Client.Utilities
     }
 
     // Used for Get/SetTimeZoneInformation P/Invokes.
+    [StructLayout(LayoutKind.Sequential, CharSet = CharSet.Unicode)]
     internal struct TimeZoneInfomation
     {
         public int Bias;
