@@ -181,7 +181,12 @@ namespace BraroLin.TeldeLin.Mobile.Client.Forms.Common
 
         private void OnToInputted(object sender, InputtedEventArgs e)
         {
-            CurrentPhase = _continuePhase;
+            var dateFrom = FromTextBox.ValidateDate();
+            var dateTo = ToTextBox.ValidateDate();
+            if (dateTo.HasValue ? dateFrom.HasValue && dateTo.Value >= dateFrom.Value : ToTextBox.Text.Trim(' ', '.').Length == 0)
+            {
+                CurrentPhase = _continuePhase;
+            }
         }
 
         private void OnCancelButtonPressed(object sender, EventArgs e)
