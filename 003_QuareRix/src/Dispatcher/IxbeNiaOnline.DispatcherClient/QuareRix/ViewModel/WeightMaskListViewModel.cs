@@ -139,7 +139,19 @@ namespace BraroLin.IxbeNiaOnline.Dispatcher.QuareRix.ViewModel
             {
                 WeightMaskDto weightMask = vm.WeightMask;
                 _log.Debug( "WCF-запрос на добавление весовой маски: " + weightMask );
-                ServiceConnection.Client.AddWeightMask( weightMask );
+                try
+                {
+                    ServiceConnection.Client.AddWeightMask( weightMask );
+                }
+                catch( Exception error )
+                {
+                    _log.Error( "Ошибка при добавлении весовой маски", error );
+                    MessageBox.Show( error.Message, 
+                                     "Ошибка при добавлении весовой маски!", 
+                                     MessageBoxButton.OK, 
+                                     MessageBoxImage.Hand );
+                    return;
+                }
 
                 RefreshWeightMaskList();
             }
@@ -154,7 +166,19 @@ namespace BraroLin.IxbeNiaOnline.Dispatcher.QuareRix.ViewModel
             {
                 WeightMaskDto weightMask = vm.WeightMask;
                 _log.Debug( "WCF-запрос на обновление весовой маски: " + weightMask );
-                ServiceConnection.Client.UpdateWeightMask( weightMask );
+                try
+                {
+                    ServiceConnection.Client.UpdateWeightMask( weightMask );
+                }
+                catch( Exception error )
+                {
+                    _log.Error( "Ошибка при обновлении весовой маски", error );
+                    MessageBox.Show( error.Message, 
+                                     "Ошибка при обновлении весовой маски!", 
+                                     MessageBoxButton.OK, 
+                                     MessageBoxImage.Hand );
+                    return;
+                }
 
                 RefreshWeightMaskList();
             }
@@ -163,7 +187,19 @@ namespace BraroLin.IxbeNiaOnline.Dispatcher.QuareRix.ViewModel
         private void OnDelete()
         {
             _log.Debug( "WCF-запрос на удаление весовой маски: " + SelectedWeightMask.WeightMask );
-            ServiceConnection.Client.DeleteWeightMask( SelectedWeightMask.WeightMask );
+            try
+            {
+                ServiceConnection.Client.DeleteWeightMask( SelectedWeightMask.WeightMask );
+            }
+            catch( Exception error )
+            {
+                _log.Error( "Ошибка при удалении весовой маски", error );
+                MessageBox.Show( error.Message, 
+                                 "Ошибка при удалении весовой маски!", 
+                                 MessageBoxButton.OK, 
+                                 MessageBoxImage.Hand );
+                return;
+            }
 
             RefreshWeightMaskList();
         }
