@@ -101,7 +101,7 @@ namespace BraroLin.IxbeNiaOnline.Dispatcher.QuareRix.Util
                 valid = true;
             }
 
-            if (!valid)
+            if (!valid && string.Equals(name, _host, StringComparison.OrdinalIgnoreCase))
             {
                 try
                 {
