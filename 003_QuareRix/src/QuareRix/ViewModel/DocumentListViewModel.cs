@@ -116,7 +116,11 @@ namespace BraroLin.IxbeNiaOnline.Dispatcher.QuareRix.ViewModel
 
         private void OnOpenDocument()
         {
-            DocumentOpened?.Invoke(this, new DocumentEventArgs(SelectedDocument.Document));
+            DocumentRow selected = SelectedDocument;
+            if (selected == null)
+                return;
+
+            DocumentOpened?.Invoke(this, new DocumentEventArgs(selected.Document));
         }
 
         private void OnUnarchiveWithClearing()
@@ -153,9 +157,13 @@ namespace BraroLin.IxbeNiaOnline.Dispatcher.QuareRix.ViewModel
 
         private void OnDelete()
         {
+            DocumentRow selected = SelectedDocument;
+            if (selected == null)
+                return;
+
             try
             {
-                ServiceConnection.Client.DeleteDocument(SelectedDocument.Document);
+                ServiceConnection.Client.DeleteDocument(selected.Document);
             }
             catch (Exception ex)
             {
