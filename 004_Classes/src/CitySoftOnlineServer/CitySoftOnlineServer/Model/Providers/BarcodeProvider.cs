@@ -131,6 +131,10 @@ namespace BraroLin.IxbeNiaOnline.Server.Model.Providers
 					{
 						result = result.FindAll(x => filter(x));
 					}
+					else
+					{
+						result = new List<Barcode>(result);
+					}
 				}
 				else
 				{
