@@ -65,8 +65,15 @@ namespace BraroLin.IxbeNiaOnline.Server.RecurrentOperations
                     DateTime now = DateTime.Now;
                     foreach (OperationContext ctx in _operations)
                     {
-                        if (!ctx.IsRunning && !operationsToRun.Contains(ctx.Operation) && ctx.GetNextRunTime() < now)
-                            operationsToRun.Add(ctx.Operation);
+                        try
+                        {
+                            if (!ctx.IsRunning && !operationsToRun.Contains(ctx.Operation) && ctx.GetNextRunTime() < now)
+                                operationsToRun.Add(ctx.Operation);
+                        }
+                        catch (Exception ex)
+                        {
+                            _log.Error("Ошибка при определении времени следующего запуска", ex);
+                        }
                     }
                 }
                 foreach (IRecurrentOperation operation in operationsToRun)
