@@ -56,14 +56,21 @@ namespace BraroLin.IxbeNiaOnline.Server.WebService.Mobile.Watches
 
         private void OnLineChangedFromTheOutside(object state)
         {
-            DocumentLineDto dto;
-            using (var reader = _model.EnterReadLock())
+            try
             {
-                dto = _line.ToDto();
-                Unsubscribe(reader);
-            }
+                DocumentLineDto dto;
+                using (var reader = _model.EnterReadLock())
+                {
+                    dto = _line.ToDto();
+                    Unsubscribe(reader);
+                }
 
-            Signal(dto);
+                Signal(dto);
+            }
+            catch (Exception ex)
+            {
+                Program.GetLogger(GetType()).Error("Ошибка обработки события изменения строки документа", ex);
+            }
         }
     }
 }
