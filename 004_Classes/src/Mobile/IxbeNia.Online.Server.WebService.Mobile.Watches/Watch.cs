@@ -14,6 +14,7 @@ namespace BraroLin.IxbeNiaOnline.Server.WebService.Mobile.Watches
         public bool IsDisposed { get; private set; }
         public WatchableObject ChangedObject { get; private set; }
         private EventWaitHandle _event;
+        private readonly object _lock = new object();
 
         public Watch(Session session, Guid objectId)
         {
@@ -24,23 +25,35 @@ namespace BraroLin.IxbeNiaOnline.Server.WebService.Mobile.Watches
 
         public virtual void Dispose()
         {
-            _event.Dispose();
-            IsDisposed = true;
+            lock (_lock)
+            {
+                _event.Dispose();
+                IsDisposed = true;
+            }
         }
 
         public void Cancel()
         {
             Cancelled = true;
-            _event.Set();
+            lock (_lock)
+            {
+                if (!IsDisposed)
+                {
+                    _event.Set();
+                }
+            }
         }
 
         public void Signal(WatchableObject changedObject)
         {
             ChangedObject = changedObject;
             Changed = true;
-            if (!IsDisposed)
+            lock (_lock)
             {
-                _event.Set();
+                if (!IsDisposed)
+                {
+                    _event.Set();
+                }
             }
         }
 
