@@ -674,9 +674,9 @@ namespace BraroLin.IxbeNiaOnline.Server.Model
             {
                 docs = docs
                     .Where(
-                        d => d.CargoSender.Name.IndexOf(textToSearchByCargoSenderNameOrCode, TextSearchComparison) >= 0
+                        d => d.CargoSender != null && (d.CargoSender.Name.IndexOf(textToSearchByCargoSenderNameOrCode, TextSearchComparison) >= 0
                         || d.CargoSender.FullName.IndexOf(textToSearchByCargoSenderNameOrCode, TextSearchComparison) >= 0
-                        || d.CargoSender.Code.IndexOf(textToSearchByCargoSenderNameOrCode, TextSearchComparison) >= 0
+                        || d.CargoSender.Code.IndexOf(textToSearchByCargoSenderNameOrCode, TextSearchComparison) >= 0)
                     )
                     .ToList();
             }
@@ -1471,7 +1471,7 @@ namespace BraroLin.IxbeNiaOnline.Server.Model
             var groupNomenclatureIds = nomenclatures.ToDictionary(x => x.Id);
 
             var allBarcodes = _barcodes.FindAll(
-                b => b.BarcodeText.IndexOf(text, comparison) >= 0 
+                b => b.BarcodeText.IndexOf(text ?? string.Empty, comparison) >= 0 
                 && groupNomenclatureIds.ContainsKey(b.Nomenclature.Id));
             var barcodeByNomenclature = allBarcodes
                 .GroupBy(x => x.Nomenclature.Id)
