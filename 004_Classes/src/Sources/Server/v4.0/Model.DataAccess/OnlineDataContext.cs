@@ -239,6 +239,7 @@ namespace BraroLin.IxbeNiaOnline.Server.Model.DataAccess
 
 				using( var tran = Database.BeginTransaction() )
 				{
+					Database.ExecuteSqlCommand( "PRAGMA legacy_alter_table = ON" );
 					Database.ExecuteSqlCommand( "alter table User rename to UserOld" );
 
 					Database.ExecuteSqlCommand( @"
@@ -269,6 +270,7 @@ namespace BraroLin.IxbeNiaOnline.Server.Model.DataAccess
 					);
 
 					Database.ExecuteSqlCommand( "drop table UserOld" );
+					Database.ExecuteSqlCommand( "PRAGMA legacy_alter_table = OFF" );
 
 					tran.Commit();
 				}
@@ -338,6 +340,7 @@ namespace BraroLin.IxbeNiaOnline.Server.Model.DataAccess
 
 				using( var tran = Database.BeginTransaction() )
 				{
+					Database.ExecuteSqlCommand( "PRAGMA legacy_alter_table = ON" );
 					Database.ExecuteSqlCommand( "alter table Document rename to DocumentOld" );
 
 					Database.ExecuteSqlCommand( @"
@@ -367,6 +370,7 @@ namespace BraroLin.IxbeNiaOnline.Server.Model.DataAccess
 					);
 
 					Database.ExecuteSqlCommand( "drop table DocumentOld" );
+					Database.ExecuteSqlCommand( "PRAGMA legacy_alter_table = OFF" );
 
 					tran.Commit();
 				}
