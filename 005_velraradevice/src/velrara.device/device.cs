@@ -578,7 +578,7 @@ namespace velrara.device
 				if (MX3_DeviceGetPowerMode(out m))
 				{
 					mode = m;
-					return state;
+					return true;
 				}
 				else
 				{
