@@ -28,6 +28,7 @@ namespace BraroLin.Barcode.HoneywellAdapter
         private HoneywellDolphin7600Symbologies mobjSymbologies;
         private static HoneywellDolphin7600 mobjInstance;
         private GoodReadSoundMode mSoundMode = GoodReadSoundMode.On;
+        private int? mScanTimeout;
         private static Dictionary<Symbology, SymbologyConfigurator.Symbologies> mdicWBLToHW = new Dictionary<Symbology, SymbologyConfigurator.Symbologies>()
         {
             {Symbology.Codabar, SymbologyConfigurator.Symbologies.Codabar},
@@ -107,7 +108,7 @@ namespace BraroLin.Barcode.HoneywellAdapter
                 {
                     ISymbology symbology = Symbologies[(Symbology)i];
 
-                    if (symbology.Supported && symbology.Enabled)
+                    if (symbology.Supported)
                     {
                         symbology.Enabled = true;
                     }
@@ -136,6 +137,8 @@ namespace BraroLin.Barcode.HoneywellAdapter
                 this.dc = new HandHeldProducts.Embedded.Decoding.DecodeComponent(this.mContainer);
                 this.dc.AimerDelay = 0;
                 this.dc.SoundOnDecode = mSoundMode == GoodReadSoundMode.On;
+                if (mScanTimeout.HasValue)
+                    this.dc.ScanTimeout = mScanTimeout.Value;
                 if (DolphinHHP.GetModelNum() == 7600 || DolphinHHP.GetModelNum() == 9700)
                 {
                     this.dc.DecodeMode = HandHeldProducts.Embedded.Decoding.DecodeAssembly.DecodeModes.LevelSensitive;
@@ -218,11 +221,15 @@ namespace BraroLin.Barcode.HoneywellAdapter
         {
             get
             {
-                 return TimeSpan.FromMilliseconds(dc.ScanTimeout);
+                 if (dc != null)
+                     return TimeSpan.FromMilliseconds(dc.ScanTimeout);
+                 return mScanTimeout.HasValue ? TimeSpan.FromMilliseconds(mScanTimeout.Value) : TimeSpan.Zero;
             }
             set
             {
-                 dc.ScanTimeout = (int)value.TotalMilliseconds;
+                 mScanTimeout = (int)value.TotalMilliseconds;
+                 if (dc != null)
+                     dc.ScanTimeout = mScanTimeout.Value;
             }
         }
 
