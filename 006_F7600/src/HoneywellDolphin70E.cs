@@ -34,6 +34,7 @@ namespace BraroLin.Barcode.HoneywellAdapter
     private Container _container;
     private readonly HoneywellDolphin70ESymbologies _symbologies;
     private GoodReadSoundMode _soundMode = GoodReadSoundMode.On;
+    private int? _scanTimeout;
     /// <summary>
     /// Сопоставления символики BraroLin и декодера Honeywell
     /// </summary>
@@ -199,6 +200,7 @@ namespace BraroLin.Barcode.HoneywellAdapter
         _decodeComponent.DecodeEvent -= DecodeComponentDecodeEvent;
         _decodeComponent.Disconnect();
         _decodeComponent.Dispose();
+        _decodeComponent = null;
       }
     }
 
@@ -224,8 +226,18 @@ namespace BraroLin.Barcode.HoneywellAdapter
 
     public override TimeSpan TimeOut
     {
-      get { return TimeSpan.FromMilliseconds(_decodeComponent.ScanTimeout); }
-      set { _decodeComponent.ScanTimeout = (int)value.TotalMilliseconds; }
+      get
+      {
+        if (_decodeComponent != null)
+          return TimeSpan.FromMilliseconds(_decodeComponent.ScanTimeout);
+        return _scanTimeout.HasValue ? TimeSpan.FromMilliseconds(_scanTimeout.Value) : TimeSpan.Zero;
+      }
+      set
+      {
+        _scanTimeout = (int)value.TotalMilliseconds;
+        if (_decodeComponent != null)
+          _decodeComponent.ScanTimeout = _scanTimeout.Value;
+      }
     }
 
     public override void Vibrate(TimeSpan interval)
@@ -252,7 +264,8 @@ namespace BraroLin.Barcode.HoneywellAdapter
             ScanKeyOperation = DecodeComponent.ScanKeyOptions.LevelTriggered
           };
           _decodeComponent.DecodeEvent += DecodeComponentDecodeEvent;
-
+          if (_scanTimeout.HasValue)
+            _decodeComponent.ScanTimeout = _scanTimeout.Value;
         }
         _decodeComponent.Device.AimerOn(true);
         _decodeComponent.Device.IlluminationOn(true);
