@@ -98,8 +98,6 @@ namespace BraroLin.Barcode.HoneywellAdapter
                 ISymbology symb = Symbologies[(Symbology)i];
                 if (!symb.Supported)
                     continue;
-                if (!symb.Enabled)
-                    continue;
                 symb.Enabled = true;
             }
             LocalLog.Debug("HoneywellAdapter.HoneywellDolphin6100.Initialize - выход");
