@@ -94,8 +94,6 @@ namespace BraroLin.Barcode.HoneywellAdapter
                 ISymbology symb = Symbologies[(Symbology)i];
                 if (!symb.Supported)
                     continue;
-                if (!symb.Enabled)
-                    continue;
                 symb.Enabled = true;
             }
             LocalLog.Debug("HoneywellAdapter.HoneywellDolphin7850.Initialize - выход");
