@@ -59,7 +59,7 @@ namespace BraroLin.Barcode.SymbolMotorola.Adapter
 			mdicSymbologyToDecoderTypes[Symbology.Code11] = DecoderTypes.CODE11;
 			mdicSymbologyToDecoderTypes[Symbology.Codabar] = DecoderTypes.CODABAR;
 			mdicSymbologyToDecoderTypes[Symbology.UPCEAN] = DecoderTypes.UPCA;
-			mdicSymbologyToDecoderTypes[Symbology.UPCE] = DecoderTypes.UPCE1;
+			mdicSymbologyToDecoderTypes[Symbology.UPCE] = DecoderTypes.UPCE0;
 			mdicSymbologyToDecoderTypes[Symbology.UPCEAN13] = DecoderTypes.EAN13;
 			mdicSymbologyToDecoderTypes[Symbology.UPCEAN8] = DecoderTypes.EAN8;
 
