@@ -88,7 +88,7 @@ namespace BraroLin.IxbeNiaOnline.OneEs.OneEsEquipmentDriver.ComTypes {
         }
 
         public bool SetParameter(string name, object value) {
-            return MethodCall(() => SetParameterInternal(name, value), MethodInfo.GetCurrentMethod(), new object[] { name, value });
+            return MethodCall(() => SetParameterInternal(name, value), MethodInfo.GetCurrentMethod(), new object[] { name, name == "Password" ? "..." : value });
         }
 
         private void SetParameterInternal(string name, object value) {
