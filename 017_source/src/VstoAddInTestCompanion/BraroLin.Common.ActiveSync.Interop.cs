@@ -88,7 +88,13 @@ namespace BraroLin.Common.ActiveSync.Interop
         public Int64 ftCreationTime;
         public Int64 ftLastAccessTime;
         public Int64 ftLastWriteTime;
-        public Int64 FileSize;
+        private UInt32 nFileSizeHigh;
+        private UInt32 nFileSizeLow;
+        public Int64 FileSize
+        {
+            get { return ((Int64)nFileSizeHigh << 32) | nFileSizeLow; }
+            set { nFileSizeHigh = unchecked((UInt32)(value >> 32)); nFileSizeLow = unchecked((UInt32)value); }
+        }
         public Int32 dwOID;
         [MarshalAs(UnmanagedType.ByValTStr, SizeConst=260)]
         public string FileName;
