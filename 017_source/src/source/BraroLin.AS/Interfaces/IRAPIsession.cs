@@ -371,6 +371,7 @@ namespace BraroLin.Common.ActiveSync.Interop
 		/// <param name="lpData">Указатель на буфер, который получает данные.</param>
 		/// <param name="lpcbData">Указатель на переменную, которая получает размер данных.</param>
 		/// <returns>Если функция успешно выполнена, то присвоила каждый параметр. В случае неудачи – говорит ошибка выполнения интсрукции.</returns>
+		[PreserveSig]
 		int CeRegEnumValue(
 			[In]IntPtr hKey, 
 			[In]Int32 dwIndex,
