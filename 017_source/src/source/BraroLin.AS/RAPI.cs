@@ -3,6 +3,7 @@ using System;
 using System.Globalization;
 using System.IO;
 using System.Text;
+using System.Text.RegularExpressions;
 
 namespace BraroLin.Common.ActiveSync
 {
@@ -84,7 +85,7 @@ namespace BraroLin.Common.ActiveSync
 			int ret = _session.CeGetFileAttributes(folderName);
 			if (ret == -1)
 			{
-				RapiLastError();
+				return false;
 			}
 			return ((ret & 0x10) == 0x10);
 		}
@@ -180,7 +181,7 @@ namespace BraroLin.Common.ActiveSync
 			}
 
 			FileStream fs = new FileStream(localFileName, FileMode.Create, FileAccess.Write);
-			IntPtr handle = _session.CeCreateFile(deviceFileName, DesiredAccess.OpenExisting, FileShare.Read, IntPtr.Zero, FileMode.OpenOrCreate, 0, IntPtr.Zero);
+			IntPtr handle = _session.CeCreateFile(deviceFileName, DesiredAccess.OpenExisting, FileShare.Read, IntPtr.Zero, FileMode.Open, 0, IntPtr.Zero);
 
 			if (handle != unchecked((IntPtr)((int)0xffffffff)))
 			{
@@ -209,6 +210,13 @@ namespace BraroLin.Common.ActiveSync
 					fs.Write(buffer, 0, numberOfBytesRead);
 				}
 				CeCloseHandle(handle);
+			}
+			else
+			{
+				fs.Close();
+				File.Delete(localFileName);
+				RapiLastError();
+				throw new IOException("Не удалось открыть файл на устройстве: " + deviceFileName);
 			}
 			fs.Close();
 		}
@@ -258,26 +266,29 @@ namespace BraroLin.Common.ActiveSync
 				RapiLastError();
 			}
 
+			Regex pattern = new Regex("^" + Regex.Escape(searchPattern == "*.*" ? "*" : searchPattern).Replace(@"\*", ".*").Replace(@"\?", ".") + "$", RegexOptions.IgnoreCase);
 			string[] locations = new string[0];
 			do
 			{
 				if (findData.FileName != ".." && findData.FileName != ".")
 				{
 					if ((findData.dwFileAttributes & FileAttributes.Directory) != FileAttributes.Directory) continue;
+					int own = pattern.IsMatch(findData.FileName) ? 1 : 0;
 					if (searchOption == SearchOption.AllFolders)
 					{
 						string[] allLocations = GetDirectories(path + "\\" + findData.FileName, searchPattern, SearchOption.AllFolders);
-						Array.Resize(ref locations, locations.Length + allLocations.Length + 1);
-						locations[locations.Length - 1] = path + "\\" + findData.FileName;
-						Array.Copy(allLocations, 0, locations, locations.Length - allLocations.Length - 1, allLocations.Length);
+						Array.Resize(ref locations, locations.Length + allLocations.Length + own);
+						if (own == 1) locations[locations.Length - 1] = path + "\\" + findData.FileName;
+						Array.Copy(allLocations, 0, locations, locations.Length - allLocations.Length - own, allLocations.Length);
 					}
-					else
+					else if (own == 1)
 					{
 						Array.Resize(ref locations, locations.Length + 1);
 						locations[locations.Length - 1] = path + "\\" + findData.FileName;
 					}
 				}
 			} while (_session.CeFindNextFile(ptr, ref findData));
+			_session.CeFindClose(ptr);
 
 			return locations;
 		}
