@@ -157,7 +157,14 @@ namespace BraroLin.Barcode.Virtual
 					{
 						return null;
 					}
-					ipHost = ipHostEntry.AddressList[0];
+					foreach (IPAddress address in ipHostEntry.AddressList)
+					{
+						if (address.AddressFamily == AddressFamily.InterNetwork)
+						{
+							ipHost = address;
+							break;
+						}
+					}
 				}
 				return ipHost;
 			}
@@ -174,10 +181,10 @@ namespace BraroLin.Barcode.Virtual
 				return;
 			}
 			Connect();
+			_initialized = true;
 			_readBarcodeThread = new Thread(ReadBarcodeThread);
 			_readBarcodeThread.IsBackground = true;
 			_readBarcodeThread.Start();
-			_initialized = true;
 			_triggerEnabled = true;
 		}
 
