@@ -103,7 +103,7 @@ namespace BraroLin.Barcode.CipherLab9500CE
 
 			string strCurDir = Assembly.GetExecutingAssembly().GetModules()[0].FullyQualifiedName;
 			strCurDir = Path.Combine( Path.GetDirectoryName( strCurDir ), "9500CE_DLL.dll" );
-			if (!File.Exists(strCurDir))
+			if (!File.Exists(strCurDir) && !File.Exists(@"\Windows\9500CE_DLL.dll"))
 			{
 				throw new FileNotFoundException("Файл 9500CE_DLL.dll не найден.");
 			}
