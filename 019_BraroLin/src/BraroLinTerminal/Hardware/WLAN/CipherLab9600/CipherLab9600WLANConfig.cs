@@ -24,6 +24,7 @@ namespace BraroLin.Terminal.Hardware.CipherLab
                 cfg.SSID = CipherLab9600WLANManager.GetAnsi(value, 33);
                 cfg.configName = CipherLab9600WLANManager.GetAnsi(value, 33);
                 SaveConfig(cfg);
+                _configName = Util.GetStringFromBytes(cfg.configName);
             }
         }
 
