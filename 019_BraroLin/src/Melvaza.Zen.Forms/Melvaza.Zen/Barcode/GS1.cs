@@ -170,6 +170,8 @@ namespace BraroLin.Barcode
                 {
                     _elements.RemoveAll(
                         delegate(Element x) { return x.AI == ai; });
+                    _hriText = null;
+                    _gsText = null;
                 }
                 else
                 {
@@ -196,7 +198,11 @@ namespace BraroLin.Barcode
             set
             {
                 if (value == null)
+                {
                     _elements.RemoveAll(delegate(Element x) { return x.AICode == aiCode; });
+                    _hriText = null;
+                    _gsText = null;
+                }
                 else
                     AddElement(-1, null, aiCode, value);
             }
@@ -504,7 +510,7 @@ namespace BraroLin.Barcode
                 hriBuilder.Append(element.Value);
                 gsBuilder.Append(element.Value);
 
-                if (element.AI != null && element.AI.SeparatorRequired && i < _elements.Count - 1)
+                if ((element.AI == null || element.AI.SeparatorRequired) && i < _elements.Count - 1)
                     gsBuilder.Append(Consts.SeparatorChar);
             }
 
