@@ -7,6 +7,7 @@ namespace BraroLin.Barcode
     {
         private ManualResetEvent _waitHandle;
         private bool _completed;
+        private readonly object _lock = new object();
 
         public ProcessBarcodeAsyncResult(object state)
         {
@@ -30,11 +31,14 @@ namespace BraroLin.Barcode
         {
             get
             {
-                if(this._waitHandle == null)
+                lock(this._lock)
                 {
-                    this._waitHandle = new ManualResetEvent(this.IsCompleted);
+                    if(this._waitHandle == null)
+                    {
+                        this._waitHandle = new ManualResetEvent(this._completed);
+                    }
+                    return this._waitHandle;
                 }
-                return this._waitHandle;
             }
         }
 
@@ -46,10 +50,13 @@ namespace BraroLin.Barcode
             }
             internal set
             {
-                this._completed = value;
-                if(value && this._waitHandle != null)
+                lock(this._lock)
                 {
-                    this._waitHandle.Set();
+                    this._completed = value;
+                    if(value && this._waitHandle != null)
+                    {
+                        this._waitHandle.Set();
+                    }
                 }
             }
         }
