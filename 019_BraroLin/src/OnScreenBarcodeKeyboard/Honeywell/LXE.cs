@@ -419,7 +419,7 @@ namespace BraroLin.Barcode.Honeywell
         private void CheckError(string functionName, bool result)
         {
             int lastError = Marshal.GetLastWin32Error();
-            if (lastError != 0)
+            if (!result)
             {
                 string lastErrorName = string.Empty;
                 if (Enum.IsDefined(typeof(LXELastError), lastError))
