@@ -132,7 +132,7 @@ namespace BraroLin.Barcode
         /// </summary>
         private void ScheduleAutoInitialize()
         {
-            if (_owner != null && _owner.Handle != IntPtr.Zero && !_autoInitializeScheduled)
+            if (_autoInitialize && _owner != null && _owner.Handle != IntPtr.Zero && !_autoInitializeScheduled)
             {
                 this._autoInitializeScheduled = true;
                 _owner.BeginInvoke(new ThreadStart(delegate
