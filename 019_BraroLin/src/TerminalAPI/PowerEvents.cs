@@ -267,6 +267,8 @@ namespace BraroLin.Terminal.Hardware
 
       PowerTracker.ResetEvent(mhStopEvent);
 
+      thrPowerMessageWaiter = new Thread(PowerMessageWaiter);
+      thrPowerMessageWaiter.IsBackground = true;
       thrPowerMessageWaiter.Start();
       mbolRunning = true;
     }
