@@ -804,7 +804,7 @@ namespace BraroLin.Barcode.CipherLab9400CE
 
             string TargetDllName = Assembly.GetExecutingAssembly().GetModules()[0].FullyQualifiedName;
             TargetDllName = Path.Combine(Path.GetDirectoryName(TargetDllName), "9400CE_DLL.dll");
-            if (!File.Exists(TargetDllName))
+            if (!File.Exists(TargetDllName) && !File.Exists(@"\Windows\9400CE_DLL.dll"))
             {
                 throw new FileNotFoundException("Файл 9400CE_DLL.dll не найден.");
             }
