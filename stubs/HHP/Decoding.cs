@@ -10,7 +10,7 @@ namespace Honeywell.DataCollection.Decoding
 namespace HHP.DataCollection.Decoding
 #endif
 {
-	public enum SymID { Codabar, Code11, Code128, Code32, Code39, Code93, EAN13, EAN8, IATA2of5, Int2of5, MSI, Plessey, Telepen, UPCA, UPCE1, RSS, QRCode, DataMatrix }
+	public enum SymID { Codabar, Code11, Code128, Code32, Code39, Code93, EAN13, EAN8, IATA2of5, Int2of5, MSI, Plessey, Telepen, UPCA, UPCE0, UPCE1, RSS, QRCode, DataMatrix }
 	public enum Result { Success, NoDecode }
 	public enum ScanLightsMode { OnAlways, OffAlways }
 	public enum TriggerKeyEnum { None, Left, Right, Both }

@@ -39,7 +39,7 @@ namespace BraroLin.Barcode.HoneywellAdapter
             mdicWBLToHW[Symbology.Plessey] = SymID.Plessey;
             mdicWBLToHW[Symbology.Telepen] = SymID.Telepen;
             mdicWBLToHW[Symbology.UPCA] = SymID.UPCA;
-            mdicWBLToHW[Symbology.UPCE] = SymID.UPCE1;
+            mdicWBLToHW[Symbology.UPCE] = SymID.UPCE0;
             mdicWBLToHW[Symbology.GS1DataBar] = SymID.RSS;
 
             mdicHWIDToWBL["a"] = Symbology.Codabar;
