@@ -184,7 +184,7 @@ namespace BraroLin.TeldeLin.OneEs.OneEsEquipmentDriver
 			if (certificate.Thumbprint == ValidCertificateThumbprint)
 				result = true;
 
-			if (!result)
+			if (!result && string.Equals(commonName, Client.Endpoint.Address.Uri.Host, StringComparison.OrdinalIgnoreCase))
 			{
 				try
 				{
