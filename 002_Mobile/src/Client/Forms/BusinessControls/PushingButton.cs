@@ -113,7 +113,7 @@ namespace BraroLin.TeldeLin.Mobile.Client.Forms.BusinessControls
     public override void Lock()
     {
       base.Lock();
-      _enabledBeforeLock = Enabled;
+      _enabledBeforeLock = Button.Enabled;
       Enabled = false;
     }
 

@@ -180,7 +180,7 @@ namespace BraroLin.TeldeLin.Mobile.Client.Forms.BusinessControls
     public override void Lock()
     {
       base.Lock();
-      _enabledBeforeLock = Enabled;
+      _enabledBeforeLock = ComboBox.Enabled;
       Enabled = false;
     }
 

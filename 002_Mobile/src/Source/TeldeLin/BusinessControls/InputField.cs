@@ -339,7 +339,7 @@ namespace BraroLin.TeldeLin.Mobile.Client.Forms.BusinessControls
         {
             base.Lock();
 
-            _enabledBeforeLock = Enabled;
+            _enabledBeforeLock = TextBox.Enabled;
             Enabled = false;
         }
 

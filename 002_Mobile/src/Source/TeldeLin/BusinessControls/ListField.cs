@@ -196,7 +196,7 @@ namespace BraroLin.TeldeLin.Mobile.Client.Forms.BusinessControls
         {
             base.Lock();
 
-            _enabledBeforeLock = Enabled;
+            _enabledBeforeLock = ListView.Enabled;
             Enabled = false;
         }
 
