@@ -72,5 +72,27 @@ namespace BraroLin.Terminal.Tests
             GS1 gs1;
             Assert.False(GS1.TryParse("01046000" + GS + "00000017", out gs1));
         }
+
+        [Fact]
+        public void RemovedElement_LeavesTheTextAlreadyShown()
+        {
+            GS1 gs1 = GS1.Parse("0104600000000017" + "10LOT" + GS + "21SN");
+            Assert.Equal("(01)04600000000017(10)LOT(21)SN", gs1.ToString());
+
+            gs1["10"] = null;
+            Assert.Equal("(01)04600000000017(21)SN", gs1.ToString());
+            Assert.Equal("0104600000000017" + "21SN", gs1.ToString(GS1Mode.GS));
+
+            gs1[AI.All["21"]] = null;
+            Assert.Equal("(01)04600000000017", gs1.ToString());
+        }
+
+        [Fact]
+        public void UnknownElement_IsFollowedBySeparatorInGsForm()
+        {
+            string barcode = "0104600000000017" + "XYZ" + GS + "10LOT";
+
+            Assert.Equal(barcode, GS1.Parse(barcode).ToString(GS1Mode.GS));
+        }
     }
 }

@@ -8,6 +8,7 @@ using System.Threading;
 using BraroLin.IxbeNiaOnline.Mobile.MobileServiceLibrary;
 using BraroLin.IxbeNiaOnline.Server;
 using BraroLin.IxbeNiaOnline.Server.Model;
+using BraroLin.IxbeNiaOnline.Server.RecurrentOperations;
 using BraroLin.IxbeNiaOnline.Server.WindowsService;
 using BraroLin.TeldeLin.Server.OneEsInterop;
 using log4net.Appender;
@@ -166,6 +167,44 @@ namespace CitySoftOnlineServer.Tests
             {
                 Assert.True(DateTime.Now < deadline, "Не дождались выполнения операции");
                 Thread.Sleep(200);
+            }
+        }
+    }
+
+    public class RecurrentOperationManagerTests
+    {
+        [Fact]
+        public void OperationWhoseNextRunTimeFailsDoesNotHoldTheOthers()
+        {
+            using (var ran = new ManualResetEvent(false))
+            using (var manager = new RecurrentOperationManager())
+            {
+                manager.AddOperation(new Operation(() => { throw new InvalidOperationException(); }, () => { }));
+                manager.AddOperation(new Operation(() => DateTime.MinValue, () => ran.Set()));
+
+                Assert.True(ran.WaitOne(TimeSpan.FromSeconds(10)));
+            }
+        }
+
+        private class Operation : IRecurrentOperation
+        {
+            private readonly Func<DateTime> _nextRunTime;
+            private readonly Action _run;
+
+            public Operation(Func<DateTime> nextRunTime, Action run)
+            {
+                _nextRunTime = nextRunTime;
+                _run = run;
+            }
+
+            public DateTime GetNextRunTime(DateTime? lastSuccessfulRunTime)
+            {
+                return _nextRunTime();
+            }
+
+            public void Run()
+            {
+                _run();
             }
         }
     }

@@ -131,6 +131,8 @@ namespace CitySoftOnlineServer.Tests
             Assert.Equal(0, _service.GetDocuments(session, DocumentType.Inventory, new DateTime(2026, 12, 2), to, null, null).TotalDocumentCount);
             Assert.Equal(1, _service.GetDocuments(session, DocumentType.AlcoholAcceptance, from, to, null, "Винзавод").TotalDocumentCount);
             Assert.Equal(0, _service.GetDocuments(session, DocumentType.AlcoholAcceptance, from, to, null, "Пивзавод").TotalDocumentCount);
+            // у инвентаризации нет грузоотправителя: поиск по нему её не находит, а не падает
+            Assert.Equal(0, _service.GetDocuments(session, DocumentType.Inventory, from, to, null, "Винзавод").TotalDocumentCount);
 
             var realization = _service.GetDocuments(session, DocumentType.Realization, from, to, "000001", null).TopDocuments.Single();
             var document = _service.StartDocument(session, realization, DocumentFillMode.Empty);
@@ -257,6 +259,7 @@ namespace CitySoftOnlineServer.Tests
             var root = _service.GetNomenclatureGroupContent(session, null, false);
             var food = root.Groups.Single(x => x.Name == "Продукты");
             Assert.Contains(_service.GetNomenclatureGroupContent(session, food, false).Nomenclatures, x => x.Nomenclature.Id == Milk);
+            Assert.Contains(_service.FindNomenclature(session, food, null, false), x => x.Nomenclature.Id == Milk);
             Assert.NotEmpty(_service.GetNomenclaturePicture(session, milk, PictureSize.Large));
 
             Start(session, DocumentType.Realization, Realization);

@@ -6,6 +6,9 @@ using BraroLin.IxbeNiaOnline.Dispatcher.DispatcherServiceLibrary.Dtos;
 using BraroLin.IxbeNiaOnline.OneEs.OneEsEquipmentDriver.ComTypes;
 using BraroLin.TeldeLin.OneEs.OneEsEquipmentDriver;
 using DispatcherTestServer;
+using log4net;
+using log4net.Appender;
+using log4net.Repository.Hierarchy;
 using Xunit;
 
 namespace OneEsEquipmentDriver.Tests
@@ -48,6 +51,26 @@ namespace OneEsEquipmentDriver.Tests
             Assert.True(driver.DoAdditionalAction("Unknown"));
             driver.GetLastError(out error);
             Assert.Equal(string.Empty, error);
+        }
+
+        [Fact]
+        public void PasswordIsNotWrittenToTheLog()
+        {
+            IIxbeNiaOnlineEquipmentDriver driver = new IxbeNiaOnlineEquipmentDriver();
+            var log = new MemoryAppender();
+            var root = ((Hierarchy)LogManager.GetRepository()).Root;
+            root.AddAppender(log);
+            try
+            {
+                Assert.True(driver.SetParameter("Password", "пароль-диспетчера"));
+
+                Assert.NotEmpty(log.GetEvents());
+                Assert.DoesNotContain(log.GetEvents(), x => x.RenderedMessage.Contains("пароль-диспетчера"));
+            }
+            finally
+            {
+                root.RemoveAppender(log);
+            }
         }
 
         private static LineAndBarcode Line(string name, string barcode, decimal fact)

@@ -42,5 +42,17 @@ namespace QuareRix.Tests
                 ServiceConnection.Deinitialize();
             }
         }
+
+        [Fact]
+        public void OpenWithNoDocumentSelectedDoesNothing()
+        {
+            var viewModel = new DocumentListViewModel();
+            var opened = false;
+            viewModel.DocumentOpened += (s, e) => opened = true;
+
+            viewModel.OpenDocumentCommand.Execute(null);
+
+            Assert.False(opened);
+        }
     }
 }
