@@ -294,8 +294,8 @@ namespace BraroLin.Barcode.CipherLab9300CE
 		public override void Vibrate(TimeSpan interval)
 		{
 			SetVibrator( 0, 0);
-			int millis = (int)Math.Ceiling(interval.TotalSeconds);
-			if (millis > 0) SetVibrator( 1, millis);
+			int seconds = (int)Math.Ceiling(interval.TotalSeconds);
+			if (seconds > 0) SetVibrator( 1, seconds);
 		}
 
 		public override void EnableTrigger(bool enable)
