@@ -35,19 +35,18 @@ namespace BraroLin.IxbeNiaOnline.Server.WebService.Mobile.Watches
         public void Cancel()
         {
             Cancelled = true;
-            lock (_lock)
-            {
-                if (!IsDisposed)
-                {
-                    _event.Set();
-                }
-            }
+            SetEvent();
         }
 
         public void Signal(WatchableObject changedObject)
         {
             ChangedObject = changedObject;
             Changed = true;
+            SetEvent();
+        }
+
+        private void SetEvent()
+        {
             lock (_lock)
             {
                 if (!IsDisposed)
