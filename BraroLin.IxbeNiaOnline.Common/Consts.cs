@@ -7,7 +7,9 @@ namespace BraroLin.IxbeNiaOnline.Common
         public static class PasswordHash
         {
             internal static readonly int SaltLength = 32;
-            internal static readonly string HashAlg = "SHA256";
+            internal static readonly string HashAlg = "PBKDF2";
+            internal static readonly int Iterations = 10000;
+            internal static readonly int HashLength = 32;
             internal static readonly Encoding Encoding = Encoding.UTF8;
 
             public static readonly string PasswordHashColumnName = "PasswordHash";

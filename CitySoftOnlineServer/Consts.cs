@@ -77,7 +77,7 @@ namespace BraroLin.IxbeNiaOnline.Server
     internal static class PasswordHash
     {
       internal static readonly int SaltLength = 32;
-      internal static readonly string HashAlg = "SHA256";
+      internal static readonly string HashAlg = "PBKDF2";
       internal static readonly Encoding Encoding = Encoding.UTF8;
     }
 

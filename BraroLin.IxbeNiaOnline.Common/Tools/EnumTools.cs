@@ -16,6 +16,11 @@ namespace BraroLin.IxbeNiaOnline.Common.Tools
         {
             var saltBytes = Convert.FromBase64String(salt);
             var passwordBytes = Consts.PasswordHash.Encoding.GetBytes(password);
+            if (hashAlgName == Consts.PasswordHash.HashAlg)
+            {
+                using (var pbkdf2 = new Rfc2898DeriveBytes(passwordBytes, saltBytes, Consts.PasswordHash.Iterations, HashAlgorithmName.SHA256))
+                    return Convert.ToBase64String(pbkdf2.GetBytes(Consts.PasswordHash.HashLength));
+            }
             var secretBytes = saltBytes.Concat(passwordBytes).Concat(saltBytes).ToArray();
 
             return Convert.ToBase64String(System.Security.Cryptography.HashAlgorithm.Create(hashAlgName).ComputeHash(secretBytes));
