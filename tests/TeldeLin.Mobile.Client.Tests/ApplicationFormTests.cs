@@ -14,6 +14,7 @@ namespace TeldeLin.Mobile.Client.Tests
     /// <summary>
     /// Форма терминала и её поля ввода со сканером (сканер терминала здесь — запись его состояния).
     /// </summary>
+    [Collection("Сканер терминала")]
     public class ApplicationFormTests
     {
         private readonly Scanner _scanner = new Scanner();
@@ -73,7 +74,7 @@ namespace TeldeLin.Mobile.Client.Tests
             }
         }
 
-        private class Scanner : IBarcodeScanningService
+        internal class Scanner : IBarcodeScanningService
         {
             public bool On;
             public event EventHandler<BarcodeReadEventArgs> BarcodeScanned { add { } remove { } }

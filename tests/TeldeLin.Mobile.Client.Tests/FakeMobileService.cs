@@ -1,4 +1,6 @@
 using System;
+using System.Net;
+using System.Net.Sockets;
 using System.ServiceModel;
 using System.ServiceModel.Channels;
 using System.ServiceModel.Description;
@@ -22,6 +24,21 @@ namespace TeldeLin.Mobile.Client.Tests.Server
 		public static readonly Guid LineId = Guid.NewGuid();
 		public NomenclatureDto LastNomenclature;
 
+		/// <summary>Открывает сервис на свободном порту loopback (basicHttp).</summary>
+		public static ServiceHost Open(FakeMobileService service, out string url)
+		{
+			var listener = new TcpListener(IPAddress.Loopback, 0);
+			listener.Start();
+			int port = ((IPEndPoint)listener.LocalEndpoint).Port;
+			listener.Stop();
+			url = string.Format("http://127.0.0.1:{0}/CitySoftOnline/", port);
+			var host = new ServiceHost(service, new Uri(url));
+			host.AddServiceEndpoint(typeof(IIxbeNiaOnlineService), new BasicHttpBinding(), "")
+				.Behaviors.Add(new WindowsLikeFaults());
+			host.Open();
+			return host;
+		}
+
 		public void Noop() { throw new NotSupportedException(); }
 		public ServerInfoResult GetServerInfo() { throw new NotSupportedException(); }
 		public TimeSettings GetTimeSettings() { throw new NotSupportedException(); }
@@ -41,7 +58,14 @@ namespace TeldeLin.Mobile.Client.Tests.Server
 		public DocumentTypeNameDto[] GetDocumentTypeNames(Guid sessionId, DocumentType type) { throw new NotSupportedException(); }
 		public DocumentDto StartDocument(Guid sessionId, DocumentDto document, DocumentFillMode? fillMode, string tableName) { throw new NotSupportedException(); }
 		public FinishResult FinishDocument(Guid sessionId, DocumentDto document, FinishType? finishType) { throw new NotSupportedException(); }
-		public BarcodesOrSingleLine GetBarcodesOrLine(Guid sessionId, string barcodeText) { throw new NotSupportedException(); }
+		/// <summary>Один штрихкод товара, которого нет в документе; "char" - товара с характеристиками.</summary>
+		public BarcodesOrSingleLine GetBarcodesOrLine(Guid sessionId, string barcodeText)
+		{
+			var nomenclature = new NomenclatureDto { Id = Guid.NewGuid(), Name = NotInDocument, UseCharacteristics = barcodeText == "char" };
+			var barcode = new BarcodeDto { BarcodeText = barcodeText, Nomenclature = nomenclature, Package = new PackageDto { Id = Guid.NewGuid(), Name = "шт" } };
+			return new BarcodesOrSingleLine { BarcodeDetails = new[] { new BarcodeAndQty { Barcode = barcode } } };
+		}
+		public const string NotInDocument = "Нет в документе";
 		public WatchableObject GetObjectChange(Guid sessionId, WatchableObject obj, double maxWaitTime)
 		{
 			return new DiscrepancyLines { Id = obj.Id, Offset = 0, Limit = 50, TotalDiscrepancyLineCount = 7, Lines = new[] { new DocumentLineDto { Id = LineId, FactQty = 1m } } };
@@ -55,12 +79,17 @@ namespace TeldeLin.Mobile.Client.Tests.Server
 		public LineInformation GetLine(Guid sessionId, NomenclatureDto nomenclature, CharacteristicDto characteristic, PackageDto package)
 		{
 			LastNomenclature = nomenclature;
+			if (nomenclature.Name == NotInDocument)
+				return new LineInformation();
 			if (sessionId != Session)
 				throw new FaultException(new FaultReason("сессия"), new FaultCode(FaultCodes.InvalidSession));
 			return new LineInformation { Line = new DocumentLineDto { Id = LineId, LineNumber = 3, FactQty = 2.5m, GivenQty = 4m, Nomenclature = nomenclature, Package = package } };
 		}
 
-		public NomenclatureOptions GetNomenclatureOptions(Guid sessionId, NomenclatureDto nomenclature) { throw new NotSupportedException(); }
+		public NomenclatureOptions GetNomenclatureOptions(Guid sessionId, NomenclatureDto nomenclature)
+		{
+			return new NomenclatureOptions { Characteristics = new CharacteristicDto[0], AllowNoCharacteristic = true };
+		}
 		public NomenclatureGroups GetNomenclatureGroupContent(Guid sessionId, NomenclatureGroupDto parent, bool withPreviewPicture) { throw new NotSupportedException(); }
 		public byte[] GetNomenclaturePicture(Guid sessionId, NomenclatureDto nomenclature, PictureSize size) { throw new NotSupportedException(); }
 		public DiscrepancyLines GetDiscrepancyLines(Guid sessionId, int offset, int limit) { throw new NotSupportedException(); }

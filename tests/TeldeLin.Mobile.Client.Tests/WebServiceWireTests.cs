@@ -1,7 +1,5 @@
 using System;
 using System.Linq;
-using System.Net;
-using System.Net.Sockets;
 using System.ServiceModel;
 using System.Threading;
 using BraroLin.IxbeNiaOnline.Common.WebService;
@@ -26,15 +24,7 @@ namespace TeldeLin.Mobile.Client.Tests
 
         public WebServiceWireTests()
         {
-            var listener = new TcpListener(IPAddress.Loopback, 0);
-            listener.Start();
-            int port = ((IPEndPoint)listener.LocalEndpoint).Port;
-            listener.Stop();
-            _url = string.Format("http://127.0.0.1:{0}/CitySoftOnline/", port);
-            _host = new ServiceHost(_service, new Uri(_url));
-            _host.AddServiceEndpoint(typeof(IIxbeNiaOnlineService), new BasicHttpBinding(), "")
-                 .Behaviors.Add(new WindowsLikeFaults());
-            _host.Open();
+            _host = FakeMobileService.Open(_service, out _url);
         }
 
         public void Dispose()

@@ -425,7 +425,7 @@ namespace BraroLin.TeldeLin.Mobile.Client.Forms.Inventory
                                         string.Format(
                                             "Не найдена строка для параметров: номенклатура - {0}, характеристика - {1}, упаковка - {2}",
                                             selectedBarcode.Nomenclature.Name,
-                                            selectedBarcode.Characteristic.Name,
+                                            selectedBarcode.Characteristic != null ? selectedBarcode.Characteristic.Name : string.Empty,
                                             selectedBarcode.Package.Name));
                                     Utils.ShowWarningMessage(
                                         string.Format("Товар по штрихкоду {0} не найден!", _barcode));
@@ -468,7 +468,7 @@ namespace BraroLin.TeldeLin.Mobile.Client.Forms.Inventory
                                     string.Format(
                                         "Не найдена строка для параметров: номенклатура - {0}, характеристика - {1}, упаковка - {2}",
                                         selectedBarcode.Nomenclature.Name,
-                                        selectedBarcode.Characteristic.Name,
+                                        selectedBarcode.Characteristic != null ? selectedBarcode.Characteristic.Name : string.Empty,
                                         selectedBarcode.Package.Name));
                                 Utils.ShowWarningMessage(
                                     string.Format("Товар по штрихкоду {0} не найден!", _barcode));
@@ -996,7 +996,7 @@ namespace BraroLin.TeldeLin.Mobile.Client.Forms.Inventory
                                     string.Format(
                                         "Не найдена строка для параметров: номенклатура - {0}, характеристика - {1}, упаковка - {2}",
                                         selectedBarcode.Nomenclature.Name,
-                                        selectedBarcode.Characteristic.Name,
+                                        selectedBarcode.Characteristic != null ? selectedBarcode.Characteristic.Name : string.Empty,
                                         selectedBarcode.Package.Name));
                                 Utils.ShowWarningMessage(string.Format("Товар по штрихкоду {0} не найден!", _barcode));
                             }
