@@ -304,13 +304,13 @@ namespace BraroLin.Common.ActiveSync
 			if (lang == false)
 			{
 				PROCESS_INFORMATION pinfo = new PROCESS_INFORMATION();
-				_session.CeCreateProcess(Environment.CurrentDirectory + "\\" + path[path.Length - 1], "", IntPtr.Zero, IntPtr.Zero, false, ProcessCreationFlags.None, IntPtr.Zero, IntPtr.Zero, IntPtr.Zero, ref pinfo);
+				_session.CeCreateProcess(path[path.Length - 1], "", IntPtr.Zero, IntPtr.Zero, false, ProcessCreationFlags.None, IntPtr.Zero, IntPtr.Zero, IntPtr.Zero, ref pinfo);
 			}
 			else
 			{
 				int outputSize;
 				IntPtr output;
-				_session.CeRapiInvoke(Environment.CurrentDirectory + "\\" + path[path.Length - 1], "VSCP_USERRUN", 0, null, out outputSize, out output, IntPtr.Zero, 60000);
+				_session.CeRapiInvoke(path[path.Length - 1], "VSCP_USERRUN", 0, null, out outputSize, out output, IntPtr.Zero, 60000);
 			}
 		}
 
