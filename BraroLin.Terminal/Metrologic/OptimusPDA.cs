@@ -302,9 +302,15 @@ ALL = 100,  /**< x_SetBarcode type param; For setting all symbologies */
         internal void EnableSymbology(Symbology Sym, bool bEnable)
         {
             BAR BarCodeSym;
+            string Name;
+            int Flags;
             if (mdicSymbologyToBAR.TryGetValue(Sym, out BarCodeSym))
             {
                 SetBarcode(BarCodeSym, bEnable);
+            }
+            else if (mdicSymbologyToName.TryGetValue(Sym, out Name) && (Flags = GetBarcodeSettingAsInt(Name)) != -1)
+            {
+                SetBarcodeSettingAsInt(Name, bEnable ? Flags | (int)SymbologyFlags.ENABLE : Flags & ~(int)SymbologyFlags.ENABLE);
             }
             else
                 throw new ArgumentException("Тип " + Sym.ToString() + " не поддерживается.");
