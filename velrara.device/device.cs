@@ -696,19 +696,20 @@ namespace velrara.device
 				return false;
 		}
 
-		public bool WiFiGetPowerMode()
+		public bool WiFiGetPowerMode(out int mode)
 		{
+			mode = 0;
 			try 
 			{
 				if (!IsMemorX3())
 					return false;
 
-				bool state  = false;
-				int mode;
+				int m;
 					
-				if (MX3_DeviceWiFiGetPowerMode(out mode))
+				if (MX3_DeviceWiFiGetPowerMode(out m))
 				{
-					return state;
+					mode = m;
+					return true;
 				}
 				else
 				{
